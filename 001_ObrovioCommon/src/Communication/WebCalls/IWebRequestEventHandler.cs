@@ -1,0 +1,10 @@
+namespace Obrovio.Common.Communication.WebCalls
+{
+    /// <summary>
+    /// Receives notice of an outgoing web request.
+    /// </summary>
+    public interface IWebRequestEventHandler
+    {
+        void OnWebRequest(object sender, WebRequestEventArgs eventArgs);
+    }
+}

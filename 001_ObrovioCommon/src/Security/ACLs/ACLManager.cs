@@ -1,0 +1,10 @@
+namespace Obrovio.Common.Security.ACLs
+{
+    /// <summary>
+    /// Default ACLManager class
+    /// </summary>
+    public class ACLManager : Singleton<CommonACLManager>
+    {
+
+    }
+}

@@ -1,0 +1,3 @@
+namespace Obrovio.Common.Security.ExternalLogins
+{
+}

@@ -1,0 +1,8 @@
+namespace Obrovio.Common.Security.OAuth
+{
+    public class CreateOAuthTokenResponse
+    {
+        public OAuthToken RefreshToken { get; set; }
+        public OAuthToken AccessToken { get; set; }
+    }
+}

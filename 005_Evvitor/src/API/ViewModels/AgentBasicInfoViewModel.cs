@@ -1,0 +1,11 @@
+namespace Evvitor.API.ViewModels
+{
+    /// <summary>
+    /// Minimal station identity for lists and pickers.
+    /// </summary>
+    public class AgentBasicInfoViewModel
+    {
+        public int Id { get; set; }
+        public string Nazwa { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using Obrovio.CMS.Settings;
+using Obrovio.Common;
+
+namespace Obrovio.CMS.Templates
+{
+    class TemplatesDataItemsCache : Cache<string, TemplateDataItem>
+    {
+        public TemplatesDataItemsCache() : base()
+        {
+            MaxAgeInCache = Configuration.AppSettings.CacheTreeItemsTime;
+        }
+    }
+}
