@@ -1,5 +1,4 @@
 using System;
-using Obrovio.Common.Core;
 using Obrovio.Common.Security;
 
 namespace Obrovio.Common.Mail

@@ -39,6 +39,7 @@ namespace Obrovio.Common.Communication.Messaging
             : base(formatName)
         {
             wasFirstPeek = false;
+            queueCursor = msgQueue.CreateCursor();
             currentPeekRequest = null;
             currentReceiveRequest = null;
             // Seven days, so an idle queue rarely times out a pending peek or receive.
