@@ -12,7 +12,9 @@ namespace Evvitor.Config
 		[STAThread]
 		static void Main()
 		{
+#if NET
 			Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(new ConfigurationForm());
