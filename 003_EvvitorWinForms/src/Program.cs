@@ -8,7 +8,9 @@ namespace Evvitor.WinForms
         [STAThread]
         static void Main()
         {
+#if NET
             Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
