@@ -34,4 +34,15 @@ public static class DecimalEx
 		bytes[15] = (byte) (sizeHi >> 24);
 		return bytes;
 	}
+
+	/// <summary>
+	/// Reads the 16 bytes written by ToByteArray, starting at startIndex, back into a decimal.
+	/// </summary>
+	public static decimal ToDecimal(this byte[] bytes, int startIndex)
+	{
+		var bits = new int[4];
+		for (int i = 0; i < 4; i++)
+			bits[i] = System.Buffers.Binary.BinaryPrimitives.ReadInt32LittleEndian(bytes.AsSpan(startIndex + i * 4));
+		return new decimal(bits);
+	}
 }

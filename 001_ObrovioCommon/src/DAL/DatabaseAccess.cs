@@ -1,7 +1,5 @@
 using Obrovio.Common.DAL.Paging;
-using Obrovio.Common.DAL.Sorting;
 using Obrovio.Common.Mail;
-using Obrovio.Common.Serialization;
 using System;
 using System.Configuration;
 using Microsoft.Data.SqlClient;
@@ -305,6 +303,11 @@ namespace Obrovio.Common.DAL
 			return new SpReturn(directValue, Convert.ToInt32(spReturnValue.Value));
 		}
 
+		protected DataTable GetDataTable(string command)
+		{
+			return this.GetDataTable(command, null, false);
+		}
+
 		protected DataTable GetDataTable(string command, bool isProcedure, params SqlParameter[] parameters)
 		{
 			return this.GetDataTable(command, null, isProcedure, parameters);
@@ -369,7 +372,7 @@ namespace Obrovio.Common.DAL
 			}
 		}
 
-		protected IEnumerable<RowContainer<T_ColumnMapper>> GetTable<T_ColumnMapper>(string sqlQuery, SqlTransactionContainer transaction, bool isProcedure, params SqlParameter[] parameters)
+		protected IEnumerable<RowContainer<T_ColumnMapper>> GetTable<T_ColumnMapper>(string sqlQuery, SqlTransactionContainer transaction = null, bool isProcedure = false, params SqlParameter[] parameters)
 			where T_ColumnMapper : ColumnMapping, new()
 		{
 			using (var connection = this.GetSqlConnection())

@@ -687,7 +687,7 @@ namespace Obrovio.Common.Mail
             {
                 return GetDataTable(@"SELECT * FROM cms.Messages_GetByIds(@MessageIds)", false,
                         new Microsoft.Data.SqlClient.SqlParameter("@MessageIds", new System.Data.SqlTypes.SqlXml(MessageIds_ToXml(messageIds).CreateReader()))
-                    ).AsEnumerable().Select(dr =>
+                    ).AsEnumerable().Select<DataRow, Message>(dr =>
                                 {
                                     int? templateId = null;
                                     if (!dr.IsNull(MSG_TemplateId))

@@ -9,7 +9,7 @@ namespace Obrovio.Common.Mail
 
 
         public ObrovioSmsMessage()
-            : this(null, string.Empty, Obrovio.Common.Security.ApplicationContext.Current.CurrentUser.ClientIp)
+            : this(null, string.Empty, Obrovio.Common.ApplicationContext.Current.CurrentUser.ClientIp)
         {
         }
 

@@ -1,4 +1,3 @@
-using Obrovio.Common.Configuration;
 
 namespace Obrovio.Common.Mail
 {

@@ -16,7 +16,7 @@ namespace Obrovio.Common.Mail
 
 
         public SmsMessage()
-            : this(null, string.Empty, Obrovio.Common.Security.ApplicationContext.Current.CurrentUser.ClientIp)
+            : this(null, string.Empty, Obrovio.Common.ApplicationContext.Current.CurrentUser.ClientIp)
         {
         }
 

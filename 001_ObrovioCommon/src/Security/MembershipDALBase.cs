@@ -123,7 +123,7 @@ namespace Obrovio.Common.Security
         /// undo.
         /// </summary>
         public bool DeleteUser(int applicationId, string username, bool deleteAllRelatedData,
-            int userId, string login, int clientIp, bool permanent,
+            int userId, string login, int clientIp, bool permanent = false,
             SqlTransactionContainer transaction = null)
         {
             SqlParameter prmResult = SqlParameterEx.CreateOutput("@Result", SqlDbType.Bit);

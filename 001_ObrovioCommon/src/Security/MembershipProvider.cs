@@ -11,7 +11,6 @@ using System.Threading;
 using Obrovio.Common.DAL;
 using Obrovio.Common.Enums;
 using Obrovio.Common.Mail;
-using Obrovio.Common.Plugins;
 using Obrovio.Common.Security.Auditing;
 using Obrovio.Common.Security.UserRowVersions;
 using Obrovio.Common.Security.UsersAccountsAuthorities;
@@ -23,7 +22,7 @@ namespace Obrovio.Common.Security
     {
         #region Static members
 
-        public static String GeneratePassword(int length, int numberOfNonAlphanumericCharacters)
+        public static String GeneratePassword(int length, int numberOfNonAlphanumericCharacters = 0)
         {
             if ((length < 1) || (length > 128))
                 throw new ArgumentException("Membership_password_length_incorrect");

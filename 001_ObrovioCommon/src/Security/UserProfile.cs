@@ -92,7 +92,7 @@ namespace Obrovio.Common.Security
         /// </summary>
         public MembershipUser GetMembershipUser()
         {
-            return Obrovio.Common.Security.ApplicationContext.Current.MembershipProvider.GetUser(UserId);
+            return Obrovio.Common.ApplicationContext.Current.MembershipProvider.GetUser(UserId);
         }
 
 

@@ -94,7 +94,7 @@ namespace Obrovio.Common.Settings
         /// <summary>
         /// Create a configuration item that refers to a particular value in the settings system.
         /// </summary>
-        public ConfigurationItem(string name, string scopeName, GetSettingValue getSettingValue, SetSettingValue setSettingValue)
+        public ConfigurationItem(string name, string scopeName, GetSettingValue getSettingValue, SetSettingValue setSettingValue = null)
         {
             this.name = name;
             this.scopeName = scopeName;

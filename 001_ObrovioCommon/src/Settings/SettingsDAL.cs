@@ -109,7 +109,7 @@ namespace Obrovio.Common.Settings
 
             var result = ExecuteCommand(commandText, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@Description", (!string.IsNullOrEmpty(description) ? description : (object)System.DBNull.Value)), new SqlParameter("@Scope", scopeName), new SqlParameter("@ScopeType", (Byte)scopeType),
-                new SqlParameter("@Date", dtChanged), new SqlParameter("@DateType", (Byte)SettingType.I4), new SqlParameter("@Value", value), new SqlParameter("@Name", name));
+                new SqlParameter("@Date", dtChanged), new SqlParameter("@DateType", (Byte)SettingType.Int), new SqlParameter("@Value", value), new SqlParameter("@Name", name));
 
             // Returns true when the row was inserted. A duplicate name and scope is not checked
             // here; whether it fails depends on the table's constraints, and any failure comes
@@ -123,7 +123,7 @@ namespace Obrovio.Common.Settings
 
             var result = ExecuteCommand(commandText, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@Description", (!string.IsNullOrEmpty(description) ? description : (object)System.DBNull.Value)), new SqlParameter("@Scope", scopeName), new SqlParameter("@ScopeType", (Byte)scopeType),
-                new SqlParameter("@Date", dtChanged), new SqlParameter("@DateType", (Byte)SettingType.R8), new SqlParameter("@Value", value), new SqlParameter("@Name", name));
+                new SqlParameter("@Date", dtChanged), new SqlParameter("@DateType", (Byte)SettingType.Double), new SqlParameter("@Value", value), new SqlParameter("@Name", name));
 
             return result > 0;
         }
@@ -134,7 +134,7 @@ namespace Obrovio.Common.Settings
 
             var result = ExecuteCommand(commandText, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@Description", (!string.IsNullOrEmpty(description) ? description : (object)System.DBNull.Value)), new SqlParameter("@Scope", scopeName), new SqlParameter("@ScopeType", (Byte)scopeType),
-                new SqlParameter("@Date", dtChanged), new SqlParameter("@DateType", (Byte)SettingType.Date), new SqlParameter("@Value", value), new SqlParameter("@Name", name));
+                new SqlParameter("@Date", dtChanged), new SqlParameter("@DateType", (Byte)SettingType.DateTime), new SqlParameter("@Value", value), new SqlParameter("@Name", name));
 
             return result > 0;
         }
@@ -156,7 +156,7 @@ namespace Obrovio.Common.Settings
 
             var result = ExecuteCommand(commandText, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@Description", (!string.IsNullOrEmpty(description) ? description : (object)System.DBNull.Value)), new SqlParameter("@Scope", scopeName), new SqlParameter("@ScopeType", (Byte)scopeType),
-                new SqlParameter("@Date", dtChanged), new SqlParameter("@DateType", (Byte)SettingType.Bool), new SqlParameter("@Value", value), new SqlParameter("@Name", name));
+                new SqlParameter("@Date", dtChanged), new SqlParameter("@DateType", (Byte)SettingType.Boolean), new SqlParameter("@Value", value), new SqlParameter("@Name", name));
 
             return result > 0;
         }

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using Obrovio.Common.Security.Auditing;
-using Obrovio.Common.Validator;
 
 namespace Obrovio.Common.Settings
 {

@@ -122,6 +122,11 @@ namespace Obrovio.Common.Communication.WebCalls
             return respInfo;
         }
 
+        public System.Threading.Tasks.Task<WebResponseInfo> GetResponseAsync(WebRequestInfo info)
+        {
+            return System.Threading.Tasks.Task.Run(() => GetResponse(info));
+        }
+
         public void Dispose()
         {
         }

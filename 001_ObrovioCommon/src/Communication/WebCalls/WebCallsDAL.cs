@@ -160,7 +160,7 @@ namespace Obrovio.Common.Communication.WebCalls
         /// <summary>
         /// Adds or edits a web calls queue and returns its id.
         /// </summary>
-        public int WebCalls_Queues_Save(string name, int? maxRetries, bool manualStartup, SqlTransactionContainer transaction = null)
+        public int WebCalls_Queues_Save(string name, int? maxRetries, bool manualStartup = false, SqlTransactionContainer transaction = null)
         {
             var outParam = CreateOutput("@WCQ_QueueId", SqlDbType.Int);
             // Saving by name creates or updates the queue; the id comes back through the output

@@ -10,7 +10,6 @@ using System.Threading;
 using System.Xml.Serialization;
 using Obrovio.Common.DAL;
 using Obrovio.Common.Enums;
-using Obrovio.Common.Factories;
 using Obrovio.Common.Security.Auditing;
 
 namespace Obrovio.Common.Communication.WebCalls

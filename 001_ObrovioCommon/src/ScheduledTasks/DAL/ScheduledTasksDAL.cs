@@ -93,7 +93,7 @@ namespace Obrovio.Common.ScheduledTasks.DAL
             return
                  GetTable<ScheduledTaskColumns>("SELECT * FROM [cms].[ScheduledTasks_GetByScheduledTaskId] (@SCT_ScheduledTaskId);", transaction,
                         false,
-                        sqlParameters: new SqlParameter("@SCT_ScheduledTaskId", ScheduledTaskId)
+                        parameters: new SqlParameter("@SCT_ScheduledTaskId", ScheduledTaskId)
                     ).Select(dataRow => ScheduledTask_GetFromDataRow(dataRow)).FirstOrDefault();
         }
 
@@ -135,7 +135,7 @@ namespace Obrovio.Common.ScheduledTasks.DAL
         {
             var result = ExecuteCommand(@"DELETE FROM [cms].[ScheduledTasks] WHERE [cms].[ScheduledTasks].[SCT_ScheduledTaskId] = @SCT_ScheduledTaskId;", transaction
                 , cmd => cmd.ExecuteNonQuery()
-                , sqlParameters: new SqlParameter("@SCT_ScheduledTaskId", ScheduledTaskId)
+                , parameters: new SqlParameter("@SCT_ScheduledTaskId", ScheduledTaskId)
                 );
 
             // True only if a row was actually removed; an unknown id gives false, not an
@@ -253,7 +253,7 @@ namespace Obrovio.Common.ScheduledTasks.DAL
         internal List<ScheduledTask> ScheduledTask_GetActiveRecentlyModified(DateTime dateTime, SqlTransactionContainer transaction = null)
         {
             return GetTable<ScheduledTaskColumns>("SELECT * FROM [cms].[ScheduledTasks] WHERE SCT_DateModified >= @SCT_DateModified;", transaction,
-                    sqlParameters: new SqlParameter("@SCT_DateModified", dateTime)
+                    parameters: new SqlParameter("@SCT_DateModified", dateTime)
                 ).AsEnumerable()
                 .Select(dataRow => ScheduledTask_GetFromDataRow(dataRow)).ToList();
         }

@@ -117,7 +117,7 @@ namespace Obrovio.Common.Schedules.DAL
             // missing from that list cannot be used for ordering or filtering here.
             PageRequestParameters_Process(parameters, ref AllowedColumns_Schedule, typeof(Schedule), out SqlMsParameter orderByParameter, out SqlMsParameter whereParameter);
 
-            var schedules = GetTable<ScheduleColumns>($"[cms].[Schedules_Get_WithPaging]", transaction, storedProcedure: true,
+            var schedules = GetTable<ScheduleColumns>($"[cms].[Schedules_Get_WithPaging]", transaction, isProcedure: true,
                     parameters: new[] {
                         new SqlMsParameter(PageIndex, parameters.pageNumber),
                         new SqlMsParameter(PageSize, parameters.pageSize),
@@ -258,7 +258,7 @@ namespace Obrovio.Common.Schedules.DAL
                 dataRow.GetInt32Null(dataRow.ColumnMapping.Schedule_TimeToDeactivate),
                 dataRow.GetDateTime(dataRow.ColumnMapping.Schedule_DateCreated),
                 dataRow.GetDateTime(dataRow.ColumnMapping.Schedule_DateModified),
-                rowVersion: new RowVersion(dataRow[dataRow.ColumnMapping.Schedule_RowVersion])
+                _rowVersion: new RowVersion(dataRow[dataRow.ColumnMapping.Schedule_RowVersion])
                 );
         }
         #endregion

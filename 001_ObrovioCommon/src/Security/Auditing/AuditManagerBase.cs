@@ -518,17 +518,17 @@ namespace Obrovio.Common.Security.Auditing
        
         public delegate void AuditEntryLogHandler(AuditEntryEventArgs e);
 
-        public virtual AuditEntry Create(IAuditable Source, int UserId, string EventName, string Message, AuditType AuditType, int? ItemId, string ItemName) 
+        public virtual AuditEntry Create(IAuditable Source, int UserId, string EventName, string Message, AuditType AuditType, int? ItemId = null, string ItemName = null) 
         { return null; }
 
-        public virtual AuditEntry Create(IAuditable Source, string UserName, string EventName, string Message, AuditType AuditType, int? ItemId, string ItemName)
+        public virtual AuditEntry Create(IAuditable Source, string UserName, string EventName, string Message, AuditType AuditType, int? ItemId = null, string ItemName = null)
         {
             return new AuditEntry(this, Source, UserName, EventName, Message, AuditType, ItemId, ItemName);
         }
 
-        public virtual AuditEntry Create(IAuditable Source, Guid UserGuid, string EventName, string Message, AuditType AuditType, int? ItemId, string ItemName) { return null; }
+        public virtual AuditEntry Create(IAuditable Source, Guid UserGuid, string EventName, string Message, AuditType AuditType, int? ItemId = null, string ItemName = null) { return null; }
 
-        public virtual AuditEntry Create(IAuditable Source, string EventName, string Message, AuditType AuditType, int? ItemId, string ItemName)
+        public virtual AuditEntry Create(IAuditable Source, string EventName, string Message, AuditType AuditType, int? ItemId = null, string ItemName = null)
         {
             // Uses the current user's name, so ApplicationContext.Current.CurrentUser must be
             // available.

@@ -18,5 +18,10 @@ namespace Obrovio.Common.Security.Auditing
             tWorker.Name = "AuditManager";
             tWorker.Start();
         }
+
+        /// <summary>
+        /// The audit manager of the current application context.
+        /// </summary>
+        public static IAuditManager Instance => ApplicationContext.Current.AuditManager;
     }
 }

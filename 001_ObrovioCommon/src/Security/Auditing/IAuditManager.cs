@@ -14,13 +14,13 @@ namespace Obrovio.Common.Security.Auditing
 
         void ClearLog(DateTime date);
         AuditEntry Create(IAuditable Source, Guid UserGuid, string EventName, string Message, AuditType AuditType,
-            int? ItemId, string ItemName);
+            int? ItemId = null, string ItemName = null);
         AuditEntry Create(IAuditable Source, int UserId, string EventName, string Message, AuditType AuditType,
-            int? ItemId, string ItemName);
+            int? ItemId = null, string ItemName = null);
         AuditEntry Create(IAuditable Source, string EventName, string Message, AuditType AuditType,
-            int? ItemId, string ItemName);
+            int? ItemId = null, string ItemName = null);
         AuditEntry Create(IAuditable Source, string UserName, string EventName, string Message, AuditType AuditType,
-            int? ItemId, string ItemName);
+            int? ItemId = null, string ItemName = null);
 
         /// <summary>
         /// Pages through entries; pageIndex and pageSize pick the slice.

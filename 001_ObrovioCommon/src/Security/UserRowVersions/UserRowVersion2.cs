@@ -25,7 +25,7 @@ namespace Obrovio.Common.Security.UserRowVersions
             if (saltBytes.Length < 8)
                 return null;
 
-            using (var derived = new Obrovio.Common.Security.Cryptography.Rfc2898DeriveBytes(password, saltBytes, 100, HashAlgorithmName.SHA512))
+            using (var derived = new System.Security.Cryptography.Rfc2898DeriveBytes(password, saltBytes, 100, HashAlgorithmName.SHA512))
             {
                 var keyBytes = derived.GetBytes(64);
                 var hash = Convert.ToBase64String(keyBytes);

@@ -10,7 +10,6 @@ using Obrovio.Common.Enums;
 using Obrovio.Common.Security.Auditing;
 using Obrovio.Common.Security.OAuth;
 using Obrovio.Common.WebApi.Model;
-using Obrovio.Common.WebApi.Model.FromAngularClient;
 
 namespace Obrovio.Common.Security.UsersAccountsAuthorities
 {
@@ -363,7 +362,7 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
         /// </summary>
         private Task<HttpResponseMessage> Post(string url, object body, string userName)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, url);
+            var request = new HttpRequestMessage(System.Net.Http.HttpMethod.Post, url);
             var token = GetToken(userName);
             if (token != null)
             {
@@ -377,7 +376,7 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
 
         private Task<HttpResponseMessage> Get(string url, string userName)
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, url);
+            var request = new HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
             var token = GetToken(userName);
             if (token != null)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Obrovio.Common.DAL;
-using Obrovio.Common.Extensions;
 using Obrovio.Common.Security.Auditing;
 using Obrovio.Common.Security.OAuth;
 

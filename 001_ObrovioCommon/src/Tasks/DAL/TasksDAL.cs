@@ -121,27 +121,27 @@ namespace Obrovio.Common.Tasks.DAL
             // become empty strings, not null, so a save after a load writes '' where NULL was
             // stored.
             return new Task(
-                taskId: Convert.ToInt64(dataRow[Column_TAS_TaskId]),
-                parentTaskId: dataRow.IsNull(Column_TAS_ParentTaskId) ? default(long?) : Convert.ToInt64(dataRow[Column_TAS_ParentTaskId]),
-                groupName: dataRow.IsNull(Column_TAS_GroupName) ? string.Empty : dataRow[Column_TAS_GroupName].ToString(),
-                dateCreated: (DateTime)dataRow[Column_TAS_DateCreated],
-                name: dataRow[Column_TAS_Name].ToString(),
-                parameters: dataRow.IsNull(Column_TAS_Parameters) ? string.Empty : dataRow[Column_TAS_Parameters].ToString(),
-                isCompleted: Convert.ToBoolean(dataRow[Column_TAS_IsCompleted]),
-                dateCompleted: dataRow.IsNull(Column_TAS_DateCompleted) ? default(DateTime?) : (DateTime)dataRow[Column_TAS_DateCompleted],
-                result: dataRow.IsNull(Column_TAS_Result) ? default(bool?) : Convert.ToBoolean(dataRow[Column_TAS_Result]),
-                resultCode: dataRow.IsNull(Column_TAS_ResultCode) ? default(int?) : Convert.ToInt32(dataRow[Column_TAS_ResultCode]),
-                results: dataRow.IsNull(Column_TAS_Results) ? string.Empty : dataRow[Column_TAS_Results].ToString(),
-                taskFactoryType: dataRow[Column_TAS_TaskFactoryType].ToString(),
-                dateModified: dataRow.IsNull(Column_TAS_DateModified) ? default(DateTime?) : (DateTime)dataRow[Column_TAS_DateModified],
-                auditEntryId: dataRow.IsNull(Column_AUD_AuditEntryId) ? default(Guid?) : (Guid)dataRow[Column_AUD_AuditEntryId],
-                originatingServerName: dataRow[Column_TAS_OriginatingServerName].ToString(),
-                timeTaken: dataRow.IsNull(Column_TAS_TimeTaken) ? default(int?) : Convert.ToInt32(dataRow[Column_TAS_TimeTaken]),
-                totalResult: dataRow.IsNull(Column_TAS_TotalResult) ? default(bool?) : Convert.ToBoolean(dataRow[Column_TAS_TotalResult]),
-                totalResultCode: dataRow.IsNull(Column_TAS_TotalResultCode) ? default(int?) : Convert.ToInt32(dataRow[Column_TAS_TotalResultCode]),
-                totalResults: dataRow.IsNull(Column_TAS_TotalResults) ? string.Empty : dataRow[Column_TAS_TotalResults].ToString(),
-                totalTimeTaken: dataRow.IsNull(Column_TAS_TotalTimeTaken) ? default(int?) : Convert.ToInt32(dataRow[Column_TAS_TotalTimeTaken]),
-                totalDateCompleted: dataRow.IsNull(Column_TAS_TotalDateCompleted) ? default(DateTime?) : (DateTime)dataRow[Column_TAS_TotalDateCompleted]
+                _taskId: Convert.ToInt64(dataRow[Column_TAS_TaskId]),
+                _parentTaskId: dataRow.IsNull(Column_TAS_ParentTaskId) ? default(long?) : Convert.ToInt64(dataRow[Column_TAS_ParentTaskId]),
+                _groupName: dataRow.IsNull(Column_TAS_GroupName) ? string.Empty : dataRow[Column_TAS_GroupName].ToString(),
+                _dateCreated: (DateTime)dataRow[Column_TAS_DateCreated],
+                _name: dataRow[Column_TAS_Name].ToString(),
+                _parameters: dataRow.IsNull(Column_TAS_Parameters) ? string.Empty : dataRow[Column_TAS_Parameters].ToString(),
+                _isCompleted: Convert.ToBoolean(dataRow[Column_TAS_IsCompleted]),
+                _dateCompleted: dataRow.IsNull(Column_TAS_DateCompleted) ? default(DateTime?) : (DateTime)dataRow[Column_TAS_DateCompleted],
+                _result: dataRow.IsNull(Column_TAS_Result) ? default(bool?) : Convert.ToBoolean(dataRow[Column_TAS_Result]),
+                _resultCode: dataRow.IsNull(Column_TAS_ResultCode) ? default(int?) : Convert.ToInt32(dataRow[Column_TAS_ResultCode]),
+                _results: dataRow.IsNull(Column_TAS_Results) ? string.Empty : dataRow[Column_TAS_Results].ToString(),
+                _taskFactoryType: dataRow[Column_TAS_TaskFactoryType].ToString(),
+                _dateModified: dataRow.IsNull(Column_TAS_DateModified) ? default(DateTime?) : (DateTime)dataRow[Column_TAS_DateModified],
+                _auditEntryId: dataRow.IsNull(Column_AUD_AuditEntryId) ? default(Guid?) : (Guid)dataRow[Column_AUD_AuditEntryId],
+                _originatingServerName: dataRow[Column_TAS_OriginatingServerName].ToString(),
+                _timeTaken: dataRow.IsNull(Column_TAS_TimeTaken) ? default(int?) : Convert.ToInt32(dataRow[Column_TAS_TimeTaken]),
+                _totalResult: dataRow.IsNull(Column_TAS_TotalResult) ? default(bool?) : Convert.ToBoolean(dataRow[Column_TAS_TotalResult]),
+                _totalResultCode: dataRow.IsNull(Column_TAS_TotalResultCode) ? default(int?) : Convert.ToInt32(dataRow[Column_TAS_TotalResultCode]),
+                _totalResults: dataRow.IsNull(Column_TAS_TotalResults) ? string.Empty : dataRow[Column_TAS_TotalResults].ToString(),
+                _totalTimeTaken: dataRow.IsNull(Column_TAS_TotalTimeTaken) ? default(int?) : Convert.ToInt32(dataRow[Column_TAS_TotalTimeTaken]),
+                _totalDateCompleted: dataRow.IsNull(Column_TAS_TotalDateCompleted) ? default(DateTime?) : (DateTime)dataRow[Column_TAS_TotalDateCompleted]
             );
         }
 
