@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text.Json.Serialization;
 
-namespace Obrovio.CMS.Common.Messaging
+namespace Obrovio.Common.Communication.Messaging
 {
 	[Serializable]
 	public class Message
