@@ -198,7 +198,7 @@ namespace Evvitor.Agent
             {
                 DataZdarzenia = DateTime.Now,
                 Opis = "Włączenie agenta.",
-                RodzajZdarzenia = RodzajZdarzenia.Agent,
+                RodzajZdarzenia = RodzajZdarzenia.WłączenieAgenta,
                 TypZdarzenia = TypZdarzenia.Informacja
             };
             DbSaveQueue.Enqueue(event1);
@@ -748,7 +748,7 @@ namespace Evvitor.Agent
                         var zdarzenie = new Zdarzenie()
                         {
                             DataZdarzenia = DateTime.Now,
-                            RodzajZdarzenia = RodzajZdarzenia.Procesowy,
+                            RodzajZdarzenia = RodzajZdarzenia.UtrataŁącznościZKontrolerem,
                             TypZdarzenia = TypZdarzenia.Błąd,
                             Opis = "Utrata łączności z kontrolerem."
                         };

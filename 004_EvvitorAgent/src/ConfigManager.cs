@@ -413,7 +413,7 @@ namespace Evvitor.Agent
                         }
                         UstawieniaAlarmów.UstawieniaAlarmówObumarcia = toSaveInDb.ToArray();
                     }
-                    Update_LampaDzwiek(RodzajAlarmu.Obumarcie, toNotify);
+                    Update_LampaDzwiek(RodzajAlarmu.ObumarcieMałż, toNotify);
                 }
             }
             catch (Exception ex)
@@ -469,7 +469,7 @@ namespace Evvitor.Agent
                         }
                         UstawieniaAlarmów.UstawieniaAlarmówZamknięcia = toSaveInDb.ToArray();
                     }
-                    Update_LampaDzwiek(RodzajAlarmu.Zamknięcie, toNotify);
+                    Update_LampaDzwiek(RodzajAlarmu.ZamknięcieMałż, toNotify);
                 }
             }
             catch (Exception ex)
@@ -632,8 +632,8 @@ namespace Evvitor.Agent
                     Zdarzenie zdarzenie = new Zdarzenie()
                     {
                         DataZdarzenia = DateTime.Now,
-                        RodzajZdarzenia = RodzajZdarzenia.BrakPołączeniaZSerwerem,
-                        TypZdarzenia = TypZdarzenia.Serwer,
+                        RodzajZdarzenia = RodzajZdarzenia.UtrataŁącznościZChmurą,
+                        TypZdarzenia = TypZdarzenia.Błąd,
                         Opis = message
                     };
                     Agent.DbSaveQueue.Enqueue(zdarzenie);
@@ -661,8 +661,8 @@ namespace Evvitor.Agent
                     Zdarzenie zdarzenie = new Zdarzenie()
                     {
                         DataZdarzenia = DateTime.Now,
-                        RodzajZdarzenia = RodzajZdarzenia.NawiązaniePołączeniaZSerwerem,
-                        TypZdarzenia = TypZdarzenia.Agent,
+                        RodzajZdarzenia = RodzajZdarzenia.NawiązaniePołączeniaZChmurą,
+                        TypZdarzenia = TypZdarzenia.Informacja,
                         Opis = message
                     };
                     Agent.DbSaveQueue.Enqueue(zdarzenie);
@@ -920,7 +920,7 @@ namespace Evvitor.Agent
                     {
                         byte stopieńAlarmu = stopnieAlarmu[i];
                         bool newLampa = false, prevLampa = false, newDzwiek = false, prevDzwiek = false;
-                        if (rodzajAlarmu == RodzajAlarmu.Obumarcie)
+                        if (rodzajAlarmu == RodzajAlarmu.ObumarcieMałż)
                         {
                             var u = UstawieniaAlarmów.UstawieniaAlarmówObumarcia.FirstOrDefault(u => u.Stopień == stopieńAlarmu);
                             if (u == null)
@@ -931,7 +931,7 @@ namespace Evvitor.Agent
                             prevLampa = p?.CzySygnalizacjaLampa ?? false;
                             prevDzwiek = p?.CzySygnalizacjaDźwięk ?? false;
                         }
-                        else if (rodzajAlarmu == RodzajAlarmu.Zamknięcie)
+                        else if (rodzajAlarmu == RodzajAlarmu.ZamknięcieMałż)
                         {
                             var u = UstawieniaAlarmów.UstawieniaAlarmówZamknięcia.FirstOrDefault(u => u.Stopień == stopieńAlarmu);
                             if (u == null)
@@ -951,7 +951,7 @@ namespace Evvitor.Agent
                             // This counts active Obumarcie or Zamknięcie alarms other than this
                             // one. If any exist, an output is switched off only when no level of
                             // either type still has that output enabled.
-                            bool alarminglLampDzwiekDisabled = (dzwiekChanged || lampaChanged) && (Agent.SystemState.Alarmy.Count(a => a.IsAlarm && (a.RodzajAlarmu == RodzajAlarmu.Obumarcie || a.RodzajAlarmu == RodzajAlarmu.Zamknięcie)) - 1 > 0);
+                            bool alarminglLampDzwiekDisabled = (dzwiekChanged || lampaChanged) && (Agent.SystemState.Alarmy.Count(a => a.IsAlarm && (a.RodzajAlarmu == RodzajAlarmu.ObumarcieMałż || a.RodzajAlarmu == RodzajAlarmu.ZamknięcieMałż)) - 1 > 0);
                             if(lampaChanged)
                             {
                                 if(newLampa == false)

@@ -28,11 +28,11 @@ namespace Evvitor.Controller
                 // Readings count only while the controller is connected. A connection with no
                 // readings yet reports Starting.
                 if (IsConnectedToController && IsGettingReadings) {
-                    return AgentControllerConnectionStatus.Active;
+                    return AgentControllerConnectionStatus.OK;
                 } else if(IsConnectedToController) {
-                    return AgentControllerConnectionStatus.Starting;
+                    return AgentControllerConnectionStatus.Offline;
                 }
-                return AgentControllerConnectionStatus.NoConnection;
+                return AgentControllerConnectionStatus.Errors;
             }
         }
 

@@ -56,7 +56,7 @@ public class DashboardController : EvvitorApiController
                 {
                     switch (alarm.RodzajAlarmu)
                     {
-                        case RodzajAlarmu.ALARM_STĘŻ_ZAMK:
+                        case RodzajAlarmu.ZamknięcieMałż:
                             // A level alarm is shown only if a closing setting with the same
                             // degree exists and has program signalling on. A missing setting hides
                             // the alarm. The continue skips to the next alarm, not just out of the
@@ -65,34 +65,34 @@ public class DashboardController : EvvitorApiController
                                 continue;
                             alarmsToRemDisplay.Add(alarm);
                             break;
-                        case RodzajAlarmu.ALARM_STĘŻ_OBUM:
+                        case RodzajAlarmu.ObumarcieMałż:
                             // Same rule as for closing alarms, matched against the death-alarm
                             // settings by degree.
                             if (!(ustawieniaAlarmówObumarcia.FirstOrDefault(u => u.Stopień == (alarm as AlarmLevelState).AlarmLevel)?.CzySygnalizacjaProgram ?? false))
                                 continue;
                             alarmsToRemDisplay.Add(alarm);
                             break;
-                        case RodzajAlarmu.ALARM_TEMPERATURA:
+                        case RodzajAlarmu.TemperaturaPozaSkalą:
                             if (!ustawieniaAlarmówInnych.TemperaturaPozaSkaląCzySygnalizacjaProgram) continue;
                             alarmsToRemDisplay.Add(alarm);
                             break;
-                        case RodzajAlarmu.ALARM_PRZEPŁYW:
+                        case RodzajAlarmu.PrzepływPozaZakresemParametrów:
                             if (!ustawieniaAlarmówInnych.PrzepływPozaZakresemParametrówCzySygnalizacjaProgram) continue;
                             alarmsToRemDisplay.Add(alarm);
                             break;
-                        case RodzajAlarmu.ALARM_SBM:
+                        case RodzajAlarmu.KomunikacjaSbm:
                             if (!ustawieniaAlarmówInnych.KomunikacjaSBMCzySygnalizacjaProgram) continue;
                             alarmsToRemDisplay.Add(alarm);
                             break;
-                        case RodzajAlarmu.ALARM_POKRYWA:
+                        case RodzajAlarmu.OtwarciePokrywy:
                             if (!ustawieniaAlarmówInnych.OtwarciePokrywyCzySygnalizacjaProgram) continue;
                             alarmsToRemDisplay.Add(alarm);
                             break;
-                        case RodzajAlarmu.ALARM_TYLNA_POKRYWA:
+                        case RodzajAlarmu.OtwarciePokrywyTylne:
                             if (!ustawieniaAlarmówInnych.OtwarciePokrywyTylneCzySygnalizacjaProgram) continue;
                             alarmsToRemDisplay.Add(alarm);
                             break;
-                        case RodzajAlarmu.ALARM_POMPA:
+                        case RodzajAlarmu.Pompa:
                             if (!ustawieniaAlarmówInnych.PompaCzySygnalizacjaProgram) continue;
                             alarmsToRemDisplay.Add(alarm);
                             break;
@@ -105,7 +105,7 @@ public class DashboardController : EvvitorApiController
             object CreateDashboardItem(DashboardItemType type)
             {
                 IDashboardItemBase item;
-                if (type == DashboardItemType.AlarmNotification)
+                if (type == DashboardItemType.alarmNotification)
                     item = new DashboardItemAlarmNotification();
                 else
                     item = new DashboardItem();
@@ -113,15 +113,15 @@ public class DashboardController : EvvitorApiController
 
                 switch (type)
                 {
-                    case DashboardItemType.NetworkState:
+                    case DashboardItemType.connection:
                         {
                             string value;
                             DateTime? dateAlarm;
                             // A controller connection error takes priority over reading freshness,
                             // and its date is when the error began.
-                            if (Singleton<AgentConnectionStatusManager>.Instance.AgentControllerConnectionStatus == AgentControllerConnectionStatus.Error)
+                            if (Singleton<AgentConnectionStatusManager>.Instance.AgentControllerConnectionStatus == AgentControllerConnectionStatus.Errors)
                             {
-                                value = DashboardItemConnectionState.Error.ToString();
+                                value = DashboardItemConnectionState.error.ToString();
                                 dateAlarm = Singleton<AgentConnectionStatusManager>.Instance.ErrorStartDate;
                             }
                             else
@@ -130,63 +130,63 @@ public class DashboardController : EvvitorApiController
                                 // by local time. Otherwise the state is Connection, dated by the
                                 // last reading, or null when no reading exists.
                                 value = (czytHistoria?.Data >= System.DateTime.Now.AddSeconds(-5) ?
-                                    DashboardItemConnectionState.Online : DashboardItemConnectionState.Connection).ToString();
-                                dateAlarm = value == DashboardItemConnectionState.Online.ToString() ? null : czytHistoria?.Data;
+                                    DashboardItemConnectionState.online : DashboardItemConnectionState.delayed).ToString();
+                                dateAlarm = value == DashboardItemConnectionState.online.ToString() ? null : czytHistoria?.Data;
                             }
                             item.Value = value;
                             item.DateAlarm = dateAlarm;
                             break;
                         }
-                    case DashboardItemType.Camera:
+                    case DashboardItemType.url:
                         item.Value = ustawieniaAgenta.UrlKamery;
                         break;
-                    case DashboardItemType.LevelAlarm:
+                    case DashboardItemType.alarms:
                         // Earliest start among the displayed closing and death alarms, or null
                         // when there are none.
-                        item.DateAlarm = alarmsToRemDisplay.Where(a => { return a.RodzajAlarmu == RodzajAlarmu.ALARM_STĘŻ_ZAMK || a.RodzajAlarmu == RodzajAlarmu.ALARM_STĘŻ_OBUM; })
+                        item.DateAlarm = alarmsToRemDisplay.Where(a => { return a.RodzajAlarmu == RodzajAlarmu.ZamknięcieMałż || a.RodzajAlarmu == RodzajAlarmu.ObumarcieMałż; })
                             .OrderBy(a => { return a.DataRozpoczęcia; }).Select(a => { return (DateTime?)a.DataRozpoczęcia; }).FirstOrDefault();
                         // Counts distinct alarm kinds, not alarms, so the value is only "0", "1"
                         // or "2". Three closing alarms of different degrees still give "1".
-                        item.Value = (alarmsToRemDisplay.Where(a => { return a.RodzajAlarmu == RodzajAlarmu.ALARM_STĘŻ_ZAMK || a.RodzajAlarmu == RodzajAlarmu.ALARM_STĘŻ_OBUM; })
+                        item.Value = (alarmsToRemDisplay.Where(a => { return a.RodzajAlarmu == RodzajAlarmu.ZamknięcieMałż || a.RodzajAlarmu == RodzajAlarmu.ObumarcieMałż; })
                             .Select(a => { return a.RodzajAlarmu; })).Distinct().Count().ToString();
                         break;
-                    case DashboardItemType.AlarmObumarcie:
+                    case DashboardItemType.death:
                         {
                             // If several death alarms are displayed, the first in list order
                             // supplies the level and date, not necessarily the highest or the
                             // oldest.
-                            var da = alarmsToRemDisplay.FirstOrDefault(a => { return a.RodzajAlarmu == RodzajAlarmu.ALARM_STĘŻ_OBUM; });
+                            var da = alarmsToRemDisplay.FirstOrDefault(a => { return a.RodzajAlarmu == RodzajAlarmu.ObumarcieMałż; });
                             item.StatusAlarm = (da as AlarmLevelState)?.AlarmLevel;
                             item.DateAlarm = da?.DataRozpoczęcia;
                             item.Value = "";
                             break;
                         }
-                    case DashboardItemType.AlarmZamkniecie:
+                    case DashboardItemType.closing:
                         {
-                            var da = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.ALARM_STĘŻ_ZAMK);
+                            var da = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.ZamknięcieMałż);
                             item.StatusAlarm = (da as AlarmLevelState)?.AlarmLevel;
                             item.DateAlarm = da?.DataRozpoczęcia;
                             item.Value = "";
                             break;
                         }
-                    case DashboardItemType.AlarmTemperatura:
-                        item.DateAlarm = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.ALARM_TEMPERATURA)?.DataRozpoczęcia;
+                    case DashboardItemType.temperature:
+                        item.DateAlarm = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.TemperaturaPozaSkalą)?.DataRozpoczęcia;
                         item.Value = czytHistoria?.Temperatura != null ? czytHistoria.Temperatura.Value.ToString("N1") : "-";
                         break;
-                    case DashboardItemType.AlarmPrzeplyw:
-                        item.DateAlarm = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.ALARM_PRZEPŁYW)?.DataRozpoczęcia;
+                    case DashboardItemType.flowmeter:
+                        item.DateAlarm = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.PrzepływPozaZakresemParametrów)?.DataRozpoczęcia;
                         break;
-                    case DashboardItemType.AlarmPompa:
-                        item.DateAlarm = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.ALARM_POMPA)?.DataRozpoczęcia;
+                    case DashboardItemType.pump:
+                        item.DateAlarm = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.Pompa)?.DataRozpoczęcia;
                         // "0" is reported only when no pump alarm is shown and a pump sensor
                         // channel is configured (greater than 0). Without a sensor channel the
                         // value is always "1".
                         item.Value = item.DateAlarm == null && ustawieniaAgenta.CzujnikPompyNumerKanału > 0 ? "0" : "1";
                         break;
-                    case DashboardItemType.AlarmPokrywa:
+                    case DashboardItemType.lid:
                         {
-                            var malze = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.ALARM_POKRYWA);
-                            var tyl = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.ALARM_TYLNA_POKRYWA);
+                            var malze = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.OtwarciePokrywy);
+                            var tyl = alarmsToRemDisplay.FirstOrDefault(a => a.RodzajAlarmu == RodzajAlarmu.OtwarciePokrywyTylne);
                             var dataMalze = malze?.DataRozpoczęcia;
                             var dataTyl = tyl?.DataRozpoczęcia;
                             // Reports the earlier start of the front and back lid alarms. For
@@ -195,12 +195,12 @@ public class DashboardController : EvvitorApiController
                             item.DateAlarm = dataMalze == null && dataTyl == null ? null
                                 : dataMalze != null && dataTyl != null ? dataMalze < dataTyl ? dataMalze : dataTyl
                                 : dataMalze != null ? dataMalze : dataTyl;
-                            item.Value = dataMalze == null && dataTyl == null ? DashboardItemLidType.Close.ToString()
-                                 : dataMalze != null && dataTyl != null ? DashboardItemLidType.Both.ToString()
-                                 : dataMalze != null ? DashboardItemLidType.Front.ToString() : DashboardItemLidType.Back.ToString();
+                            item.Value = dataMalze == null && dataTyl == null ? DashboardItemLidType.none.ToString()
+                                 : dataMalze != null && dataTyl != null ? DashboardItemLidType.both.ToString()
+                                 : dataMalze != null ? DashboardItemLidType.front.ToString() : DashboardItemLidType.back.ToString();
                             break;
                         }
-                    case DashboardItemType.AlarmNotification:
+                    case DashboardItemType.alarmNotification:
                         {
                             DateTime dateNow = DateTime.Now;
                             // Notifies only still-open alarms whose start lies within 15 seconds
@@ -217,7 +217,7 @@ public class DashboardController : EvvitorApiController
             // Tile order follows the enum declaration order. The two channel-based types are
             // excluded here because they are appended below with their own payload type.
             List<object> result = Enum.GetValues<DashboardItemType>()
-                .Where(t => t != DashboardItemType.AlarmSrednieOtwarcieMalzy && t != DashboardItemType.StanMalzy)
+                .Where(t => t != DashboardItemType.chart && t != DashboardItemType.channel)
                 .Select(t => CreateDashboardItem(t))
                 .ToList();
 
@@ -225,7 +225,7 @@ public class DashboardController : EvvitorApiController
             // the live channel state, so the two can disagree.
             result.Add(new DashboardItemKanał()
             {
-                Type = DashboardItemType.AlarmSrednieOtwarcieMalzy,
+                Type = DashboardItemType.chart,
                 Value = new DashboardItemKanałValue()
                 {
                     Percent = GetSrednieOtwarcieMalzy(czytHistoria, ustawieniaAgenta, ustawieniaAlarmówObumarciaNajniższyPróg)
@@ -240,7 +240,7 @@ public class DashboardController : EvvitorApiController
 
                 result.Add(new DashboardItemKanał()
                 {
-                    Type = DashboardItemType.StanMalzy,
+                    Type = DashboardItemType.channel,
                     Value = new DashboardItemKanałValue()
                     {
                         Name = $"M0{i}",
@@ -285,12 +285,12 @@ public class DashboardController : EvvitorApiController
             if (!state && !_agent.ConfigManager.UstawieniaAgenta.TrybSerwisowy)
             {
                 _agent.Logger.Write(LogEventLevel.Warning, "Set pump state. No Service Mode.");
-                return CreateEnumErrorResponse(System.Net.HttpStatusCode.BadRequest, ApiError.UserNotServiceModeError);
+                return CreateEnumErrorResponse(System.Net.HttpStatusCode.BadRequest, ApiError.Error_NoServiceMode);
             }
             var result = _agent.Sterownik.Pompa_Toggle();
             _agent.Logger.Write(LogEventLevel.Information, $"Set pump state. Result: {result}");
             // A failed toggle is reported as 400 with PompaControlError, not as a server error.
-            if (!result) return CreateEnumErrorResponse(System.Net.HttpStatusCode.BadRequest, ApiError.PompaControlError);
+            if (!result) return CreateEnumErrorResponse(System.Net.HttpStatusCode.BadRequest, ApiError.Error_SetPump);
             return CreateResponse(System.Net.HttpStatusCode.OK);
         }
         catch (Exception ex)
@@ -315,10 +315,10 @@ public class DashboardController : EvvitorApiController
     {
         threshold ??= 100;
         int? prc = percent;
-        if (percent is null || !isChannelOn) return DashboardItemChannelState.Closed;
-        if (prc == 0) return DashboardItemChannelState.Error;
-        if (prc > threshold) return DashboardItemChannelState.AlarmCommunication;
-        return DashboardItemChannelState.Open;
+        if (percent is null || !isChannelOn) return DashboardItemChannelState.off;
+        if (prc == 0) return DashboardItemChannelState.closed;
+        if (prc > threshold) return DashboardItemChannelState.dead;
+        return DashboardItemChannelState.active;
     }
 
     private bool IsChannelOn(int index, UstawieniaAgenta ustawieniaAgenta)
@@ -348,7 +348,7 @@ public class DashboardController : EvvitorApiController
         {
             var malza = odczyty.FirstOrDefault((o) => { return o.IndexKanalu == i; });
             if (malza is not null)
-                if (GetState(malza?.WartośćProcentowa, IsChannelOn(i, ustawienia_agenta)) == DashboardItemChannelState.Open)
+                if (GetState(malza?.WartośćProcentowa, IsChannelOn(i, ustawienia_agenta)) == DashboardItemChannelState.active)
                 {
                     sum += malza.WartośćProcentowa;
                     ile++;
@@ -372,49 +372,49 @@ public class DashboardController : EvvitorApiController
         var state = GetState(historia?.M01, ustawienia_agenta.M01, threshold);
         // The null-forgiving dereference holds because Open and Error are only returned for a
         // non-null reading.
-        if (state == DashboardItemChannelState.Open || state == DashboardItemChannelState.Error)
+        if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {
             sum += historia!.M01!.Value;
             ile++;
         }
         state = GetState(historia?.M02, ustawienia_agenta.M02, threshold);
-        if (state == DashboardItemChannelState.Open || state == DashboardItemChannelState.Error)
+        if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {
             sum += historia!.M02!.Value;
             ile++;
         }
         state = GetState(historia?.M03, ustawienia_agenta.M03, threshold);
-        if (state == DashboardItemChannelState.Open || state == DashboardItemChannelState.Error)
+        if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {
             sum += historia!.M03!.Value;
             ile++;
         }
         state = GetState(historia?.M04, ustawienia_agenta.M04, threshold);
-        if (state == DashboardItemChannelState.Open || state == DashboardItemChannelState.Error)
+        if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {
             sum += historia!.M04!.Value;
             ile++;
         }
         state = GetState(historia?.M05, ustawienia_agenta.M05, threshold);
-        if (state == DashboardItemChannelState.Open || state == DashboardItemChannelState.Error)
+        if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {
             sum += historia!.M05!.Value;
             ile++;
         }
         state = GetState(historia?.M06, ustawienia_agenta.M06, threshold);
-        if (state == DashboardItemChannelState.Open || state == DashboardItemChannelState.Error)
+        if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {
             sum += historia!.M06!.Value;
             ile++;
         }
         state = GetState(historia?.M07, ustawienia_agenta.M07, threshold);
-        if (state == DashboardItemChannelState.Open || state == DashboardItemChannelState.Error)
+        if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {
             sum += historia!.M07!.Value;
             ile++;
         }
         state = GetState(historia?.M08, ustawienia_agenta.M08, threshold);
-        if (state == DashboardItemChannelState.Open || state == DashboardItemChannelState.Error)
+        if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {
             sum += historia!.M08!.Value;
             ile++;

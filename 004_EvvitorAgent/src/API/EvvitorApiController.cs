@@ -86,7 +86,7 @@ namespace Evvitor.Agent.API
         {
             AuditEntry entry = LogException(exception);
 
-            return CreateErrorResponse(HttpStatusCode.InternalServerError, null, null, ApiError.NiesprecyzowanyBlad.ToString(), entry.EntryID);
+            return CreateErrorResponse(HttpStatusCode.InternalServerError, null, null, ApiError.Error_InternalServerError.ToString(), entry.EntryID);
         }
     }
 }

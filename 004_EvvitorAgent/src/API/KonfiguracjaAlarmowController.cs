@@ -31,7 +31,7 @@ namespace Evvitor.Agent.API
 				var alarmList = _agent.AgentDAL.UstawieniaAlarmówZamknięcia_Get();
 
 				if (alarmList == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.OperationWithException);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_ClosingAlarmsSettingsNotFound);
 
 				var viewModels = alarmList.Select(a => a.ToEvvitorAPIViewModel());
 
@@ -54,12 +54,12 @@ namespace Evvitor.Agent.API
 			try
 			{
 				if (!AllowSettingsChange())
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.LackAuthorizationForChangeSettings);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_InvalidLocalPassword);
 
 				var dalModel = _agent.AgentDAL.UstawieniaAlarmówZamknięcia_GetByStopien(viewModel.Stopien);
 
 				if (dalModel == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.OperationWithException);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_ClosingAlarmsSettingsNotFound);
 
 				dalModel.FromViewModel(viewModel);
 				var model = dalModel.ToEvvitorModel();
@@ -67,10 +67,10 @@ namespace Evvitor.Agent.API
 				bool success = _agent.AgentDAL.UstawieniaAlarmówZamknięcia_SaveByStopien(model);
 
 				if (!success)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.OtherExceptionWithMessage);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_ClosingAlarmsSettingsSave);
 
 				_agent.ConfigManager.Update_UstawieniaAlarmówZamknięcia();
-				_agent.ConfigManager.Update_LampaDzwiek(RodzajAlarmu.ZamknieciaGlowna, new List<byte> { viewModel.Stopien });
+				_agent.ConfigManager.Update_LampaDzwiek(RodzajAlarmu.ZamknięcieMałż, new List<byte> { viewModel.Stopien });
 				
 
 				return this.CreateResponse(HttpStatusCode.OK, success);
@@ -94,7 +94,7 @@ namespace Evvitor.Agent.API
 				var alarmList = _agent.AgentDAL.UstawieniaAlarmówObumarcia_Get();
 
 				if (alarmList == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.DeathAlarmSettingsNotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_DeathAlarmsSettingsNotFound);
 
 				var viewModels = alarmList.Select(a => a.ToEvvitorAPIViewModel());
 
@@ -117,13 +117,13 @@ namespace Evvitor.Agent.API
 			try
 			{
 				if (!AllowSettingsChange())
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.LackAuthorizationForChangeSettings);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_InvalidLocalPassword);
 
 
 				var dalModel = _agent.AgentDAL.UstawieniaAlarmówObumarcia_GetByStopien(viewModel.Stopien);
 
 				if (dalModel == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.DeathAlarmSettingsNotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_DeathAlarmsSettingsNotFound);
 
 				dalModel.FromViewModel(viewModel);
 				var model = dalModel.ToEvvitorModel();
@@ -131,10 +131,10 @@ namespace Evvitor.Agent.API
 				bool success = _agent.AgentDAL.UstawieniaAlarmówObumarcia_SaveByStopien(model);
 
 				if (!success)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.OtherExceptionWithMessageZero);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_DeathAlarmsSettingsSave);
 
 				_agent.ConfigManager.Update_UstawieniaAlarmówObumarcia();
-				_agent.ConfigManager.Update_LampaDzwiek(RodzajAlarmu.ObumarciaGlowna, new List<byte> { viewModel.Stopien });
+				_agent.ConfigManager.Update_LampaDzwiek(RodzajAlarmu.ObumarcieMałż, new List<byte> { viewModel.Stopien });
 
 
 
@@ -159,7 +159,7 @@ namespace Evvitor.Agent.API
 				var dalModel = _agent.AgentDAL.UstawieniaAlarmówInnych_Get();
 
 				if (dalModel == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.OtherAlarmSettingsNotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_OtherAlarmsSettingsNotFound);
 
 
 				var viewModel = dalModel.ToEvvitorAPIViewModel();
@@ -183,12 +183,12 @@ namespace Evvitor.Agent.API
 			try
 			{
 				if (!AllowSettingsChange())
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.LackAuthorizationForChangeSettings);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_InvalidLocalPassword);
 
 
 				var dalModel = _agent.AgentDAL.UstawieniaAlarmówInnych_Get();
 				if (dalModel == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.OtherAlarmSettingsNotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_OtherAlarmsSettingsNotFound);
 
 				dalModel.FromViewModel(viewModel);
 				var model = dalModel.ToEvvitorModel();
@@ -197,7 +197,7 @@ namespace Evvitor.Agent.API
 
 
 				if (!success)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.OtherExceptionWithMessageAndEnum);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_OtherAlarmsSettingsSave);
 
 				_agent.ConfigManager.Update_UstawieniaAlarmówInnych(model);
 

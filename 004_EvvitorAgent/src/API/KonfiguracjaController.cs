@@ -32,12 +32,12 @@ namespace Evvitor.Agent.API
 			try
 			{
 				if (!CheckLocalPasswordFromRequestHeader())
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.BadLocalPassword);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_InvalidLocalPassword);
 
 				var agentSettings = _agent.AgentDAL.UstawieniaAgenta_Get();
 
 				if (agentSettings == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SettingsForAgentNotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_AgentsSettingsNotFound);
 
 				bool serviceModeHasChanged = agentSettings.TrybSerwisowy != serviceMode;
 
@@ -50,7 +50,7 @@ namespace Evvitor.Agent.API
 					bool successSave = _agent.AgentDAL.UstawieniaAgenta_Save(agentSettingsModel);
 
 					if (!successSave)
-						return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.OperationWithDatabase);
+						return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_ServiceModeSave);
 
 					_agent.ConfigManager.Update_UstawieniaAgenta(agentSettingsModel);
 					
@@ -84,7 +84,7 @@ namespace Evvitor.Agent.API
 				var agentSettings = _agent.AgentDAL.UstawieniaAgenta_Get();
 
 				if (agentSettings == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Setting2NotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_ChannelsConfigurationNotFound);
 
 				var viewModel = agentSettings.ToEvvitorAPIViewModel();
 
@@ -108,11 +108,11 @@ namespace Evvitor.Agent.API
 			try
 			{
 				if (!AllowSettingsChange())
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.LackAuthorizationForChangeSettings);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_InvalidLocalPassword);
 
 				var agentSettings = _agent.AgentDAL.UstawieniaAgenta_Get();
 				if (agentSettings == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Setting2NotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_ChannelsConfigurationNotFound);
 
 				agentSettings.FromEvvitorAPIViewModel(viewModel);
 				var agentSettingsModel = agentSettings.ToEvvitorModel();
@@ -120,7 +120,7 @@ namespace Evvitor.Agent.API
 				bool successSaveAgentSettings = _agent.AgentDAL.UstawieniaAgenta_Save(agentSettingsModel);
 
 				if (!successSaveAgentSettings)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SaveSettingsImpossible);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_ChannelsConfigurationSave);
 
 				_agent.ConfigManager.Update_UstawieniaAgenta(agentSettingsModel);
 				_agent.ConfigManager.Update_TemperaturaPrzepływomierz_SetType();
@@ -201,7 +201,7 @@ namespace Evvitor.Agent.API
 				bool successSave = _agent.AgentDAL.UstawieniaMałże_Save(model);
 
 				if (!successSave)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SaveSettings);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_ClamReplacementSave);
 
 				_agent.ConfigManager.Update_UstawieniaMalze();
 
@@ -239,7 +239,7 @@ namespace Evvitor.Agent.API
 
 				var agentSettings = _agent.AgentDAL.UstawieniaAgenta_Get();
 				if (agentSettings == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SettingsForAgentNotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_AgentsSettingsNotFound);
 
 				// Update
 				dalModel.NazwaKanału = $"M0{viewModel.NumerKanalu}";
@@ -269,7 +269,7 @@ namespace Evvitor.Agent.API
 				bool successSave = _agent.AgentDAL.UstawieniaMałże_Save(model);
 
 				if (!successSave)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SaveAutocalibrationImpossible);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_AutocalibrationSave);
 
 				_agent.ConfigManager.Update_UstawieniaMalze();
 
@@ -329,7 +329,7 @@ namespace Evvitor.Agent.API
 				var dalModel = _agent.AgentDAL.UstawieniaAgenta_Get();
 
 				if (dalModel == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SettingsForAgentNotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_AgentsSettingsNotFound);
 
 				var viewModel = new AgentCloudAndLocalSettingsViewModel
 				{
@@ -360,12 +360,12 @@ namespace Evvitor.Agent.API
 			try
 			{
 				if (!AllowSettingsChange())
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.LackAuthorizationForChangeSettings);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_InvalidLocalPassword);
 
 				var dalModel = _agent.AgentDAL.UstawieniaAgenta_Get();
 
 				if (dalModel == null)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SettingsForAgentNotExists);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_AgentsSettingsNotFound);
 
 				bool shouldUpdateCloudModes = viewModel.TrybPracyCloud == false && dalModel.TrybPracyCloud == true;
 
@@ -379,7 +379,7 @@ namespace Evvitor.Agent.API
 				bool success = _agent.AgentDAL.UstawieniaAgenta_Save(model);
 
 				if (!success)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SaveDatabaseNotSucceeded);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_CloudAndLocalSettingsSave);
 
 				_agent.ConfigManager.Update_UstawieniaAgenta(model);
 				if(shouldUpdateCloudModes)
@@ -410,14 +410,14 @@ namespace Evvitor.Agent.API
 			{
 				// Pierw sprawdzamy czy hasło nowe zgadza się, jeżeli nie to nie ma sensu robić zapytania do bazy danych.
 				if (!newLocalPassword.CheckIfPasswordsAreEqualOrNull())
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.ConfirmedPasswordDifferFromPassword);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_DifferentLocalPasswords);
 
 				bool localPasswordVerified = IsServiceModeOn()
 											 ? CheckLocalPasswordFromRequestHeader() // Jeżeli jesteśmy w trybie serwisowym to sprawdzamy czy request header próbuje wprowadzić prawidłowe hasło, i wprowadza najpewniej zmianę hasła z aplikacji mobilnej.
 											 : CheckLocalPassword(newLocalPassword.Password); // Jeżeli nie jesteśmy w trybie serwisowym, to request header nie będzie przeszukiwany, i należy sprawdzić przesłane hasło w view modelu requesta. 
 
 				if (!localPasswordVerified)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.BadLocalPassword);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_InvalidLocalPassword);
 
 				var dalModel = _agent.AgentDAL.UstawieniaAgenta_Get();
 
@@ -429,7 +429,7 @@ namespace Evvitor.Agent.API
 				bool saveSettingsIsSuccess = _agent.AgentDAL.UstawieniaAgenta_Save(model);
 
 				if (!saveSettingsIsSuccess)
-					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.SaveNewPasswordImpossible);
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_LocalPasswordSave);
 
 				_agent.ConfigManager.Update_UstawieniaAgenta(model);
 

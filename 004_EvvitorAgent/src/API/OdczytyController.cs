@@ -24,7 +24,7 @@ namespace Evvitor.Agent.API
             {
                 if (parameters == null || parameters.Interval <= 0)
                 {
-                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.BrakDanych);
+                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.Error_ParametersNotGiven);
                 }
 
                 var startDate = parameters.StartDate.ToUniversalTime();
@@ -155,14 +155,14 @@ namespace Evvitor.Agent.API
             {
                 if (parameters.NumerKanalu < 0 || parameters.NumerKanalu > 16)
                 {
-                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.ZlyIndeksKanału);
+                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.Error_ChannelNumberOutOfRange);
                 }
 
                 var odczytSterownika = _agent.OdczytyDAL.Odczyty_GetLatest();
 
                 if (odczytSterownika == null)
                 {
-                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.OdczytNull);
+                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.Error_OdczytyNotFound);
                 }
 
                 odczytSterownika.SetRangeAndAbsValues();

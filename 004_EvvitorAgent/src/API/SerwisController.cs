@@ -21,12 +21,12 @@ namespace Evvitor.Agent.API
             {
                 if (string.IsNullOrEmpty(localPassword))
                 {
-                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.HasloNiePoprawne);
+                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.Error_InvalidLocalPassword);
                 }
 
                 if (Helper.Hash256ToHexadecimalFormat(localPassword) != _agent.ConfigManager.UstawieniaAgenta.HasłoLokalne)
                 {
-                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.HasloNiePoprawne);
+                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.Error_InvalidLocalPassword);
                 }
 
                 return CreateResponse(HttpStatusCode.OK);

@@ -45,7 +45,7 @@ namespace Evvitor.Agent.API
 
                 if (!result)
                 {
-                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.UstawieniaPowiadomieńBladSaveToDb);
+                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_NotificationSettingsSave);
                 }
 
                 return CreateResponse(HttpStatusCode.OK, result);

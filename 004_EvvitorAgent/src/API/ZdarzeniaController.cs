@@ -26,7 +26,7 @@ namespace Evvitor.Agent.API
             {
                 if (parameters == null)
                 {
-                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.BrakDanych);
+                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, Enums.ApiError.Error_ParametersNotGiven);
                 }
 
                 var rows = _agent.AgentDAL.Zdarzenia_GetForListPage("", "", parameters.pageSize, parameters.pageNumber).Select(a => a.ToEvvitorAPIViewModel()).ToArray();

@@ -10,9 +10,9 @@ namespace Evvitor.Agent.Alarms
 	/// </summary>
 	public class AlarmObumarcia : AlarmLevelState
 	{
-		public AlarmObumarcia(byte StopieńAlarmu, IAgent agent) : base(RodzajAlarmu.AlarmObumarcia, StopieńAlarmu, agent) { }
+		public AlarmObumarcia(byte StopieńAlarmu, IAgent agent) : base(RodzajAlarmu.ObumarcieMałż, StopieńAlarmu, agent) { }
 
-		public AlarmObumarcia(byte StopieńAlarmu, DateTime dateAlarmStateChanged, bool isAlarm, IAgent agent, DateTime dataRozpoczęcia, DateTime? dataZakończenia) : base(RodzajAlarmu.AlarmObumarcia, StopieńAlarmu, dateAlarmStateChanged, isAlarm, agent, dataRozpoczęcia, dataZakończenia) { }
+		public AlarmObumarcia(byte StopieńAlarmu, DateTime dateAlarmStateChanged, bool isAlarm, IAgent agent, DateTime dataRozpoczęcia, DateTime? dataZakończenia) : base(RodzajAlarmu.ObumarcieMałż, StopieńAlarmu, dateAlarmStateChanged, isAlarm, agent, dataRozpoczęcia, dataZakończenia) { }
 
 
 		public override void NewOdczyt(OdczytSterownika odczyt, UstawieniaAgenta ustawieniaAgenta, UstawieniaAlarmów ustawieniaAlarmów)
@@ -33,8 +33,8 @@ namespace Evvitor.Agent.Alarms
 					{
 						DataZdarzenia = odczyt.DataOdczytu,
 						Opis = $"Alarm obumarcia małży. Stopień: {AlarmLevel}, {start}",
-						RodzajZdarzenia = RodzajZdarzenia.OgóneZdarzeniaAgenta,
-						TypZdarzenia = newSattheir ? TypZdarzenia.AlarmStart : TypZdarzenia.AlarmStop
+						RodzajZdarzenia = RodzajZdarzenia.Alarmy,
+						TypZdarzenia = newSattheir ? TypZdarzenia.Ostrzeżenie : TypZdarzenia.Informacja
 					};
 					Agent.DbSaveQueue.Enqueue(zdarzenie);
 					if (Agent.ConfigManager.KomunikacjaCloud)
@@ -57,7 +57,7 @@ namespace Evvitor.Agent.Alarms
 		/// </summary>
 		private bool ProcessAlarm(OdczytSterownika odczyt, UstawieniaAgenta ustawieniaAgenta, UstawieniaAlarmówObumarcia ustawieniaAlarmu, bool isAlarm)
 		{
-			var malze = Agent.SystemState.Małże.Where(m => m.IsActive && m.AktualnyStan == StanMałży.Odpięta && m.CzasStanu > (ustawieniaAlarmu.CzasOdpięcia * 60));
+			var malze = Agent.SystemState.Małże.Where(m => m.IsActive && m.AktualnyStan == StanMałży.Otwarty && m.CzasStanu > (ustawieniaAlarmu.CzasOdpięcia * 60));
 			var countMalze = malze.Count();
 			if (countMalze > 0)
 			{

@@ -38,19 +38,19 @@ namespace Evvitor.Agent.Alarms
 		{
 			switch (RodzajAlarmu)
 			{
-				case RodzajAlarmu.BrakKomunikacjiZeSterownikiem:
+				case RodzajAlarmu.KomunikacjaSbm:
 					CzyWłączony = true;
 					break;
-				case RodzajAlarmu.BrakKomunikacjiZChmurą:
+				case RodzajAlarmu.AgentConnection:
 					CzyWłączony = ustawieniaAlarmów.UstawieniaAlarmówInnych.PołączenieCloudProgram;
 					break;
-				case RodzajAlarmu.OtwarciePokrywyPrzód:
+				case RodzajAlarmu.OtwarciePokrywy:
 					CzyWłączony = ustawieniaAlarmów.UstawieniaAlarmówInnych.OtwarciePokrywyCzyKontaktron;
 					break;
-				case RodzajAlarmu.OtwarciePokrywyTył:
+				case RodzajAlarmu.OtwarciePokrywyTylne:
 					CzyWłączony = ustawieniaAlarmów.UstawieniaAlarmówInnych.OtwarciePokrywyTylneCzyKontaktron;
 					break;
-				case RodzajAlarmu.BrakReakcjiNaPompę:
+				case RodzajAlarmu.Pompa:
 					CzyWłączony = ustawieniaAlarmów.UstawieniaAlarmówInnych.PompaCzyPodłączona;
 					break;
 				default:
@@ -77,71 +77,71 @@ namespace Evvitor.Agent.Alarms
 			if (IsAlarm != newSatus)
 			{
 				var opis = string.Empty;
-				var rodzajZdarzenia = RodzajZdarzenia.OgóneZdarzeniaAgenta;
+				var rodzajZdarzenia = RodzajZdarzenia.Alarmy;
 				switch (RodzajAlarmu)
 				{
-					case RodzajAlarmu.BrakKomunikacjiZeSterownikiem:
+					case RodzajAlarmu.KomunikacjaSbm:
 						if (newSatus)
 						{
 							opis = "Brak komunikacji ze sterownikiem.";
-							rodzajZdarzenia = RodzajZdarzenia.UtratoKomunikacjiZeSterownikiem;
+							rodzajZdarzenia = RodzajZdarzenia.UtrataŁącznościZKontrolerem;
 						}
 						else
 						{
 							opis = "Uzyskano komunikację ze sterownikiem.";
-							rodzajZdarzenia = RodzajZdarzenia.UzyskaniePolączeniaZeSterownikiem;
+							rodzajZdarzenia = RodzajZdarzenia.NawiązaniePołączeniaZKontrolerem;
 						}
 						break;
-					case RodzajAlarmu.BrakKomunikacjiZChmurą:
+					case RodzajAlarmu.AgentConnection:
 						if (newSatus)
 						{
 							opis = "Brak komunikacji z Chmurą.";
-							rodzajZdarzenia = RodzajZdarzenia.UtratoPołączeniaZChmurą;
+							rodzajZdarzenia = RodzajZdarzenia.UtrataŁącznościZChmurą;
 						}
 						else
 						{
 							opis = "Uzyskano komunikację z Chmurą.";
-							rodzajZdarzenia = RodzajZdarzenia.UzyskaniePołączeniaZChmurą;
+							rodzajZdarzenia = RodzajZdarzenia.NawiązaniePołączeniaZChmurą;
 						}
 						break;
-					case RodzajAlarmu.OtwarciePokrywyPrzód:
+					case RodzajAlarmu.OtwarciePokrywy:
 						if (newSatus)
 						{
 							opis = "Otwarcie pokrywy (przód).";
-							rodzajZdarzenia = RodzajZdarzenia.OtwarciePokrywy;
+							rodzajZdarzenia = RodzajZdarzenia.OtwarcieObudowy;
 						}
 						else
 						{
 							opis = "Zamknięcie pokrywy (przód).";
-							rodzajZdarzenia = RodzajZdarzenia.ZamkniecniePokrywy;
+							rodzajZdarzenia = RodzajZdarzenia.ZamknięcieObudowy;
 						}
 						break;
-					case RodzajAlarmu.OtwarciePokrywyTył:
+					case RodzajAlarmu.OtwarciePokrywyTylne:
 						if (newSatus)
 						{
 							opis = "Otwarcie pokrywy (tył).";
-							rodzajZdarzenia = RodzajZdarzenia.OtwarciePokrywy;
+							rodzajZdarzenia = RodzajZdarzenia.OtwarcieObudowy;
 						}
 						else
 						{
 							opis = "Zamknięcie pokrywy (tył).";
-							rodzajZdarzenia = RodzajZdarzenia.ZamkniecniePokrywy;
+							rodzajZdarzenia = RodzajZdarzenia.ZamknięcieObudowy;
 						}
 						break;
-					case RodzajAlarmu.BrakReakcjiNaPompę:
+					case RodzajAlarmu.Pompa:
 						if (newSatus)
 						{
 							opis = "Wyłączenie pompy.";
-							rodzajZdarzenia = RodzajZdarzenia.PompaWyłączona;
+							rodzajZdarzenia = RodzajZdarzenia.WyłączeniePompy;
 						}
 						else
 						{
 							opis = "Włączenie pompy.";
-							rodzajZdarzenia = RodzajZdarzenia.PompaWłączona;
+							rodzajZdarzenia = RodzajZdarzenia.WłączeniePompy;
 						}
 						break;
 					default:
-						rodzajZdarzenia = RodzajZdarzenia.OgóneZdarzeniaAgenta;
+						rodzajZdarzenia = RodzajZdarzenia.Alarmy;
 						break;
 				}
 
@@ -150,7 +150,7 @@ namespace Evvitor.Agent.Alarms
 					DataZdarzenia = odczyt?.DataOdczytu ?? DateTime.Now,
 					Opis = opis,
 					RodzajZdarzenia = rodzajZdarzenia,
-					TypZdarzenia = newSatus ? TypZdarzenia.AlarmStart : TypZdarzenia.AlarmStop
+					TypZdarzenia = newSatus ? TypZdarzenia.Ostrzeżenie : TypZdarzenia.Informacja
 				};
 				Agent.DbSaveQueue.Enqueue(zdarzenie);
 				if (Agent.ConfigManager.KomunikacjaCloud)
@@ -166,7 +166,7 @@ namespace Evvitor.Agent.Alarms
 		{
 			switch (RodzajAlarmu)
 			{
-				case RodzajAlarmu.BrakKomunikacjiZeSterownikiem:
+				case RodzajAlarmu.KomunikacjaSbm:
 					if (!Singleton<AgentConnectionStatusManager>.Instance.IsConnectedToController)
 					{
 						if (AlarmConditionStartDate == null)
@@ -188,7 +188,7 @@ namespace Evvitor.Agent.Alarms
 						}
 					}
 					return false;
-				case RodzajAlarmu.BrakKomunikacjiZChmurą:
+				case RodzajAlarmu.AgentConnection:
 					if (!Singleton<AgentConnectionStatusManager>.Instance.IsConnectedToCloud)
 					{
 						if (AlarmConditionStartDate == null)
@@ -208,12 +208,12 @@ namespace Evvitor.Agent.Alarms
 						}
 					}
 					return false;
-				case RodzajAlarmu.OtwarciePokrywyPrzód:
+				case RodzajAlarmu.OtwarciePokrywy:
 					// A missing sensor value counts as no alarm.
 					return odczyt.CzujnikOtwarciaPokrywyPrzód ?? false;
-				case RodzajAlarmu.OtwarciePokrywyTył:
+				case RodzajAlarmu.OtwarciePokrywyTylne:
 					return odczyt.CzujnikOtwarciaPokrywyTył ?? false;
-				case RodzajAlarmu.BrakReakcjiNaPompę:
+				case RodzajAlarmu.Pompa:
 					// A true pump state raises the alarm, so its event reads as the pump being
 					// switched off.
 					return odczyt.StanPompy ?? false;

@@ -90,18 +90,18 @@ namespace Evvitor.Agent.Alarms
 						// Lamp and buzzer are shared by closing and mussel-death alarms. When one
 						// ends, each output is switched off only if no other active alarm of these
 						// kinds still needs it.
-						if (RodzajAlarmu == RodzajAlarmu.AlarmZamknięcia || RodzajAlarmu == RodzajAlarmu.AlarmObumarcia)
+						if (RodzajAlarmu == RodzajAlarmu.ZamknięcieMałż || RodzajAlarmu == RodzajAlarmu.ObumarcieMałż)
 						{
 							bool buzerState = false;
 							bool ledLampState = false;
 							// This alarm's flag is already false, so it is not in the list of
 							// alarms still active.
-							var otherCloseObumarciaAlarms = Agent.SystemState.Alarmy.Where(a => a.IsAlarm && (a.RodzajAlarmu == RodzajAlarmu.AlarmObumarcia || a.RodzajAlarmu == RodzajAlarmu.AlarmZamknięcia)).ToList();
+							var otherCloseObumarciaAlarms = Agent.SystemState.Alarmy.Where(a => a.IsAlarm && (a.RodzajAlarmu == RodzajAlarmu.ObumarcieMałż || a.RodzajAlarmu == RodzajAlarmu.ZamknięcieMałż)).ToList();
 							if (otherCloseObumarciaAlarms.Count > 0)
 							{
 								foreach (var otherAlarm in otherCloseObumarciaAlarms)
 								{
-									if (otherAlarm.RodzajAlarmu == RodzajAlarmu.AlarmObumarcia)
+									if (otherAlarm.RodzajAlarmu == RodzajAlarmu.ObumarcieMałż)
 									{
 										var alarmObumarcia = (otherAlarm as AlarmLevelState).AlarmLevel;
 										// The level setting is looked up by Stopień; a level
@@ -119,7 +119,7 @@ namespace Evvitor.Agent.Alarms
 											}
 										}
 									}
-									else if (otherAlarm.RodzajAlarmu == RodzajAlarmu.AlarmZamknięcia)
+									else if (otherAlarm.RodzajAlarmu == RodzajAlarmu.ZamknięcieMałż)
 									{
 										var alarmObumarcia = (otherAlarm as AlarmLevelState).AlarmLevel;
 										var ustalertingAlarmObumarcia = Agent.ConfigManager.UstawieniaAlarmów.UstawieniaAlarmówZamknięcia.FirstOrDefault(u => u.Stopień == alarmObumarcia);
@@ -179,7 +179,7 @@ namespace Evvitor.Agent.Alarms
 		{
 			if (stopien is not null)
 			{
-				if (rodzaj == RodzajAlarmu.AlarmZamknięcia)
+				if (rodzaj == RodzajAlarmu.ZamknięcieMałż)
 				{
 					var closeAlarmSettings = Agent.ConfigManager.UstawieniaAlarmów.UstawieniaAlarmówZamknięcia.FirstOrDefault(u => u.Stopień == stopien);
 					if (closeAlarmSettings?.CzySygnalizacjaLampa ?? false)
@@ -187,7 +187,7 @@ namespace Evvitor.Agent.Alarms
 						return true;
 					}
 				}
-				else if (rodzaj == RodzajAlarmu.AlarmObumarcia)
+				else if (rodzaj == RodzajAlarmu.ObumarcieMałż)
 				{
 					var obumarcieAlarmSettings = Agent.ConfigManager.UstawieniaAlarmów.UstawieniaAlarmówObumarcia.FirstOrDefault(u => u.Stopień == stopien);
 					if (obumarcieAlarmSettings?.CzySygnalizacjaLampa ?? false)
@@ -203,7 +203,7 @@ namespace Evvitor.Agent.Alarms
 		{
 			if (stopien is not null)
 			{
-				if (rodzaj == RodzajAlarmu.AlarmZamknięcia)
+				if (rodzaj == RodzajAlarmu.ZamknięcieMałż)
 				{
 					var closeAlarmSettings = Agent.ConfigManager.UstawieniaAlarmów.UstawieniaAlarmówZamknięcia.FirstOrDefault(u => u.Stopień == stopien);
 					if (closeAlarmSettings?.CzySygnalizacjaDźwięk ?? false)
@@ -211,7 +211,7 @@ namespace Evvitor.Agent.Alarms
 						return true;
 					}
 				}
-				else if (rodzaj == RodzajAlarmu.AlarmObumarcia)
+				else if (rodzaj == RodzajAlarmu.ObumarcieMałż)
 				{
 					var obumarcieAlarmSettings = Agent.ConfigManager.UstawieniaAlarmów.UstawieniaAlarmówObumarcia.FirstOrDefault(u => u.Stopień == stopien);
 					if (obumarcieAlarmSettings?.CzySygnalizacjaDźwięk ?? false)

@@ -20,13 +20,13 @@ namespace Evvitor.Agent.Alarms
 		{
 			switch (RodzajAlarmu)
 			{
-				case RodzajAlarmu.TemperaturaZbiornika:
+				case RodzajAlarmu.TemperaturaPozaSkalą:
 					return new ValuePair()
 					{
 						Min = ustawieniaAlarmów.UstawieniaAlarmówInnych.TemperaturaPozaSkaląTemperaturaMinimalna,
 						Max = ustawieniaAlarmów.UstawieniaAlarmówInnych.TemperaturaPozaSkaląTemperaturaMaksymalna
 					};
-				case RodzajAlarmu.Przepływ:
+				case RodzajAlarmu.PrzepływPozaZakresemParametrów:
 					return new ValuePair()
 					{
 						Min = ustawieniaAlarmów.UstawieniaAlarmówInnych.PrzepływPozaZakresemParametrówPrzepływMinimalny,
@@ -51,10 +51,10 @@ namespace Evvitor.Agent.Alarms
 				if (IsAlarm != newSatus)
 				{
 					var opis = string.Empty;
-					var rodzajZdarzenia = RodzajZdarzenia.OgóneZdarzeniaAgenta;
+					var rodzajZdarzenia = RodzajZdarzenia.Alarmy;
 					switch (RodzajAlarmu)
 					{
-						case RodzajAlarmu.TemperaturaZbiornika:
+						case RodzajAlarmu.TemperaturaPozaSkalą:
 							if (newSatus)
 							{
 								opis = "Temperatura poza skalą.";
@@ -66,20 +66,20 @@ namespace Evvitor.Agent.Alarms
 								rodzajZdarzenia = RodzajZdarzenia.TemperaturaWNormie;
 							}
 							break;
-						case RodzajAlarmu.Przepływ:
+						case RodzajAlarmu.PrzepływPozaZakresemParametrów:
 							if (newSatus)
 							{
 								opis = "Przepływ poza skalą.";
-								rodzajZdarzenia = RodzajZdarzenia.PrzeplywPozaSkaala;
+								rodzajZdarzenia = RodzajZdarzenia.PrzepływPozaSkalą;
 							}
 							else
 							{
 								opis = "Przepływ w normie.";
-								rodzajZdarzenia = RodzajZdarzenia.PrzeplywWNormie;
+								rodzajZdarzenia = RodzajZdarzenia.PrzepływWNormie;
 							}
 							break;
 						default:
-							rodzajZdarzenia = RodzajZdarzenia.OgóneZdarzeniaAgenta;
+							rodzajZdarzenia = RodzajZdarzenia.Alarmy;
 							break;
 					}
 
@@ -88,7 +88,7 @@ namespace Evvitor.Agent.Alarms
 						DataZdarzenia = odczyt.DataOdczytu,
 						Opis = opis,
 						RodzajZdarzenia = rodzajZdarzenia,
-						TypZdarzenia = newSatus ? TypZdarzenia.AlarmStart : TypZdarzenia.AlarmStop
+						TypZdarzenia = newSatus ? TypZdarzenia.Ostrzeżenie : TypZdarzenia.Informacja
 					};
 					Agent.DbSaveQueue.Enqueue(zdarzenie);
 					if (Agent.ConfigManager.KomunikacjaCloud)
@@ -108,7 +108,7 @@ namespace Evvitor.Agent.Alarms
 		{
 			switch (RodzajAlarmu)
 			{
-				case RodzajAlarmu.TemperaturaZbiornika:
+				case RodzajAlarmu.TemperaturaPozaSkalą:
 					// A missing reading raises no alarm. The limits are exclusive, so with 5 to 25
 					// a reading of 25 is normal and 26 alarms.
 					if (odczyt.Temperatura != null && (odczyt.Temperatura.Value < ustawieniaAlarmu.Min.Value || odczyt.Temperatura.Value > ustawieniaAlarmu.Max.Value))
@@ -116,7 +116,7 @@ namespace Evvitor.Agent.Alarms
 						return true;
 					}
 					return false;
-				case RodzajAlarmu.Przepływ:
+				case RodzajAlarmu.PrzepływPozaZakresemParametrów:
 					// Flow is read as a double and compared with the integer limits.
 					if (odczyt.LitryPrzepływomierza != null && (odczyt.LitryPrzepływomierza.Value < (double?)ustawieniaAlarmu.Min || odczyt.LitryPrzepływomierza.Value > (double?)ustawieniaAlarmu.Max))
 					{

@@ -9,12 +9,12 @@ namespace Evvitor.Agent.Alarms
     /// </summary>
     public class AlarmZamknięcia : AlarmLevelState
     {
-        public AlarmZamknięcia(byte StopieńAlarmu, IAgent agent) : base(RodzajAlarmu.Zamknięcia, StopieńAlarmu, agent)
+        public AlarmZamknięcia(byte StopieńAlarmu, IAgent agent) : base(RodzajAlarmu.ZamknięcieMałż, StopieńAlarmu, agent)
         {
 
         }
 
-        public AlarmZamknięcia(byte StopieńAlarmu, DateTime dateAlarmStateChanged, bool isAlarm, IAgent agent, DateTime dataRozpoczęcia, DateTime? dataZakończenia) : base(RodzajAlarmu.Zamknięcia, StopieńAlarmu, dateAlarmStateChanged, isAlarm, agent, dataRozpoczęcia, dataZakończenia)
+        public AlarmZamknięcia(byte StopieńAlarmu, DateTime dateAlarmStateChanged, bool isAlarm, IAgent agent, DateTime dataRozpoczęcia, DateTime? dataZakończenia) : base(RodzajAlarmu.ZamknięcieMałż, StopieńAlarmu, dateAlarmStateChanged, isAlarm, agent, dataRozpoczęcia, dataZakończenia)
         {
 
         }
@@ -39,8 +39,8 @@ namespace Evvitor.Agent.Alarms
                     {
                         DataZdarzenia = odczyt.DataOdczytu,
                         Opis = $"Alarm - zamknięcie małży. Stopień: {this.AlarmLevel}, {stateStr}",
-                        RodzajZdarzenia = RodzajZdarzenia.Alarm,
-                        TypZdarzenia = isNewAlarm ? TypZdarzenia.Start : TypZdarzenia.Stop
+                        RodzajZdarzenia = RodzajZdarzenia.Alarmy,
+                        TypZdarzenia = isNewAlarm ? TypZdarzenia.Ostrzeżenie : TypZdarzenia.Informacja
                     };
 
                     // An event is queued only when the state flips, so repeated readings in the
@@ -66,7 +66,7 @@ namespace Evvitor.Agent.Alarms
             // Holding time is configured in minutes and CzasStanu is compared in seconds, so 5
             // minutes means more than 300.
             var zamknięteMałże = Agent.SystemState.Małże
-                .Where(m => m.IsActive && m.AktualnyStan == Enums.StanMałży.Zamkniecie && m.CzasStanu > ustawieniaAlarmu.CzasUtrzymaniaZamkniętych * 60).ToList();
+                .Where(m => m.IsActive && m.AktualnyStan == Enums.StanMałży.Zamknięty && m.CzasStanu > ustawieniaAlarmu.CzasUtrzymaniaZamkniętych * 60).ToList();
 
             int length = zamknięteMałże.Count();
 

@@ -184,10 +184,7 @@ namespace Evvitor.Agent.DAL
         {
             using (AgentDbContext dbx = new AgentDbContext(FileName))
             {
-                // Only StanAlarmowy, Kalibracja and TestKomunikacji alarms are listed. Other kinds
-                // are left out of the list page.
                 return dbx.Alarmy
-                    .Where(a => a.RodzajAlarmu == Enums.RodzajAlarmu.StanAlarmowy || a.RodzajAlarmu == Enums.RodzajAlarmu.Kalibracja || a.RodzajAlarmu == Enums.RodzajAlarmu.TestKomunikacji)
                     .OrderByDescending(a => a.Id)
                     .Skip(pageNumber > 1 ? (pageNumber - 1) * pageSize : 0)
                     .Take(pageSize)
@@ -206,8 +203,7 @@ namespace Evvitor.Agent.DAL
             using (AgentDbContext dbx = new AgentDbContext(FileName))
             {
                 return dbx.Alarmy
-                    .Where(a => (a.RodzajAlarmu == Enums.RodzajAlarmu.StanAlarmowy || a.RodzajAlarmu == Enums.RodzajAlarmu.Kalibracja) &&
-                    a.DataRozpoczęcia >= startDate && a.DataRozpoczęcia <= endDate)
+                    .Where(a => a.DataRozpoczęcia >= startDate && a.DataRozpoczęcia <= endDate)
                     .ToArray();
             }
         }
@@ -255,7 +251,7 @@ namespace Evvitor.Agent.DAL
         {
             using (AgentDbContext dbx = new AgentDbContext(FileName))
             {
-                return dbx.Alarmy.Where(a => a.RodzajAlarmu == Enums.RodzajAlarmu.StanAlarmowy || a.RodzajAlarmu == Enums.RodzajAlarmu.Kalibracja).Count();
+                return dbx.Alarmy.Count();
             }
         }
 

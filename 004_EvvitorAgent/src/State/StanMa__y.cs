@@ -21,7 +21,7 @@ namespace Evvitor.Agent.State
         public StanMałży(byte indexKanalu)
         {
             IndexKanalu = indexKanalu;
-            this.aktualnyStan = StanMałżyProtokół.Nieznany;
+            this.aktualnyStan = StanMałżyProtokół.Wyłączony;
             this.dataZmianyStanu = DateTime.Now;
             this.isChanged = false;
         }
@@ -45,7 +45,7 @@ namespace Evvitor.Agent.State
         {
             get
             {
-                return this.aktualnyStan != StanMałżyProtokół.Nieznany;
+                return this.aktualnyStan != StanMałżyProtokół.Wyłączony;
             }
             set
             {
@@ -53,7 +53,7 @@ namespace Evvitor.Agent.State
                 // Nieznany.
                 if (this.IsActive != value)
                 {
-                    AktualnyStan = value ? StanMałżyProtokół.Stałe : StanMałżyProtokół.Nieznany;
+                    AktualnyStan = value ? StanMałżyProtokół.Normalny : StanMałżyProtokół.Wyłączony;
                     this.isChanged = true;
                 }
             }
@@ -137,15 +137,15 @@ namespace Evvitor.Agent.State
                     // 50 gives Stałe.
                     if (this.percentageValue <= 0)
                     {
-                        AktualnyStan = StanMałżyProtokół.Zapalony;
+                        AktualnyStan = StanMałżyProtokół.Zamknięty;
                     }
                     else if (this.percentageValue >= 100)
                     {
-                        AktualnyStan = StanMałżyProtokół.Zgaszony;
+                        AktualnyStan = StanMałżyProtokół.Otwarty;
                     }
                     else
                     {
-                        AktualnyStan = StanMałżyProtokół.Stałe;
+                        AktualnyStan = StanMałżyProtokół.Normalny;
                     }
                 }
 

@@ -65,7 +65,7 @@ namespace Evvitor.Agent.State
 
 		/// <summary>
 		/// Yields 15 alarms in a fixed order: closing levels 1-4, die-off levels 1-4, the two
-		/// temperature kinds, then the five event kinds. Positional indexing through
+		/// value kinds (temperature, flow), then the five state kinds. Positional indexing through
 		/// StanAlarmowGetter depends on this order. Alarms restored from the database are not
 		/// written back; only newly created ones are collected and saved.
 		/// </summary>
@@ -80,11 +80,11 @@ namespace Evvitor.Agent.State
 			{
 				if (alarmyDb != null)
 				{
-					alarmDb = alarmyDb.FirstOrDefault(a => a.RodzajAlarmu == (byte)RodzajAlarmu.Zamknięcie && a.AlarmLevel == i + 1);
+					alarmDb = alarmyDb.FirstOrDefault(a => a.RodzajAlarmu == (byte)RodzajAlarmu.ZamknięcieMałż && a.AlarmLevel == i + 1);
 				}
 				if (alarmDb != null)
 				{
-					yield return new AlarmZamknięcia((byte)(i + 1), alarmDb.DateAlarmStateChanged, alarmDb.IsAlarm, this.agent, DateTime.Now);
+					yield return new AlarmZamknięcia((byte)(i + 1), alarmDb.DateAlarmStateChanged, alarmDb.IsAlarm, this.agent, DateTime.Now, alarmDb.IsAlarm ? null : alarmDb.DateAlarmStateChanged);
 				}
 				else
 				{
@@ -104,11 +104,11 @@ namespace Evvitor.Agent.State
 			{
 				if (alarmyDb != null)
 				{
-					alarmDb = alarmyDb.FirstOrDefault(a => a.RodzajAlarmu == (byte)RodzajAlarmu.Obumarcie && a.AlarmLevel == i + 1);
+					alarmDb = alarmyDb.FirstOrDefault(a => a.RodzajAlarmu == (byte)RodzajAlarmu.ObumarcieMałż && a.AlarmLevel == i + 1);
 				}
 				if (alarmDb != null)
 				{
-					yield return new AlarmObumarcia((byte)(i + 1), alarmDb.DateAlarmStateChanged, alarmDb.IsAlarm, this.agent, DateTime.Now);
+					yield return new AlarmObumarcia((byte)(i + 1), alarmDb.DateAlarmStateChanged, alarmDb.IsAlarm, this.agent, DateTime.Now, alarmDb.IsAlarm ? null : alarmDb.DateAlarmStateChanged);
 				}
 				else
 				{
@@ -122,7 +122,7 @@ namespace Evvitor.Agent.State
 				alarmDb = null;
 			}
 
-			var rodzajAlarmówWartościowych = new[] { RodzajAlarmu.TempPowyżej, RodzajAlarmu.TempPoniżej };
+			var rodzajAlarmówWartościowych = new[] { RodzajAlarmu.TemperaturaPozaSkalą, RodzajAlarmu.PrzepływPozaZakresemParametrów };
 			for (int i = 0; i < rodzajAlarmówWartościowych.Length; i++)
 			{
 				if (alarmyDb != null)
@@ -131,7 +131,7 @@ namespace Evvitor.Agent.State
 				}
 				if (alarmDb != null)
 				{
-					yield return new AlarmWartosciowy(rodzajAlarmówWartościowych[i], alarmDb.DateAlarmStateChanged, alarmDb.IsAlarm, this.agent, DateTime.Now);
+					yield return new AlarmWartosciowy(rodzajAlarmówWartościowych[i], alarmDb.DateAlarmStateChanged, alarmDb.IsAlarm, this.agent, DateTime.Now, alarmDb.IsAlarm ? null : alarmDb.DateAlarmStateChanged);
 				}
 				else
 				{
@@ -145,7 +145,7 @@ namespace Evvitor.Agent.State
 				alarmDb = null;
 			}
 
-			var rodzajeAlarmówWydarzeniowych = new[] { RodzajAlarmu.OtwarciePokrywyPrzedniej, RodzajAlarmu.ZamknięciePokrywyPrzedniej, RodzajAlarmu.OtwarciePokrywyTylnej, RodzajAlarmu.ZamknięciePokrywyTylnej, RodzajAlarmu.ObniżanieSięWody };
+			var rodzajeAlarmówWydarzeniowych = new[] { RodzajAlarmu.KomunikacjaSbm, RodzajAlarmu.AgentConnection, RodzajAlarmu.OtwarciePokrywy, RodzajAlarmu.OtwarciePokrywyTylne, RodzajAlarmu.Pompa };
 			for (int i = 0; i < rodzajeAlarmówWydarzeniowych.Length; i++)
 			{
 				if (alarmyDb != null)
@@ -154,7 +154,7 @@ namespace Evvitor.Agent.State
 				}
 				if (alarmDb != null)
 				{
-					yield return new AlarmStanowy(rodzajeAlarmówWydarzeniowych[i], alarmDb.DateAlarmStateChanged, alarmDb.IsAlarm, this.agent, DateTime.Now);
+					yield return new AlarmStanowy(rodzajeAlarmówWydarzeniowych[i], alarmDb.DateAlarmStateChanged, alarmDb.IsAlarm, this.agent, DateTime.Now, alarmDb.IsAlarm ? null : alarmDb.DateAlarmStateChanged);
 				}
 				else
 				{
@@ -255,17 +255,17 @@ namespace Evvitor.Agent.State
 				var aktualnyDos = this.agent.SystemState.stanyMałż[i].AktualnyStan;
 				// True only for WymuszonyProces; this picks the "Otwarcie" text, and every other
 				// state gets "Zamknięcie".
-				bool nieObumarły = aktualnyDos == Evvitor.Enums.StanMałży.WymuszonyProces;
+				bool nieObumarły = aktualnyDos == Evvitor.Enums.StanMałży.Otwarty;
 				var poprzedniDos = this.agent.SystemState.poprzedniStanMałż[i].AktualnyStan;
 				if (aktualnyDos != poprzedniDos)
 				{
-					if (aktualnyDos == Evvitor.Enums.StanMałży.WymuszonyProces || aktualnyDos == Evvitor.Enums.StanMałży.RęczneZamknięcie)
+					if (aktualnyDos == Evvitor.Enums.StanMałży.Otwarty || aktualnyDos == Evvitor.Enums.StanMałży.Zamknięty)
 					{
 						var z = new Zdarzenie()
 						{
 							DataZdarzenia = odczyt.DataOdczytu,
 							Opis = (nieObumarły ? "Otwarcie" : "Zamknięcie") + " małży w kanale: M0" + this.agent.SystemState.stanyMałż[i].IndexKanalu,
-							RodzajZdarzenia = aktualnyDos == Evvitor.Enums.StanMałży.WymuszonyProces ? RodzajZdarzenia.WymuszenieOtwarcia : RodzajZdarzenia.WymuszenieZamknięcia,
+							RodzajZdarzenia = aktualnyDos == Evvitor.Enums.StanMałży.Otwarty ? RodzajZdarzenia.OtwarcieMałży : RodzajZdarzenia.ZamknięcieMałży,
 							TypZdarzenia = TypZdarzenia.Informacja
 						};
 						this.agent.DbSaveQueue.Enqueue(z);
@@ -295,7 +295,7 @@ namespace Evvitor.Agent.State
 				{
 					DataZdarzenia = odczyt.DataOdczytu,
 					Opis = (odczyt.CzujnikOtwarciaPokrywyPrzód.GetValueOrDefault() ? "Otwarcie" : "Zamknięcie") + " pokrywy przedniej.",
-					RodzajZdarzenia = odczyt.CzujnikOtwarciaPokrywyPrzód.GetValueOrDefault() ? RodzajZdarzenia.OtwarciePokrywyPrzedniej : RodzajZdarzenia.ZamknięciePokrywyPrzedniej,
+					RodzajZdarzenia = odczyt.CzujnikOtwarciaPokrywyPrzód.GetValueOrDefault() ? RodzajZdarzenia.OtwarcieObudowy : RodzajZdarzenia.ZamknięcieObudowy,
 					TypZdarzenia = TypZdarzenia.Informacja
 				};
 				this.agent.DbSaveQueue.Enqueue(z);
@@ -313,7 +313,7 @@ namespace Evvitor.Agent.State
 				{
 					DataZdarzenia = odczyt.DataOdczytu,
 					Opis = (odczyt.CzujnikOtwarciaPokrywyTył.GetValueOrDefault() ? "Otwarcie" : "Zamknięcie") + " pokrywy tylnej.",
-					RodzajZdarzenia = odczyt.CzujnikOtwarciaPokrywyTył.GetValueOrDefault() ? RodzajZdarzenia.OtwarciePokrywyPrzedniej : RodzajZdarzenia.ZamknięciePokrywyPrzedniej,
+					RodzajZdarzenia = odczyt.CzujnikOtwarciaPokrywyTył.GetValueOrDefault() ? RodzajZdarzenia.OtwarcieObudowy : RodzajZdarzenia.ZamknięcieObudowy,
 					TypZdarzenia = TypZdarzenia.Informacja
 				};
 				this.agent.DbSaveQueue.Enqueue(z);
@@ -359,8 +359,8 @@ namespace Evvitor.Agent.State
 					{
 						DataZdarzenia = DateTime.Now,
 						Opis = "Przekroczenie progu odpięcia w kanale: M0" + (i + 1).ToString(),
-						RodzajZdarzenia = RodzajZdarzenia.AutomatycznieWyłączonyKanał,
-						TypZdarzenia = TypZdarzenia.Debug
+						RodzajZdarzenia = RodzajZdarzenia.PrzekroczenieProguOdpięcia,
+						TypZdarzenia = TypZdarzenia.Informacja
 					};
 					agent.DbSaveQueue.Enqueue(zdarzenie);
 					if (agent.ConfigManager.KomunikacjaCloud)
@@ -542,14 +542,14 @@ namespace Evvitor.Agent.State
 
 			/// <summary>
 			/// Every alarm sees each non-null reading. When the reading is null, only the
-			/// front-cover opening alarm is called, and it receives the null.
+			/// controller-link alarm is called, and it receives the null.
 			/// </summary>
 			internal void NowyOdczyt(OdczytSterownika? odczyt, UstawieniaAgenta ustawieniaAgenta, UstawieniaAlarmów ustawieniaAlarmów)
 			{
 				for (int i = 0; i < this.systemState.alarmy.Length; i++)
 				{
 					AlarmStateBase alarm = this.systemState.alarmy[i];
-					if (odczyt != null || alarm.RodzajAlarmu == RodzajAlarmu.OtwarciePokrywyPrzedniej)
+					if (odczyt != null || alarm.RodzajAlarmu == RodzajAlarmu.KomunikacjaSbm)
 					{
 						alarm.NewOdczyt(odczyt, ustawieniaAgenta, ustawieniaAlarmów);
 					}

@@ -12,7 +12,7 @@ namespace Evvitor.Tasks.Autokalibracja
         {
             // The task records success without doing any work. The return value is the code cast
             // to short.
-            resultCode = AutokalibracjaCodes.RunSuccess;
+            resultCode = AutokalibracjaCodes.Autokalibracja_OK;
 
             return (short)resultCode;
         }
