@@ -18,6 +18,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Obrovio.Common;
+using Zdarzenie = Evvitor.Model.Zdarzenie;
 
 namespace Evvitor.Agent
 {

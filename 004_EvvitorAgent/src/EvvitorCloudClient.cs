@@ -559,7 +559,7 @@ namespace Evvitor.Agent
                 // The token is only cached and applied when validation reports success; otherwise
                 // the header stays unset and nothing is cached.
                 AuthenticationResult clientCredentialsRes = clientCredentialsAuthentication.ValidateUsingClientCredentials(out ClientToken newClientToken);
-                if (clientCredentialsRes == AuthenticationResult.ValidUsingClientCredentials)
+                if (clientCredentialsRes == AuthenticationResult.ok)
                 {
                     tokensDictionary[clientId] = newClientToken;
                     httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", newClientToken.access_token);

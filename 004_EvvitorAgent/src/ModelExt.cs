@@ -4,9 +4,7 @@ using Evvitor.Agent.DAL.Model;
 using Evvitor.Controller.ShortAutokalibracja.ModBus;
 using Evvitor.Controller.ShortAutokalibracja.ModBus.Odczyty;
 using Evvitor.Model;
-using Evvitor.AlarmAutokalibracji;
 using Evvitor.Controller;
-using Evvitor.AlarmPrzepelnienia;
 using Evvitor.API.ViewModels;
 using Evvitor.Agent.Alarms;
 
@@ -422,7 +420,7 @@ namespace Evvitor.Agent
         /// array or all-null values give null without throwing. For K1 values {5, null, -3}, the
         /// result is Min = -3, Max = 5.
         /// </summary>
-        public static MinMax GetMinMaxFromPeriodForChannel(DAL.Model.OdczytSterownika[] odczyty, string kanał)
+        public static MinMax GetMinMaxFromPeriodForChannel(this DAL.Model.OdczytSterownika[] odczyty, string kanał)
         {
             MinMax result = new MinMax();
             if (kanał == "M01")

@@ -1,4 +1,3 @@
-using Obrovio.Common.Extensions;
 using System;
 using System.IO;
 using System.Net;

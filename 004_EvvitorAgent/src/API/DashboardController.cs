@@ -3,11 +3,14 @@ using Evvitor.Agent.Alarms;
 using Evvitor.Agent.DAL.Model;
 using Evvitor.Agent.Logging;
 using Evvitor.Agent.State;
-using Evvitor.Common;
 using Evvitor.Controller;
 using Evvitor.Enums;
 using Evvitor.Model;
 using Obrovio.Common;
+using UstawieniaAgenta = Evvitor.Model.UstawieniaAgenta;
+using UstawieniaAlarmówInnych = Evvitor.Model.UstawieniaAlarmówInnych;
+using UstawieniaAlarmówObumarcia = Evvitor.Model.UstawieniaAlarmówObumarcia;
+using UstawieniaAlarmówZamknięcia = Evvitor.Model.UstawieniaAlarmówZamknięcia;
 
 namespace Evvitor.Agent.API;
 
@@ -126,8 +129,8 @@ public class DashboardController : EvvitorApiController
                             }
                             else
                             {
-                                // Online means the latest stored reading is at most 5 seconds old
-                                // by local time. Otherwise the state is Connection, dated by the
+                                // online means the latest stored reading is at most 5 seconds old
+                                // by local time. Otherwise the state is delayed, dated by the
                                 // last reading, or null when no reading exists.
                                 value = (czytHistoria?.Data >= System.DateTime.Now.AddSeconds(-5) ?
                                     DashboardItemConnectionState.online : DashboardItemConnectionState.delayed).ToString();
@@ -191,7 +194,7 @@ public class DashboardController : EvvitorApiController
                             var dataTyl = tyl?.DataRozpoczęcia;
                             // Reports the earlier start of the front and back lid alarms. For
                             // example, front at 10:00 and back at 10:05 gives 10:00 with value
-                            // Both.
+                            // both.
                             item.DateAlarm = dataMalze == null && dataTyl == null ? null
                                 : dataMalze != null && dataTyl != null ? dataMalze < dataTyl ? dataMalze : dataTyl
                                 : dataMalze != null ? dataMalze : dataTyl;
@@ -233,7 +236,7 @@ public class DashboardController : EvvitorApiController
             });
 
             // Channels are looked up by IndexKanalu from 1 to the channel count. A missing channel
-            // gives a null percent and therefore the Closed status.
+            // gives a null percent and therefore the off status.
             for (int i = 1; i <= malže.Count(); i++)
             {
                 var malza = malže.FirstOrDefault((o) => { return o.IndexKanalu == i; });
@@ -307,9 +310,9 @@ public class DashboardController : EvvitorApiController
     }
 
     /// <summary>
-    /// The order of checks matters. A null reading or a disabled channel is Closed even at 0%. 0%
-    /// on an enabled channel is Error. With the default threshold of 100, a reading of 101 is
-    /// AlarmCommunication and 100 is Open.
+    /// The order of checks matters. A null reading or a disabled channel is off even at 0%. 0%
+    /// on an enabled channel is closed. With the default threshold of 100, a reading of 101 is
+    /// dead and 100 is active.
     /// </summary>
     private DashboardItemChannelState GetState(short? percent, bool isChannelOn, int? threshold = null)
     {
@@ -342,7 +345,7 @@ public class DashboardController : EvvitorApiController
     {
         int sum = 0;
         int ile = 0;
-        // Only channels in the Open state are averaged here, using integer division. For example,
+        // Only channels in the active state are averaged here, using integer division. For example,
         // 50 and 75 give 62.
         for (int i = 1; i <= odczyty.Count(); i++)
         {
@@ -361,16 +364,16 @@ public class DashboardController : EvvitorApiController
     }
 
     /// <summary>
-    /// Averages channels that are Open or Error. Error channels add 0 but still count, so they pull
+    /// Averages channels that are active or closed. Closed channels add 0 but still count, so they pull
     /// the mean down. Channels above the threshold, or disabled, are left out. For example, 60, 0
-    /// (Error) and 91 with threshold 90 give (60+0)/2 = 30.
+    /// (closed) and 91 with threshold 90 give (60+0)/2 = 30.
     /// </summary>
     private short GetSrednieOtwarcieMalzy(OdczytHistoria? historia, UstawieniaAgenta ustawienia_agenta, int? threshold = null)
     {
         int sum = 0;
         int ile = 0;
         var state = GetState(historia?.M01, ustawienia_agenta.M01, threshold);
-        // The null-forgiving dereference holds because Open and Error are only returned for a
+        // The null-forgiving dereference holds because active and closed are only returned for a
         // non-null reading.
         if (state == DashboardItemChannelState.active || state == DashboardItemChannelState.closed)
         {

@@ -1,4 +1,3 @@
-using Evvitor.Agent.DAL.Abstract;
 
 using System;
 using System.Net;
@@ -9,14 +8,11 @@ using Evvitor.Enums;
 
 
 using Obrovio.Common;
-using Obrovio.Common.Logging;
 
 using Obrovio.Common.Security;
 using Obrovio.Common.Security.Auditing;
-using Obrovio.Common.Security.Authorization;
 
 using Obrovio.CMS.WebApi;
-using Obrovio.CMS.WebApi.Controllers;
 using System.Net.Http.Headers;
 
 namespace Evvitor.Agent.API

@@ -6,7 +6,7 @@ using Evvitor.Controller;
 using Evvitor.Enums;
 using System.Net;
 using System.Reflection;
-using Helper = Evvitor.Helpers.Helper;
+using Helper = Evvitor.Helper;
 
 namespace Evvitor.Agent.API
 {

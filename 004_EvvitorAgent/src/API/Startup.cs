@@ -12,13 +12,9 @@ using Microsoft.AspNetCore.Mvc;
 using Obrovio.Common;
 using Obrovio.Common.Security;
 using Obrovio.Common.Security.Auditing;
-using Obrovio.Common.Security.Authorization;
-using Obrovio.Common.Configuration;
 
 using Obrovio.CMS.WebApi;
-using Obrovio.CMS.WebApi.Security;
 using Microsoft.AspNetCore.Authorization;
-using Obrovio.CMS.WebApi.Exceptions;
 using Microsoft.Extensions.Primitives;
 
 namespace Evvitor.Agent.API
@@ -52,7 +48,6 @@ namespace Evvitor.Agent.API
 
         public void Configure(IApplicationBuilder appBuilder)
         {
-            appBuilder.UseOwin();
             appBuilder.UseRouting();
 
             appBuilder.UseMvc(op => op.MapRoute(name: "DefaultApi", template: "api/{controller}/{id?}"));

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using Microsoft.AspNetCore.Mvc;
-using Evvitor.Common;
 using Evvitor.Enums;
 using System.Linq;
 

@@ -3,6 +3,8 @@ using Evvitor.Enums;
 using Evvitor.Model;
 using System;
 using System.Linq;
+using OdczytSterownika = Evvitor.Model.OdczytSterownika;
+using UstawieniaAgenta = Evvitor.Model.UstawieniaAgenta;
 
 namespace Evvitor.Agent.Alarms
 {

@@ -3,7 +3,6 @@ using Evvitor.Agent.Alarms;
 using Evvitor.Agent.State;
 using Evvitor.Enums;
 using Evvitor.Model;
-using Evvitor.Model.EventModels;
 using System.IO;
 using System.Linq.Expressions;
 

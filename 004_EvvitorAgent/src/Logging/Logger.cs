@@ -22,7 +22,7 @@ namespace Evvitor.Agent.Logging
             this.config = config;
             // When the level is Off, no Serilog logger is built and console output stays false, so
             // every Write call does nothing.
-            if (config.MinimumLevel != ApplicationLoggerType.Off)
+            if (config.MinimumLevel != LogEventLevel.Off)
             {
                 // The file sink accepts everything, so filtering is done only by the minimum level
                 // set just below.

@@ -49,8 +49,8 @@ namespace Evvitor.Agent.State
             }
             set
             {
-                // Only a real switch marks a change; activating sets Stałe, deactivating sets
-                // Nieznany.
+                // Only a real switch marks a change; activating sets Normalny, deactivating sets
+                // Wyłączony.
                 if (this.IsActive != value)
                 {
                     AktualnyStan = value ? StanMałżyProtokół.Normalny : StanMałżyProtokół.Wyłączony;
@@ -129,12 +129,12 @@ namespace Evvitor.Agent.State
             set
             {
                 this.percentageValue = value;
-                // Inactive channels keep Nieznany; only active ones derive state from the
+                // Inactive channels keep Wyłączony; only active ones derive state from the
                 // percentage.
                 if (this.IsActive)
                 {
-                    // Bounds are inclusive: 0 or below gives Zapalony, 100 or above Zgaszony, e.g.
-                    // 50 gives Stałe.
+                    // Bounds are inclusive: 0 or below gives Zamknięty, 100 or above Otwarty, e.g.
+                    // 50 gives Normalny.
                     if (this.percentageValue <= 0)
                     {
                         AktualnyStan = StanMałżyProtokół.Zamknięty;

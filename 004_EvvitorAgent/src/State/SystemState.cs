@@ -10,6 +10,7 @@ using System.Linq;
 using static Evvitor.Agent.State.SystemState;
 using Zdarzenie = Evvitor.Model.Zdarzenie;
 using OdczytSterownika = Evvitor.Model.OdczytSterownika;
+using UstawieniaAgenta = Evvitor.Model.UstawieniaAgenta;
 
 namespace Evvitor.Agent.State
 {
@@ -242,7 +243,7 @@ namespace Evvitor.Agent.State
 
 		/// <summary>
 		/// Queues an event when a channel's state differs from the snapshot and the new state is
-		/// WymuszonyProces (opening) or RęczneZamknięcie (closing). Other states produce no event.
+		/// Otwarty (opening) or Zamknięty (closing). Other states produce no event.
 		/// </summary>
 		internal void ProcessStateChange(OdczytSterownika odczyt)
 		{
@@ -253,7 +254,7 @@ namespace Evvitor.Agent.State
 			{
 				//Zdarzenia otwarcia/zamknięcia małży.
 				var aktualnyDos = this.agent.SystemState.stanyMałż[i].AktualnyStan;
-				// True only for WymuszonyProces; this picks the "Otwarcie" text, and every other
+				// True only for Otwarty; this picks the "Otwarcie" text, and every other
 				// state gets "Zamknięcie".
 				bool nieObumarły = aktualnyDos == Evvitor.Enums.StanMałży.Otwarty;
 				var poprzedniDos = this.agent.SystemState.poprzedniStanMałż[i].AktualnyStan;

@@ -34,7 +34,7 @@ namespace Evvitor.Agent.Tasks.ApiEnqueueUnsent
             // Null when the factory's static agent was never set.
             if(agent == null)
             {
-                return new TaskResult(success: false, resultCode: ApiEnqueueUnsentResult.AgentIsNull, result);
+                return new TaskResult(result: false, resultCode: ApiEnqueueUnsentResult.AgentIsNull, result);
             }
 
             result.InitialUnsentCount = agent.OdczytyDAL.Odczyty_GetUnsentCount();
@@ -47,7 +47,7 @@ namespace Evvitor.Agent.Tasks.ApiEnqueueUnsent
 
             do
             {
-                unsentBatchDAL = agent.OdczytyDAL.Odczyty_GetUnsent(parameters.BatchSize, aboveId: lastKnownIdFromQueue);
+                unsentBatchDAL = agent.OdczytyDAL.Odczyty_GetUnsent(parameters.BatchSize, lastKnownId: lastKnownIdFromQueue);
                 // While the queue is full, batches are still fetched and the loop only ends once a
                 // fetch returns nothing, so no further readings are enqueued meanwhile.
                 if (!agent.IsOdczytyQueueFull)
@@ -75,7 +75,7 @@ namespace Evvitor.Agent.Tasks.ApiEnqueueUnsent
                 }
             } while (unsentBatchDAL.Length > 0);
             
-            return new TaskResult(success: true, resultCode: 1, result);
+            return new TaskResult(result: true, resultCode: 1, result);
         }
 
         public void OnTaskSuccess(TaskExecutionContext context) { }

@@ -34,7 +34,7 @@ namespace Evvitor.Agent.Tasks.ApiEnqueueUnsentZdarzenia
 
             if(agent == null)
             {
-                return new TaskResult(success: false, resultCode: ApiEnqueueUnsent.ApiEnqueueUnsentResult.AgentIsNull, result);
+                return new TaskResult(result: false, resultCode: ApiEnqueueUnsent.ApiEnqueueUnsentResult.AgentIsNull, result);
             }
 
             result.InitialUnsentCount = agent.AgentDAL.Zdarzenia_GetUnsentCount();
@@ -46,7 +46,7 @@ namespace Evvitor.Agent.Tasks.ApiEnqueueUnsentZdarzenia
 
             do
             {
-                unsentBatch = agent.AgentDAL.Zdarzenia_GetUnsent(parameters.BatchSize, aboveId: lastKnownIdFromQueue);
+                unsentBatch = agent.AgentDAL.Zdarzenia_GetUnsent(parameters.BatchSize, lastKnownId: lastKnownIdFromQueue);
                 if (unsentBatch.Length > 0)
                 {
                     // przypisujemy lastKnownIdFromQueue aby pobrać kolejną paczkę, które jeszcze nie były pobirane w pętli
@@ -63,7 +63,7 @@ namespace Evvitor.Agent.Tasks.ApiEnqueueUnsentZdarzenia
                 }
             } while (unsentBatch.Length > 0);
             
-            return new TaskResult(success: true, resultCode: 1, result);
+            return new TaskResult(result: true, resultCode: 1, result);
         }
 
         public void OnTaskSuccess(TaskExecutionContext context) { }

@@ -42,7 +42,7 @@ namespace Obrovio.CMS.WebApi
             // throw an ArgumentException, so only one message per property can be reported this
             // way.
             var errorList = errors.ToDictionary(e => e.PropertyName, e => e.ErrorMessage);
-            return CreateErrorResponse(statusCode, errorList, WebApiErrorCodes.ValidationError);
+            return CreateErrorResponse(statusCode, errorList, WebApiErrorCodes.validation);
         }
 
         protected IActionResult CreateErrorResponse(HttpStatusCode statusCode)
@@ -64,7 +64,7 @@ namespace Obrovio.CMS.WebApi
 
         protected IActionResult CreateErrorResponse<T>(HttpStatusCode statusCode, T errors, WebApiErrorCodes? errorCode = null)
         {
-            var apiResponse = new CmsApiResponse<T>(false, errors, errorCode);
+            var apiResponse = new CmsApiResponse<T>(false, errors, (int?)errorCode);
             // The error payload goes into the body and also into ErrorDetails.Errors, so clients
             // reading either place see the same errors.
             apiResponse.ErrorDetails.Errors = errors;
