@@ -12,7 +12,7 @@ namespace Evvitor.Agent.Service
     {
         private static void Main(string[] args)
         {
-            _ = EvvitorApplicationContext.Init();
+            EvvitorApplicationContext.Init();
 
             var builder = Host.CreateApplicationBuilder(args);
             _ = builder.Services.AddWindowsService(options =>
