@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using Microsoft.AspNetCore.Mvc;
-using Evvitor.Common;
 using Evvitor.Enums;
 using System.Linq;
 
@@ -45,7 +44,7 @@ namespace Evvitor.Agent.API
 
                 if (!result)
                 {
-                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.UstawieniaPowiadomieńBladSaveToDb);
+                    return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_NotificationSettingsSave);
                 }
 
                 return CreateResponse(HttpStatusCode.OK, result);

@@ -21,7 +21,7 @@ namespace Evvitor.Agent.State
         public StanMałży(byte indexKanalu)
         {
             IndexKanalu = indexKanalu;
-            this.aktualnyStan = StanMałżyProtokół.Nieznany;
+            this.aktualnyStan = StanMałżyProtokół.Wyłączony;
             this.dataZmianyStanu = DateTime.Now;
             this.isChanged = false;
         }
@@ -45,15 +45,15 @@ namespace Evvitor.Agent.State
         {
             get
             {
-                return this.aktualnyStan != StanMałżyProtokół.Nieznany;
+                return this.aktualnyStan != StanMałżyProtokół.Wyłączony;
             }
             set
             {
-                // Only a real switch marks a change; activating sets Stałe, deactivating sets
-                // Nieznany.
+                // Only a real switch marks a change; activating sets Normalny, deactivating sets
+                // Wyłączony.
                 if (this.IsActive != value)
                 {
-                    AktualnyStan = value ? StanMałżyProtokół.Stałe : StanMałżyProtokół.Nieznany;
+                    AktualnyStan = value ? StanMałżyProtokół.Normalny : StanMałżyProtokół.Wyłączony;
                     this.isChanged = true;
                 }
             }
@@ -129,23 +129,23 @@ namespace Evvitor.Agent.State
             set
             {
                 this.percentageValue = value;
-                // Inactive channels keep Nieznany; only active ones derive state from the
+                // Inactive channels keep Wyłączony; only active ones derive state from the
                 // percentage.
                 if (this.IsActive)
                 {
-                    // Bounds are inclusive: 0 or below gives Zapalony, 100 or above Zgaszony, e.g.
-                    // 50 gives Stałe.
+                    // Bounds are inclusive: 0 or below gives Zamknięty, 100 or above Otwarty, e.g.
+                    // 50 gives Normalny.
                     if (this.percentageValue <= 0)
                     {
-                        AktualnyStan = StanMałżyProtokół.Zapalony;
+                        AktualnyStan = StanMałżyProtokół.Zamknięty;
                     }
                     else if (this.percentageValue >= 100)
                     {
-                        AktualnyStan = StanMałżyProtokół.Zgaszony;
+                        AktualnyStan = StanMałżyProtokół.Otwarty;
                     }
                     else
                     {
-                        AktualnyStan = StanMałżyProtokół.Stałe;
+                        AktualnyStan = StanMałżyProtokół.Normalny;
                     }
                 }
 
