@@ -67,9 +67,11 @@ namespace Obrovio.Common
 
         #region Methods
 
+        /// <summary>
+        /// Clearing the field ends the run loop at its next check, after the current run.
+        /// </summary>
         public ThreadWorker Abort()
         {
-            thread.Abort();
             thread = null;
 
             return this;

@@ -177,9 +177,9 @@ namespace Obrovio.Common.DAL.Paging
                     logic = filterLogic
                 };
             }
-            // Runs even when the root was kept, so the root is then added into its own filters
-            // list.
-            if (prevfilter != null)
+            // Only a new root takes the old root as its first child; a kept root is not added
+            // into its own filters list.
+            if (prevfilter != null && prevfilter != filter)
             {
                 filter.filters.Add(prevfilter);
             }
