@@ -12,6 +12,8 @@ using System.Collections.Generic;
 
 namespace Evvitor.Agent.API
 {
+    [ApiController]
+    [Route("api/settings/[action]")]
     public class UstawieniaController : EvvitorApiController
     {
         public UstawieniaController() { }
