@@ -282,17 +282,15 @@ public class DashboardController : EvvitorApiController
     {
         try
         {
-            // Only switching off requires service mode. The pump is always toggled rather than
-            // set, so the resulting state depends on the current one and not on the state value
-            // sent.
+            // Only switching off requires service mode. The pump is set to the state sent.
             if (!state && !_agent.ConfigManager.UstawieniaAgenta.TrybSerwisowy)
             {
                 _agent.Logger.Write(LogEventLevel.Warning, "Set pump state. No Service Mode.");
                 return CreateEnumErrorResponse(System.Net.HttpStatusCode.BadRequest, ApiError.Error_NoServiceMode);
             }
-            var result = _agent.Sterownik.Pompa_Toggle();
+            var result = _agent.Sterownik.Pompa_Set(state);
             _agent.Logger.Write(LogEventLevel.Information, $"Set pump state. Result: {result}");
-            // A failed toggle is reported as 400 with PompaControlError, not as a server error.
+            // A failed write is reported as 400 with PompaControlError, not as a server error.
             if (!result) return CreateEnumErrorResponse(System.Net.HttpStatusCode.BadRequest, ApiError.Error_SetPump);
             return CreateResponse(System.Net.HttpStatusCode.OK);
         }
