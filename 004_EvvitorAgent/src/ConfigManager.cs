@@ -872,9 +872,8 @@ namespace Evvitor.Agent
                         int? b = UstawieniaAgenta.PrzepływomierzNumerKanału;
                         if (a != b)
                         {
-                            // Casting a null previous channel to ushort throws. The exception is
-                            // caught and logged, and the type is not set.
-                            Agent.Sterownik.Termometr_SetType((ushort)UstawieniaAgenta.TermometrNumerKanału, (ushort)PoprzednieUstawieniaAgenta.TermometrNumerKanału);
+                            // An unset previous channel goes as null, so no pin is released.
+                            Agent.Sterownik.Termometr_SetType((ushort)UstawieniaAgenta.TermometrNumerKanału, (ushort?)PoprzednieUstawieniaAgenta.TermometrNumerKanału);
                         }
                         else
                         {
@@ -890,7 +889,7 @@ namespace Evvitor.Agent
                         int? b = UstawieniaAgenta.TermometrNumerKanału;
                         if (a != b)
                         {
-                            Agent.Sterownik.Przepływomierz_SetType((ushort)UstawieniaAgenta.PrzepływomierzNumerKanału, (ushort)PoprzednieUstawieniaAgenta.PrzepływomierzNumerKanału);
+                            Agent.Sterownik.Przepływomierz_SetType((ushort)UstawieniaAgenta.PrzepływomierzNumerKanału, (ushort?)PoprzednieUstawieniaAgenta.PrzepływomierzNumerKanału);
                         }
                         else
                         {
