@@ -114,6 +114,7 @@ namespace Evvitor.Agent
 
                 AgentDAL = new AgentDbDAL(this.agentConfig.AgentDbFilePath);
                 OdczytyDAL = new OdczytyDbDAL(this.agentConfig.OdczytyDbFilePath);
+                AuditManager.DbFilePath = Path.Combine(Path.GetDirectoryName(this.agentConfig.AgentDbFilePath), "Evvitor_Audits.db");
 
                 SystemState = new SystemState(this);
 
@@ -122,7 +123,7 @@ namespace Evvitor.Agent
                 Sterownik.OnLogTrace += LogTrace;
 
                 ApiSendQueue = new ApiSendQueueThread(this);
-                CloudClient = new EvvitorCloudClient(this.agentConfig.CloudClientId, this.agentConfig.CloudClientSecret, "https://cloud.example", Logger);
+                CloudClient = new EvvitorCloudClient(this.agentConfig.CloudClientId, this.agentConfig.CloudClientSecret, this.agentConfig.CloudUrl, Logger);
                 temperatura = new Temperatura(this);
                 przeplywomierz = new Przeplywomierz(this);
             }
@@ -190,9 +191,8 @@ namespace Evvitor.Agent
                 .UseKestrel()
                 .UseStartup<API.Startup>()
                 .Build();
-            // Run blocks until the web host shuts down. The startup event below is therefore
-            // enqueued only after the API server stops, not when the agent comes up.
-            apiServer.Run();
+            // Start returns once the web host listens; Stop shuts it down.
+            apiServer.Start();
 
             // Informuję cloud o włączeniu agenta.
             var event1 = new Zdarzenie
@@ -801,6 +801,7 @@ namespace Evvitor.Agent
             (ApiSendQueue as ApiSendQueueThread).Stop();
             (DbSaveQueue as DbSaveQueueThread).Stop();
 
+            apiServer?.StopAsync().GetAwaiter().GetResult();
             apiServer?.Dispose();
             mainThread?.Abort();
         }

@@ -57,9 +57,14 @@ namespace Evvitor.Agent
     {
         Dictionary<short,AuditEventSourceCodes> codes ;
 
+        /// <summary>
+        /// Set by the agent from its settings: Evvitor_Audits.db next to AgentDbFilePath.
+        /// </summary>
+        public static string DbFilePath { get; set; }
+
         public AuditManager(): base()
         {
-            dal = new AuditsDbDAL("C:\\5\\Evvitor_Audits.db");
+            dal = new AuditsDbDAL(DbFilePath);
         }
 
         /// <summary>

@@ -78,6 +78,11 @@ namespace Evvitor.Agent
         /// Nazwa wyświetlana agenta
         /// </summary>
         string AgentDisplayName { get; set; }
+
+        /// <summary>
+        /// Bazowy adres chmury evvitor
+        /// </summary>
+        string CloudUrl { get; set; }
     }
 }
 

@@ -21,6 +21,15 @@ namespace Evvitor.Agent.Service
             agentConfig = new();
             loggerConfig = new();
             sterownikConfig = new();
+
+            // Without the agent key (nothing saved by the configuration program yet) the defaults
+            // are written first.
+            if (Microsoft.Win32.Registry.LocalMachine.OpenSubKey(AgentConfig.AgentRegistryKey) == null)
+            {
+                agentConfig.InitDefaults();
+                loggerConfig.InitDefaults();
+                sterownikConfig.InitDefaults();
+            }
         }
 
         public void Start()

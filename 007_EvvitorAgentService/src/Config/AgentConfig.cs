@@ -51,6 +51,7 @@ namespace Evvitor.Agent.Service.Config
             UnsentEnqueueInterval = 30;
             UnsentEnqueueLength = 100;
             AgentDisplayName = AgentDefaultDisplayName;
+            CloudUrl = EvvitorSystem.CloudUrl;
         }
 
         public string AgentDbFilePath
@@ -145,6 +146,16 @@ namespace Evvitor.Agent.Service.Config
             set
             {
                 agentKey!.SetValue(nameof(AgentDisplayName), value, RegistryValueKind.String);
+                agentKey.Flush();
+            }
+        }
+
+        public string CloudUrl
+        {
+            get => (agentKey!.GetValue(nameof(CloudUrl)) ?? EvvitorSystem.CloudUrl).ToString()!;
+            set
+            {
+                agentKey!.SetValue(nameof(CloudUrl), value, RegistryValueKind.String);
                 agentKey.Flush();
             }
         }
