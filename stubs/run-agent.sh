@@ -32,21 +32,23 @@ for name, text in zip(pairs[::2], pairs[1::2]):
 ET.ElementTree(root).write(path, encoding="unicode")
 EOF
 
+# The three run in sessions of their own, away from the terminal's Ctrl+C, and are stopped here in
+# turn: the service first, the line last.
 pids=()
 stop() { for ((i=${#pids[@]}-1; i>=0; i--)); do kill -TERM "${pids[i]}" 2>/dev/null && wait "${pids[i]}" 2>/dev/null || true; done; }
 trap stop EXIT
 trap 'exit 0' INT TERM
 
 rm -f "$home/tty/ctl" "$home/tty/agent"
-socat pty,raw,echo=0,link="$home/tty/ctl" pty,raw,echo=0,link="$home/tty/agent" &
+setsid socat pty,raw,echo=0,link="$home/tty/ctl" pty,raw,echo=0,link="$home/tty/agent" &
 pids+=($!)
 until [ -e "$home/tty/ctl" ] && [ -e "$home/tty/agent" ]; do sleep 0.1; done
-dotnet "$repo/stubs/Controller/bin/Debug/net10.0/Controller.dll" "$home/tty/ctl" &
+setsid dotnet "$repo/stubs/Controller/bin/Debug/net10.0/Controller.dll" "$home/tty/ctl" &
 pids+=($!)
 sleep 1
 
 echo "Agent service: settings in $MONO_REGISTRY_PATH, data in $home/data, log in $home/log; Ctrl+C stops it"
 # The worker's own 'running at' line every 100 ms is left out of the console.
-Logging__LogLevel__Evvitor=Warning dotnet "$repo/007_EvvitorAgentService/bin/Debug/net10.0/Evvitor.Agent.Service.dll" &
+Logging__LogLevel__Evvitor=Warning setsid dotnet "$repo/007_EvvitorAgentService/bin/Debug/net10.0/Evvitor.Agent.Service.dll" &
 pids+=($!)
 wait "${pids[2]}"
