@@ -7,12 +7,10 @@ using System.Reflection;
 using Obrovio.CMS.DAL;
 using Obrovio.CMS.Http;
 using Obrovio.CMS.Pages;
-using Obrovio.CMS.Files;
 using Obrovio.CMS.Xml;
 
 using Obrovio.Common;
 using Obrovio.Common.DAL;
-using Obrovio.Common.Security.Authentication;
 using Obrovio.Common.Security.Auditing;
 
 

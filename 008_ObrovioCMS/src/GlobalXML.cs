@@ -5,7 +5,6 @@ using Obrovio.Common;
 
 using Obrovio.CMS.Http;
 using Obrovio.CMS.Attachments;
-using Obrovio.CMS.Files;
 using Obrovio.CMS.Pages;
 
 

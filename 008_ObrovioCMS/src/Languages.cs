@@ -5,7 +5,7 @@ using System.Threading;
 
 using Obrovio.CMS.DAL;
 using Obrovio.CMS.Http;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 
 using Obrovio.Common;
 using Obrovio.Common.DAL;

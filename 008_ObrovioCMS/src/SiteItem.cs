@@ -10,7 +10,7 @@ using Obrovio.Common.Security;
 using Obrovio.Common;
 
 using Obrovio.CMS.Pages;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 using Obrovio.CMS.Enums;
 using Obrovio.CMS.Http;
 

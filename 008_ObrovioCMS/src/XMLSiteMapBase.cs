@@ -1,13 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Web;
-using Obrovio.CMS.Common;
-using Obrovio.CMS.Common.Cache;
-using Obrovio.CMS.Common.Data;
-using Obrovio.CMS.Common.Search;
-using Obrovio.CMS.Common.Settings;
-using Obrovio.CMS.Common.Web;
-using Obrovio.CMS.Common.Security;
 using Obrovio.CMS.Pages;
 namespace Obrovio. CMS.SiteMaps.Org
 {

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Obrovio.CMS.Attachments;
 using Obrovio.CMS.Http;
 using Obrovio.CMS.Pages;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 using Obrovio.Common;
 
 namespace Obrovio.CMS.Attachments

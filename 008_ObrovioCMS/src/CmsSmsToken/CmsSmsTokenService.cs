@@ -8,6 +8,7 @@ using Obrovio.Common.Security.Auditing;
 using Obrovio.Common.Settings;
 using Obrovio.CMS.CmsSmsToken.DAL;
 using Obrovio.CMS.WebApi;
+using RandomNumberGenerator = System.Security.Cryptography.RandomNumberGenerator;
 
 namespace Obrovio.CMS.CmsSmsToken
 {

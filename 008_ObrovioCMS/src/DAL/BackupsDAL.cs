@@ -3,7 +3,6 @@ using System.Data;
 using Microsoft.Data.SqlClient;
 
 using Obrovio.Common.DAL;
-using Obrovio.Common.DAL.SqlServer;
 using Obrovio.CMS;
 
 namespace Obrovio.CMS.DAL {

@@ -10,10 +10,8 @@ using Microsoft.Data.SqlClient;
 
 using Obrovio.CMS.Attachments;
 using Obrovio.CMS.Enums;
-using Obrovio.CMS.Messaging;
 using Obrovio.CMS.Pages.TreeItems;
 using Obrovio.Common.DAL;
-using Obrovio.Common.DAL.DatabaseAccess;
 
 namespace Obrovio.CMS.DAL
 {
@@ -423,6 +421,7 @@ namespace Obrovio.CMS.DAL
 				).FirstOrDefault();
 		}
 
+#if false // repeat of RenamePathResult in CmsDAL.7.cs, whose names the caller uses: out of the build
 		/// <summary>
 		/// The numbers match the return codes of cms.TreeItems_Language_RenamePath and must not be
 		/// renumbered.
@@ -433,6 +432,7 @@ namespace Obrovio.CMS.DAL
 			TreeItemNotFound = 2,
 			ExistingTreeItemFound = 3,
 		}
+#endif
 
 		internal RenamePathResult TreeItems_Language_RenamePath(
 			int userId,
@@ -484,8 +484,8 @@ namespace Obrovio.CMS.DAL
 				returnValue
 			);
 
-			// The return code is cast straight to RenamePathResult, so the procedure's RETURN
-			// values must stay 1, 2 or 3 as in that enum.
+			// The return code is cast straight to RenamePathResult (CmsDAL.7.cs), so the procedure's
+			// RETURN values must be those of that enum.
 			var resultCode = (RenamePathResult)(int)returnValue.Value;
 
 			// A DBNull check is done first so a NULL output leaves the out value null.

@@ -7,12 +7,9 @@ using System.Xml.Linq;
 using Obrovio.CMS.Enums;
 using Obrovio.CMS.PDF;
 using Obrovio.CMS.RecycleBin;
-using Obrovio.CMS.Search;
 using Obrovio.CMS.Security;
 using Obrovio.Common;
 using Obrovio.Common.DAL;
-using Obrovio.Common.DAL.DatabaseAccess;
-using Obrovio.Common.DAL.Messaging;
 using Microsoft.Data.SqlClient;
 
 namespace Obrovio.CMS.DAL

@@ -5,13 +5,8 @@ using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Data.SqlClient;
 using Obrovio.Common.DAL;
-using Obrovio.Common.DAL.DatabaseAccess;
-using Obrovio.CMS.EventLogs;
 using Obrovio.CMS.Http;
 using Obrovio.CMS.Templates;
-using Obrovio.Common.Logging;
-using Obrovio.Common.Extensions;
-using Obrovio.Common.Web;
 
 namespace Obrovio.CMS.DAL
 {

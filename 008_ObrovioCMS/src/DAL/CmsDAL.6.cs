@@ -9,8 +9,6 @@ using Obrovio.CMS.Templates;
 using Obrovio.Common;
 using Obrovio.Common.Communication;
 using Obrovio.Common.DAL;
-using Obrovio.Common.Email;
-using Obrovio.Common.IO;
 using Obrovio.Common.Security;
 using SqlParameter = Microsoft.Data.SqlClient.SqlParameter;
 

@@ -1,9 +1,6 @@
 using Microsoft.Data.SqlClient;
 
 using Obrovio.Common.DAL;
-using Obrovio.Common.DAL.SqlServer;
-using Obrovio.Common.Misc;
-using Obrovio.Common.SEO;
 using Obrovio.Common.Security;
 using Obrovio.Common.Communication;
 

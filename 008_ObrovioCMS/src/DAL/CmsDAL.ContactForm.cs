@@ -1,4 +1,3 @@
-using Obrovio.CMS.Forms;
 using Obrovio.Common.DAL;
 
 namespace Obrovio.CMS.DAL

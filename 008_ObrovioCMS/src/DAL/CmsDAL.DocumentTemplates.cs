@@ -1,5 +1,4 @@
 using System;
-using Obrovio.CMS.DocumentTemplates;
 using Obrovio.Common.DAL;
 using Microsoft.Data.SqlClient;
 

@@ -1,6 +1,5 @@
 using System.Threading;
 using Microsoft.Data.SqlClient;
-using Obrovio.CMS.Locks;
 using Obrovio.Common.DAL;
 
 namespace Obrovio.CMS.DAL

@@ -1,8 +1,6 @@
 using System;
 using System.Transactions;
 using Obrovio.Common.DAL;
-using Obrovio.CMS.Locks;
-using Obrovio.CMS.Sites;
 
 namespace Obrovio.CMS.DAL
 {

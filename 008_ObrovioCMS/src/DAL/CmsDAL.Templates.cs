@@ -1,4 +1,3 @@
-using Obrovio.CMS.Controls;
 using Obrovio.Common.DAL;
 using Obrovio.CMS.Templates;
 using Microsoft.Data.SqlClient;

@@ -1,4 +1,3 @@
-using Obrovio.CMS.Updating;
 using Obrovio.Common.DAL;
 using Microsoft.Data.SqlClient;
 

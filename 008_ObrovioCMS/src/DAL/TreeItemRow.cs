@@ -7,7 +7,6 @@ using Obrovio.Common;
 using Obrovio.CMS;
 using Obrovio.CMS.Pages;
 using Obrovio.CMS.Pages.TreeItems;
-using Obrovio.CMS.Pages.ComponentSettings;
 
 namespace Obrovio.CMS.DAL
 {

@@ -4,7 +4,6 @@ using Obrovio.CMS;
 using Obrovio.CMS.Pages;
 using Obrovio.CMS.Pages.TreeItems;
 using Obrovio.CMS.Enums;
-using Obrovio.CMS.Pages.ComponentSettings;
 
 namespace Obrovio.CMS.DAL
 {

@@ -4,7 +4,6 @@ using Microsoft.Data.SqlClient;
 using System.Linq;
 using Obrovio.CMS.eCommerce;
 using Obrovio.Common.DAL;
-using Obrovio.Common.DAL.DatabaseAccess;
 using static System.Convert;
 
 namespace Obrovio.CMS.DAL

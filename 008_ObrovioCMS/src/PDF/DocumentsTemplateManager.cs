@@ -7,7 +7,7 @@ using Obrovio.Common.Security;
 using Obrovio.Common.Security.Auditing;
 using Obrovio.Common.Security.ACLs;
 using Obrovio.CMS.DAL;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 
 namespace Obrovio.CMS.PDF
 {

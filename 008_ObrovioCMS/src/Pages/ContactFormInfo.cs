@@ -1,7 +1,6 @@
 using System;
 using Obrovio.Common;
 using Obrovio.Common.DAL;
-using Obrovio.Common.Helpers;
 using Obrovio.CMS.DAL;
 using Obrovio.CMS.Http;
 using Obrovio.CMS.Resources;

@@ -1,5 +1,5 @@
 using System;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 using Obrovio.Common;
 using Obrovio.Common.DAL;
 using Obrovio.Common.Security;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Specialized;
 
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 
 namespace Obrovio.CMS.Security
 {

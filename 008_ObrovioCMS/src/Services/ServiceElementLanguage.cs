@@ -1,4 +1,3 @@
-using Obrovio.CMS.Settings.Configuration;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Obrovio.CMS.Pages;
-using Obrovio.CMS.ProjectSpecific;
 using Obrovio.CMS.Xml;
 using Obrovio.Common;
 using Obrovio.Common.Security;

@@ -14,8 +14,6 @@ using System.Xml;
 using Obrovio.CMS.Pages;
 
 using Obrovio.CMS.Pages.TreeItems;
-using Obrovio.CMS.TreeDirectory;
-using Obrovio.CMS.Permissions;
 using Obrovio.CMS.Http;
 using Obrovio.CMS.Enums;
 

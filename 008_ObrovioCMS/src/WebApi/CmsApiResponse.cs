@@ -39,7 +39,7 @@ namespace Obrovio.CMS.WebApi
         /// Always builds a failure envelope; errorCode, when given, takes precedence over the HTTP
         /// status, so (404, null) gives ErrorCode 404.
         /// </summary>
-        public CmsApiResponse(HttpStatusCode statusCode, int? errorCode, string messageTitle, T message, Guid? entryId)
+        public CmsApiResponse(HttpStatusCode statusCode, int? errorCode, string messageTitle, T message, Guid? entryId = null)
         {
             Succeeded = false;
             ErrorDetails = new ErrorResponseDetails<T>();

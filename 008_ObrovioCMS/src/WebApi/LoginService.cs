@@ -17,8 +17,10 @@ using Obrovio.Common.Security.OAuth;
 using Obrovio.Common.Security.UsersAccountsAuthorities;
 using Obrovio.Common.WebApi.Model;
 using Obrovio.CMS.Http;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 using Obrovio.CMS.WebApi.Model;
+using HttpMethod = System.Net.Http.HttpMethod;
+using RandomNumberGenerator = System.Security.Cryptography.RandomNumberGenerator;
 
 namespace Obrovio.CMS.WebApi
 {
@@ -437,13 +439,13 @@ namespace Obrovio.CMS.WebApi
             UsersExternalAuthenticationClients client = GetExternalAuthenticationClient(model.client_id, model.redirect_url);
             if (client == null || !client.AllowGrantType_AuthorizationCode)
             {
-                return new CmsApiResponse<string>(success: false, data: null, errorCode: (int)CmsApiErrorCode.ClientIdInvalid);
+                return new CmsApiResponse<string>(isSuccess: false, returnObject: null, errorCode: (int)CmsApiErrorCode.ClientIdInvalid);
             }
             else if (SaveApiAuthCode(code, client))
             {
-                return new CmsApiResponse<string>(success: true, data: code);
+                return new CmsApiResponse<string>(isSuccess: true, returnObject: code);
             }
-            return new CmsApiResponse<string>(success: false, data: null, errorCode: (int)CmsApiErrorCode.AuthCodeCouldNotBeSaved);
+            return new CmsApiResponse<string>(isSuccess: false, returnObject: null, errorCode: (int)CmsApiErrorCode.AuthCodeCouldNotBeSaved);
         }
         private UsersExternalAuthenticationClients GetExternalAuthenticationClient(string clientId, string redirectUri)
         {

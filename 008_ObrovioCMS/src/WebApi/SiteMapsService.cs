@@ -4,7 +4,6 @@ using Obrovio.CMS.Http;
 using Obrovio.CMS.SiteMaps;
 using Obrovio.CMS.WebApi.Model;
 using Obrovio.Common;
-using Obrovio.Common.Extended.Language;
 using Obrovio.Common.Security;
 
 namespace Obrovio.CMS.WebApi

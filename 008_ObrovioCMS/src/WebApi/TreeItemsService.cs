@@ -4,21 +4,11 @@ using System.Linq;
 using Obrovio.CMS.Enums;
 using Obrovio.CMS.Http;
 using Obrovio.CMS.Pages;
-using Obrovio.CMS.Pages.Extensions;
-using Obrovio.CMS.Pages.Web.Site.Data;
 using Obrovio.CMS.Templates;
 using Obrovio.CMS.WebApi.Model;
 using Obrovio.Common;
-using Obrovio.Common.Caching;
-using Obrovio.Common.Data;
-using Obrovio.Common.Generics;
 using Obrovio.Common.Security;
-using Obrovio.Common.WebApi.Exceptions;
-using Obrovio.Common.WebApi.Http;
 using Obrovio.Common.WebApi.Model;
-using Obrovio.Common.WebApi.Security;
-using Obrovio.Extensions;
-using static Obrovio.CMS.Pages.Web.Site.UrlAlias;
 
 namespace Obrovio.CMS.WebApi
 {

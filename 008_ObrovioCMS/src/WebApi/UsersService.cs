@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using Obrovio.CMS.Compatibility;
 using Obrovio.CMS.Enums;
 using Obrovio.CMS.WebApi.Model;
 using Obrovio.Common;
-using Obrovio.Common.Caching;
 using Obrovio.Common.Enums;
 using Obrovio.Common.Security;
 using Obrovio.Common.Security.UsersAccountsAuthorities;

@@ -7,7 +7,7 @@ using Obrovio.Common;
 using Obrovio.Common.DAL;
 using Obrovio.CMS.DAL;
 using Obrovio.CMS.eCommerce;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 
 namespace Obrovio.CMS.eCommerce
 {

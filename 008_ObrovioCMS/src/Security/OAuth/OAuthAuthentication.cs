@@ -8,12 +8,11 @@ using Obrovio.Common;
 using Obrovio.Common.Enums;
 using Obrovio.Common.Security;
 using Obrovio.Common.Security.Auditing;
-using Obrovio.Common.Security.LoginData;
 using Obrovio.Common.Security.OAuth;
 using Obrovio.Common.Security.UsersAccountsAuthorities;
 
 using Obrovio.CMS.Http;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 using Obrovio.Common.DAL;
 
 namespace Obrovio.CMS.Security.OAuth

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 
 using Obrovio.CMS.Http;
-using Obrovio.CMS.Settings.Configuration;
+using static Obrovio.CMS.Settings.Configuration;
 using Obrovio.Common;
 using Obrovio.Common.Security.OAuth;
 using System.Security.Cryptography;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Obrovio.CMS.WebApi.Http;
 
 namespace Obrovio.CMS.WebApi.Model
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Obrovio.CMS.ScheduledTasks.Base;
-using Obrovio.Common.Scheduling;
 
 namespace Obrovio.CMS.WebApi.Model
 {

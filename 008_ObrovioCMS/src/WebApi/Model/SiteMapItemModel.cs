@@ -1,5 +1,3 @@
-using Obrovio.Common.Scheduling;
-using Obrovio.CMS.ScheduledTasks.Base;
 using Obrovio.CMS.Pages;
 
 namespace Obrovio.CMS.WebApi.Model
