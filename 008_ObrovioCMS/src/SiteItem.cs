@@ -174,8 +174,8 @@ namespace Obrovio.CMS
 		{
 			if (this.IsDefaultSite)
 			{
-				this.Bindings.Add(new SiteBindingItem(this.SiteId, 0, AppSettings.WebPath, true, true, RedirectMode.None, String.Empty, RedirectType.Relative, false));
-				this.Bindings.Add(new SiteBindingItem(this.SiteId, 1, "*", true, false, RedirectMode.Redirect, String.Empty, RedirectType.Relative, false));
+				this.Bindings.Add(new SiteBindingItem(this.SiteId, 0, AppSettings.WebPath, true, true, RedirectMode.Disabled, String.Empty, RedirectType.Redirect, false));
+				this.Bindings.Add(new SiteBindingItem(this.SiteId, 1, "*", true, false, RedirectMode.RedirectToDefault, String.Empty, RedirectType.Redirect, false));
 
 				TreeItem hip = Singleton<PagesManager>.Instance.MatchByPathInternal(AppSettings.PageDefault, httpContext);
 				if (hip != null) this.homePage = hip.TreeItemId;
@@ -215,7 +215,7 @@ namespace Obrovio.CMS
 		{
 			ACLEntry ae;
 
-			if (this.SiteId != null && ApplicationContext.Current.ACLManager.GetACLEntry(ACLObjectType.Site, (int)this.SiteId, ApplicationContext.Current.MembershipProvider.ApplicationID, roles, out ae))
+			if (this.SiteId != null && ApplicationContext.Current.ACLManager.GetACLEntry((byte)Security.CmsObjectType.Site, (int)this.SiteId, (byte)ApplicationContext.Current.MembershipProvider.ApplicationID, roles, out ae))
 				return ae;
 			else
 				return null;

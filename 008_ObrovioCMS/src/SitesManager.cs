@@ -297,7 +297,7 @@ namespace Obrovio.CMS
             else
                 roleIDs = new int[1]; // 0=Guest
 
-            if (ApplicationContext.Current.ACLManager.GetACLEntry((byte)SecureItemTypeIds.Sites, 0, (byte)ApplicationContext.Current.MembershipProvider.ApplicationID, roleIDs, out aclEntry))
+            if (ApplicationContext.Current.ACLManager.GetACLEntry((byte)Security.CmsObjectType.Site, 0, (byte)ApplicationContext.Current.MembershipProvider.ApplicationID, roleIDs, out aclEntry))
                 return aclEntry;
             else
                 return ACLEntry.Default;

@@ -228,10 +228,9 @@ namespace Obrovio.CMS.DAL
 					var metaIdMap = Sites_DecodeIds(XElement.Parse(outputMetaIds.Value.ToString()));
 					foreach (var smi in si.Metas)
 					{
-						// Metas are matched by LanguageId rather than by id, so at most one meta
-						// per language maps back; a language missing from the map sets MetaId to
-						// 0.
-						var tmp = metaIdMap.FirstOrDefault(x => x.Key == smi.LanguageId);
+						// Lookup is by the meta's current MetaId, the key sent in, as for the
+						// bindings; an id missing from the map sets MetaId to 0.
+						var tmp = metaIdMap.FirstOrDefault(x => x.Key == smi.MetaId);
 						smi.MetaId = tmp.Value;
 						smi.SiteId = si.SiteId; /* fix for creating of new site */
 					}

@@ -220,11 +220,11 @@ namespace Obrovio.CMS.DAL
 
             // XElement serializes a bool attribute as "true"/"false", which differs from the "1"
             // that the reader compares against.
-            var xLanguages = new XElement("Languages", languages.Select(lng => new XElement("language", new XAttribute("LNG_LanguageId", lng.Id))));
+            var xLanguages = new XElement("Languages", languages.Select(lng => new XElement("language", new XAttribute("LNG_LanguageId", lng.LanguageId))));
 
             var xFolders = new XElement("Folders", folderAvailability.Select(ta => new XElement("folder",
-                                                        new XAttribute(TIT_TreeItemId, ta.FolderId),
-                                                        new XAttribute(TPA_IncludeSubItems, ta.IncludeSubItems))));
+                                                        new XAttribute(TIT_TreeItemId, ta.TreeItemId),
+                                                        new XAttribute(TPA_IncludeSubItems, ta.IncludeSubFolders))));
 
             ExecuteStoredProcedure<int>("cms.Templates_Availability_Save",
                 (TPA_TemplateAvailabilityId) => { },

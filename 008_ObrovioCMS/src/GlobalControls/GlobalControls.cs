@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Obrovio.CMS.DAL;
 using Obrovio.CMS.Enums;
+using Obrovio.CMS.Templates;
 using Obrovio.Common;
 using Obrovio.Common.DAL;
 using Obrovio.Common.Security;
@@ -229,9 +230,9 @@ namespace Obrovio.CMS.GlobalControls
                 roleIds = new int[1] { 0 };
 
             ACLEntry aclEntry;
-            if (ApplicationContext.Current.ACLManager.GetACLEntry(ACLObjectType.GlobalVariable, globalControl.Id.Value, ApplicationContext.Current.MembershipProvider.ApplicationID, roleIds, out aclEntry))
+            if (ApplicationContext.Current.ACLManager.GetACLEntry((byte)Security.CmsObjectType.GlobalVariables, globalControl.Id.Value, (byte)ApplicationContext.Current.MembershipProvider.ApplicationID, roleIds, out aclEntry))
             {
-                return aclEntry.CanAccess.Value;
+                return (bool)aclEntry.CanAccess;
             }
 
             // Null or non-positive parent ids end the walk, as does a parent missing from the
@@ -306,7 +307,7 @@ namespace Obrovio.CMS.GlobalControls
                 if (this.controls.ContainsKey(name) == false)
                 {
                     // The control is only cached here; it reaches the database on the next Update.
-                    GlobalControl ctrl = new GlobalControl(null, name, 0, false, ControlType.TextInput, string.Empty, true, null, DateTime.Now, DateTime.Now, new Dictionary<int, GlobalControlValue>(), new GlobalControlDescriptions());
+                    GlobalControl ctrl = new GlobalControl(null, name, 0, false, ControlType.Text, string.Empty, true, null, DateTime.Now, DateTime.Now, new Dictionary<int, GlobalControlValue>(), new GlobalControlDescriptions());
                     foreach (Language lng in Singleton<Languages>.Instance.LanguageItems)
                         ctrl.LanguageValues.Add(lng.LanguageId, new GlobalControlValue(name, lng.LanguageId, string.Empty, null, null, null, string.Empty));
                     foreach (Int32 alngId in Singleton<AdminLanguages>.Instance.Languages.Select(l => l.LanguageId))
@@ -362,7 +363,7 @@ namespace Obrovio.CMS.GlobalControls
                 roleIds = new int[1];
 
             // Object id 0 holds the ACL entry that applies to global controls in general.
-            if (ApplicationContext.Current.ACLManager.GetACLEntry(ACLObjectType.GlobalVariable, 0, ApplicationContext.Current.MembershipProvider.ApplicationID, roleIds, out retVal))
+            if (ApplicationContext.Current.ACLManager.GetACLEntry((byte)Security.CmsObjectType.GlobalVariables, 0, (byte)ApplicationContext.Current.MembershipProvider.ApplicationID, roleIds, out retVal))
                 return retVal;
             return ACLEntry.Default;
         }

@@ -122,7 +122,7 @@ namespace Obrovio.CMS.PDF
 		/// </summary>
 		public ACLEntry GetDefaultACLEntry(MembershipUser mu)
 		{
-			return ApplicationContext.Current.ACLManager.GetACLEntry(AclObjectType.Definition, 0,
+			return ApplicationContext.Current.ACLManager.GetACLEntry((byte)Security.CmsObjectType.DocumentTemplate, 0,
 													(Byte)ApplicationContext.Current.MembershipProvider.ApplicationID,
 													(mu is null) ? new[] { 0 } : mu.RoleIDs,out ACLEntry aclEntry)
 													? aclEntry
@@ -289,7 +289,7 @@ namespace Obrovio.CMS.PDF
 				{
 					try
 					{
-						String _ipAddress = ApplicationContext.Current.CurrentUser.ClientIpv4;
+						int _ipAddress = ApplicationContext.Current.CurrentUser.ClientIpv4;
 
 						success = false;
 						if (UniformDatabaseAccess<CmsDAL>.Instance.TemplateDefinition_Delete(tplDefinition.DefinitionId.Value, userContext.UserId, userContext.UserName, _ipAddress, false, null))

@@ -153,7 +153,7 @@ public class TemplateDefinition : INotifyPropertyChanging, INotifyPropertyChange
 		/// </summary>
 		public ACLEntry GetACLEntry(MembershipUser mu)
 		{
-			if (DefinitionId != null && ApplicationContext.Current.ACLManager.GetACLEntry(AclObjectType.Definition, DefinitionId.Value,
+			if (DefinitionId != null && ApplicationContext.Current.ACLManager.GetACLEntry((byte)Security.CmsObjectType.DocumentTemplate, DefinitionId.Value,
 													(Byte)ApplicationContext.Current.MembershipProvider.ApplicationID,
 													(mu == null) ? new [] { 0 } : mu.RoleIDs, out ACLEntry aclEntry))
 				return aclEntry;

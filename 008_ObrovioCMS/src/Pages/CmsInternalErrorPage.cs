@@ -12,7 +12,7 @@ namespace Obrovio.CMS.Pages
     public class CmsInternalErrorPage : HtmlPageBase
     {
         public CmsInternalErrorPage()
-            : base(Resources.CmsInternalError)
+            : base(Properties.Resources.CmsInternalError)
         {
         }
 

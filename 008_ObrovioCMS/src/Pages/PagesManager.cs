@@ -1543,7 +1543,7 @@ namespace Obrovio.CMS.Pages
                     {
                         TemplateDataItem itemDataOriginal = TemplatesDataAccess.Instance.GetControlsValues(TemplateDataSourceKey.CreateDatabase(item.TreeItemId), l.LanguageId, httpContext, false, transaction);
 
-                        var pai = (TreeItems.PathAndMetaInfo)itemDataOriginal;
+                        var pai = (PathAndMetaInfo)itemDataOriginal;
                         pai.Path = PickNewPath(item.Parent, item.GetPath(l.LanguageId), httpContext);
                         pai.Enabled = true;
                         // With workflow enabled and a workflow assigned, copied languages start

@@ -833,7 +833,7 @@ namespace Obrovio.CMS.Pages
         /// </summary>
         private ACLEntry? GetACLEntryInternal(int[]? roles)
         {
-            if (ApplicationContext.Current.ACLManager.GetACLEntry((byte)CmsObjectType.PageTree, TreeItemId, (byte)ApplicationContext.Current.MembershipProvider.ApplicationID, roles, out ACLEntry? ae))
+            if (ApplicationContext.Current.ACLManager.GetACLEntry((byte)CmsObjectType.TreeItem, TreeItemId, (byte)ApplicationContext.Current.MembershipProvider.ApplicationID, roles, out ACLEntry? ae))
                 return ae;
 
             return null;
@@ -1029,12 +1029,12 @@ namespace Obrovio.CMS.Pages
         {
             Exporter xmlExporter = new Exporter();
             xmlExporter.StartDocument();
-            xmlExporter.StartObjectSection(CmsObjectType.PageTree);
+            xmlExporter.StartObjectSection(CmsObjectType.TreeItem);
             xmlExporter.WriteStartElement("PageItem");
             xmlExporter.WriteAttribute("Id", TreeItemId);
             xmlExporter.WriteAttribute("RequireSSL", IsRequireSSL);
             xmlExporter.WriteAttribute("DateModified", DateModified);
-            ACL? acl = ApplicationContext.Current.ACLManager[(byte)CmsObjectType.PageTree, TreeItemId];
+            ACL? acl = ApplicationContext.Current.ACLManager[(byte)CmsObjectType.TreeItem, TreeItemId];
             if (acl != null)
                 (acl as ICmsXmlSerializable).WriteXml(xmlExporter);
             #region PathsAndMeta

@@ -224,7 +224,7 @@ namespace Obrovio.CMS.SiteMaps {
 			ACLEntry ace;
 			// An anonymous user is checked as role id 0. When no entry matches the roles, the
 			// manager's default entry applies.
-			if(ApplicationContext.Current.ACLManager.GetACLEntry(TableType.SiteMapToRole, this.SiteMapId, ApplicationContext.Current.MembershipProvider.ApplicationID, (mu == null) ? new int[] { 0 } : mu.RoleIDs, out ace))
+			if(ApplicationContext.Current.ACLManager.GetACLEntry((byte)Security.CmsObjectType.SiteMap, this.SiteMapId, (byte)ApplicationContext.Current.MembershipProvider.ApplicationID, (mu == null) ? new int[] { 0 } : mu.RoleIDs, out ace))
 				return ace;
 			else
 				return SiteMapsManager.Instance.GetDefaultACLEntry(mu);

@@ -306,7 +306,7 @@ namespace Obrovio.CMS.SiteMaps
             bool hasBeenInserted = false;
             int? siteMapParentHistoryId = null;
 
-            var result = new SiteMapSaveResult(string.Empty, SiteMapSaveStatus.Failure, sm.SiteMapId, sm.SiteMapHistoryId, sm.PublishedSiteMapHistoryId);
+            var result = new SiteMapSaveResult(string.Empty, SiteMapSaveStatus.WasNotSaving, sm.SiteMapId, sm.SiteMapHistoryId, sm.PublishedSiteMapHistoryId);
             if (sm.SiteMapId != 0)
             {
                 siteMapId = sm.SiteMapId;
@@ -446,7 +446,7 @@ namespace Obrovio.CMS.SiteMaps
             if (siteMapId.HasValue)
                 sm = sitemaps.FirstOrDefault(s => s.SiteMapId == siteMapId);
 
-            SiteMapSaveResult result = sm != null ? new SiteMapSaveResult(string.Empty, SiteMapSaveStatus.Failure, sm.SiteMapId, sm.SiteMapHistoryId, sm.PublishedSiteMapHistoryId) : new SiteMapSaveResult(string.Empty, SiteMapSaveStatus.Failure, 0, 0, 0);
+            SiteMapSaveResult result = sm != null ? new SiteMapSaveResult(string.Empty, SiteMapSaveStatus.WasNotSaving, sm.SiteMapId, sm.SiteMapHistoryId, sm.PublishedSiteMapHistoryId) : new SiteMapSaveResult(string.Empty, SiteMapSaveStatus.WasNotSaving, 0, 0, 0);
             if (((siteMapId.HasValue && sm != null && ((bool)sm.GetACLEntry(userContext).CanWrite))) ||
                 (!siteMapId.HasValue && sm != null && (bool)sm.GetACLEntry(userContext).CanCreateSubObjectes))
                 try

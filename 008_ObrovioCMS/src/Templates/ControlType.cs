@@ -6,7 +6,11 @@ namespace Obrovio.CMS.Templates
     public enum ControlType : byte
 	{
 		/// <summary>
-		/// Numbering starts at 2, and the Literal to Link values match the obsolete
+		/// No control: what the API reports for a container.
+		/// </summary>
+		None = 0,
+		/// <summary>
+		/// The controls start at 2, and the Literal to Link values match the obsolete
 		/// TemplateControlType.
 		/// </summary>
 		Literal = 2,

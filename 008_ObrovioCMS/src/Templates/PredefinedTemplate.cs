@@ -34,7 +34,7 @@ namespace Obrovio.CMS.Templates
                 {
                     // The description comes from a resource named after the template, falling back
                     // to the template name when the resource is missing or empty.
-                    string desc = Resources.ResourceManager.GetString("TPL_Predefined_" + name);
+                    string desc = Properties.Resources.ResourceManager.GetString("TPL_Predefined_" + name);
                     if (string.IsNullOrEmpty(desc))
                         desc = name;
                     descriptions.Add(lang.LanguageId, new LangDescription(lang.LanguageId, desc, string.Empty));

@@ -76,7 +76,7 @@ namespace Obrovio.CMS.Templates
 						// The cast throws if CanAccess is null.
 						return (bool)treeItemAclEntry.CanAccess;
 					case Enums.TemplateControlAvailability.UseTemplateAcl:
-						if (GetACLEntry((byte)ApplicationSpecific.ACLObjectType.TemplateControl, templateControl.ControlId.Value, out ACLEntry templateAcl))
+						if (GetACLEntry((byte)Security.CmsObjectType.TemplateControl, templateControl.ControlId.Value, out ACLEntry templateAcl))
 							return (bool)templateAcl.CanAccess;
 						break;
 				}
@@ -105,7 +105,7 @@ namespace Obrovio.CMS.Templates
 				case Enums.TemplateControlAvailability.UseTreeItemAcl:
 					return (bool)treeItemAclEntry.CanAccess;
 				case Enums.TemplateControlAvailability.UseTemplateAcl:
-					if (GetACLEntry((byte)ApplicationSpecific.ACLObjectType.Template, TemplateDefinition.TemplateId.Value, out ACLEntry templateAcl))
+					if (GetACLEntry((byte)Security.CmsObjectType.Template, TemplateDefinition.TemplateId.Value, out ACLEntry templateAcl))
 						return (bool)templateAcl.CanAccess;
 					break;
 

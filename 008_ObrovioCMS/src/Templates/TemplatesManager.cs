@@ -469,7 +469,7 @@ namespace Obrovio.CMS.Templates
                                        false,
                                        controlType2,
                                        String.Empty,
-                                       MetaBinding.Meta1,
+                                       MetaBinding.Meta,
                                        null, 
                                        new TemplateControlDescription[] {
                                            new TemplateControlDescription(1, controlName, String.Empty),
@@ -502,7 +502,7 @@ namespace Obrovio.CMS.Templates
                 Template tpl = new Template(name,
                                             null,
                                             dynamicUrl,
-                                            BackendControlType.MVC,FrontendType.MVC,
+                                            BackendControlType.ExternalFile,FrontendType.ExternalFile,
                                             String.Empty,
                                             defaultPageUrl,
                                             String.Empty,

@@ -222,7 +222,7 @@ namespace Obrovio.CMS.WebApi
                 }
                 return new AuthenticationResultResponse(AuthenticationResult.AdditionalDeviceAuthorizationRequired);//Invalid authorization code.
             }
-            short tokenId = ApplicationContext.Current.MembershipProvider.CreateLoginToken(userId, context.RemoteIpAddress);
+            short? tokenId = ApplicationContext.Current.MembershipProvider.CreateLoginToken(userId, context.RemoteIpAddress);
             ApplicationContext.Current.MembershipProvider.SendToken(tokenId, user, true);
             UserProfile profile = new UserProfile(user);
             string phone = new String(profile.Phone.Where(Char.IsDigit).ToArray());
@@ -254,15 +254,15 @@ namespace Obrovio.CMS.WebApi
 
             MembershipDALBase dal = UniformDatabaseAccess<MembershipDALBase>.Instance;
             if (!dal.CreateRefreshToken(userId: userId,
-                                        currentApplicationId: null,
+                                        statisticsUserId: null,
                                         deviceId: deviceId,
                                         refreshTokenHash: tokenCreation.RefreshToken.GetBase64Hash(),
                                         refreshTokenExpirationDate: tokenCreation.RefreshToken.ExpirationDate,
                                         accessTokenHash: tokenCreation.AccessToken.GetBase64Hash(),
                                         accessTokenExpirationDate: tokenCreation.AccessToken.ExpirationDate,
-                                        UsersExternalAuthenticationClientId: client?.UsersExternalAuthenticationClientId,
+                                        clientId: client?.UsersExternalAuthenticationClientId,
                                         authCode: authCode,
-                                        singleDeviceAuthorizationLimit: SecuritySettings.SingleDeviceAuthorizationLimit)
+                                        deleteExistingTokens: SecuritySettings.SingleDeviceAuthorizationLimit)
                 )
             {
                 return new AuthenticationResultResponse(AuthenticationResult.CouldNotStoreToken);

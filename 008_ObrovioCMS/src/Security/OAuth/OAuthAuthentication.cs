@@ -45,7 +45,7 @@ namespace Obrovio.CMS.Security.OAuth
                 OAuthToken accessToken = OAuthToken.GetFromEncryptedBase64(credentials);
 
                 bool tokenIsDeleted = false;
-                if (accessToken.TokenType == OAuthTokenType.Access && !accessToken.IsExpired)
+                if (accessToken.TokenType == OAuthTokenType.AccessToken && !accessToken.IsExpired)
                 {
                     if (accessToken.UserId.HasValue)
                     {
