@@ -305,6 +305,73 @@ namespace Obrovio.Common.DAL
 			return new SpReturn(directValue, Convert.ToInt32(spReturnValue.Value));
 		}
 
+		protected delegate void DelegateCommandResult(SqlCommand command, int result);
+
+		protected void ExecuteStoredProcedure(string procedureName, DelegateCommandResult onExecuted, params SqlParameter[] parameters)
+		{
+			ExecuteStoredProcedure(procedureName, null, onExecuted, parameters);
+		}
+
+		/// <summary>
+		/// Runs the procedure with a "@ResultValue" parameter added for its RETURN code, then hands
+		/// onExecuted the command and the number of rows affected.
+		/// </summary>
+		protected void ExecuteStoredProcedure(string procedureName, SqlTransactionContainer transaction, DelegateCommandResult onExecuted, params SqlParameter[] parameters)
+		{
+			var resultValue = new SqlParameter("@ResultValue", SqlDbType.Int) { Direction = ParameterDirection.ReturnValue };
+			ExecuteStoredProcedure(procedureName, transaction, cmd => { int affected = cmd.ExecuteNonQuery(); onExecuted(cmd, affected); return affected; },
+				parameters.Concat(new[] { resultValue }).ToArray());
+		}
+
+		protected T ExecuteStoredProcedure<T>(string procedureName, Action<SqlCommand> onExecuted, params SqlParameter[] parameters)
+		{
+			return ExecuteStoredProcedure<T>(procedureName, null, onExecuted, parameters);
+		}
+
+		/// <summary>
+		/// Runs the procedure, then hands onExecuted the command; returns the number of rows affected.
+		/// </summary>
+		protected T ExecuteStoredProcedure<T>(string procedureName, SqlTransactionContainer transaction, Action<SqlCommand> onExecuted, params SqlParameter[] parameters)
+		{
+			return ExecuteStoredProcedure(procedureName, transaction, cmd => { object affected = cmd.ExecuteNonQuery(); onExecuted(cmd); return (T)affected; }, parameters);
+		}
+
+		protected T ExecuteStoredProcedure<T>(string procedureName, Func<int, T> onExecuted, params SqlParameter[] parameters)
+		{
+			return ExecuteStoredProcedure(procedureName, null, onExecuted, parameters);
+		}
+
+		/// <summary>
+		/// Runs the procedure and returns what onExecuted makes of the number of rows affected.
+		/// </summary>
+		protected T ExecuteStoredProcedure<T>(string procedureName, SqlTransactionContainer transaction, Func<int, T> onExecuted, params SqlParameter[] parameters)
+		{
+			return ExecuteStoredProcedure(procedureName, transaction, cmd => onExecuted(cmd.ExecuteNonQuery()), parameters);
+		}
+
+		protected int ExecuteStoredProcedure(string procedureName, Func<IDataRecord, int> onRecord, params SqlParameter[] parameters)
+		{
+			return ExecuteStoredProcedure(procedureName, null, onRecord, parameters);
+		}
+
+		/// <summary>
+		/// Runs the procedure and returns what onRecord reads from the first row it selects, or 0
+		/// when it selects none. Output parameters are set once this returns.
+		/// </summary>
+		protected int ExecuteStoredProcedure(string procedureName, SqlTransactionContainer transaction, Func<IDataRecord, int> onRecord, params SqlParameter[] parameters)
+		{
+			return ExecuteStoredProcedure(procedureName, transaction, cmd =>
+			{
+				using (SqlDataReader dr = cmd.ExecuteReader())
+					return dr.Read() ? onRecord(dr) : 0;
+			}, parameters);
+		}
+
+		protected DataTable GetDataTable(string command)
+		{
+			return this.GetDataTable(command, null, false);
+		}
+
 		protected DataTable GetDataTable(string command, bool isProcedure, params SqlParameter[] parameters)
 		{
 			return this.GetDataTable(command, null, isProcedure, parameters);

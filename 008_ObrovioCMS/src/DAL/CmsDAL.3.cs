@@ -137,7 +137,7 @@ OUTPUT INSERTED.FBA_Id VALUES (@FBA_ClientIP,@FBA_RawUrl,@FBA_ApplicationId,@FBA
 
             // The OUTPUT INSERTED clause makes the INSERT return the new FBA_Id as a single value,
             // which is converted to int below.
-            object insertedId = ExecuteCommand<object>(sql, cmd => { },
+            object insertedId = ExecuteCommand<object>(sql, cmd => cmd.ExecuteScalar(),
                 new SqlParameter("@FBA_ClientIP", ip),
 #pragma warning disable 618
                 new SqlParameter("@FBA_RawUrl", url.Left(500)),
@@ -168,7 +168,7 @@ OUTPUT INSERTED.FBA_Id VALUES (@FBA_ClientIP,@FBA_RawUrl,@FBA_ApplicationId,@FBA
 
 		internal void DashboardAnnouncements_Save(DashboardAnnouncementRow row)
         {
-            ExecuteCommand<int>("INSERT INTO [cms].[DashboardAnnouncements] ([DSA_UserName],[DSA_Post],[USR_UserId]) VALUES (@DSA_UserName,@DSA_Post,@USR_UserId)", cmd => { },
+            ExecuteCommand<int>("INSERT INTO [cms].[DashboardAnnouncements] ([DSA_UserName],[DSA_Post],[USR_UserId]) VALUES (@DSA_UserName,@DSA_Post,@USR_UserId)", cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@DSA_UserName", row.UserName.Left(120)),
                 new SqlParameter("@DSA_Post", row.Post.Left(1000)),
                 new SqlParameter("@USR_UserId", row.UserId)

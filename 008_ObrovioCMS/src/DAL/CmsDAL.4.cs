@@ -287,7 +287,7 @@ namespace Obrovio.CMS.DAL
 
             // The return value is registered as a parameter so it can be read once the procedure
             // completes.
-            ExecuteStoredProcedure<int>(spDocumentTemplates_Delete, transaction, null,
+            ExecuteStoredProcedure<int>(spDocumentTemplates_Delete, transaction, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@PDT_TemplateId", id),
                 new SqlParameter("@PDT_DeletedUserId", userId),
                 new SqlParameter("@PDT_DeletedLogin", login),
@@ -308,7 +308,7 @@ namespace Obrovio.CMS.DAL
         internal bool TemplateDefinition_Restore(int id)
         {
             SqlParameter retval = CreateReturn(SqlDbType.Int);
-            ExecuteStoredProcedure<int>(spDocumentTemplates_Restore, null,
+            ExecuteStoredProcedure<int>(spDocumentTemplates_Restore, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@PDT_TemplateId", id),
                 retval);
 
@@ -369,7 +369,7 @@ namespace Obrovio.CMS.DAL
             {
                 Direction = ParameterDirection.ReturnValue
             };
-            ExecuteStoredProcedure<int>("cms.Locks_Release", null,
+            ExecuteStoredProcedure<int>("cms.Locks_Release", cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@LCK_LockId", lockId),
                 pReturnValue);
 
@@ -386,7 +386,7 @@ namespace Obrovio.CMS.DAL
                 Direction = ParameterDirection.ReturnValue
             };
 
-            ExecuteStoredProcedure<int>("cms.Locks_Prolongue", null,
+            ExecuteStoredProcedure<int>("cms.Locks_Prolongue", cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@LCK_LockId", lockId),
                 new SqlParameter("@LCK_ValidTo", validTo),
                 pReturnValue);

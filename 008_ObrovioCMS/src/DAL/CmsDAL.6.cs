@@ -74,10 +74,10 @@ namespace Obrovio.CMS.DAL
 			// Live tree items are moved first, then their history rows. The two updates run as
 			// separate commands, so a failure between them leaves the history still on the old
 			// template.
-			ExecuteCommand("UPDATE cms.TreeItems SET TIT_TemplateId = @NewTemplateId WHERE TIT_TemplateId = @OldTemplateId", i => i,
+			ExecuteCommand("UPDATE cms.TreeItems SET TIT_TemplateId = @NewTemplateId WHERE TIT_TemplateId = @OldTemplateId", cmd => cmd.ExecuteNonQuery(),
 				new SqlParameter("@OldTemplateId", oldTemplateId), new SqlParameter("@NewTemplateId", newTemplateId));
 
-			ExecuteCommand("UPDATE cms.TreeItems_History SET TIT_TemplateId = @NewTemplateId WHERE TIT_TemplateId = @OldTemplateId", i => i,
+			ExecuteCommand("UPDATE cms.TreeItems_History SET TIT_TemplateId = @NewTemplateId WHERE TIT_TemplateId = @OldTemplateId", cmd => cmd.ExecuteNonQuery(),
 				new SqlParameter("@OldTemplateId", oldTemplateId), new SqlParameter("@NewTemplateId", newTemplateId));
 		}
 
@@ -187,7 +187,7 @@ namespace Obrovio.CMS.DAL
 		internal int UsersSessions_GetCount()
 		{
 			// COUNT(*) comes back as an int, so a direct unboxing cast is used.
-			return (int)ExecuteCommand<object>("SELECT COUNT(*) FROM [cms].[Users_Sessions];", o => o);
+			return (int)ExecuteCommand<object>("SELECT COUNT(*) FROM [cms].[Users_Sessions];", cmd => cmd.ExecuteScalar());
 		}
 
 		internal List<UserSession> UsersSessions_GetAll()
@@ -231,7 +231,7 @@ namespace Obrovio.CMS.DAL
 		{
 			// sp_addextendedproperty fails if the property already exists on the cms schema, so
 			// call this only after HasMultiLanguageAttachments returns false.
-			ExecuteStoredProcedure("sp_addextendedproperty", r => r,
+			ExecuteStoredProcedure("sp_addextendedproperty", cmd => cmd.ExecuteNonQuery(),
 				new SqlParameter("@name", "HasMultiLanguageAttachments"),
 				new SqlParameter("@value", "True"),
 				new SqlParameter("@level0type", "Schema"),

@@ -205,7 +205,7 @@ namespace Obrovio.CMS.DAL
             // The parameter is InputOutput but given no input value, so the procedure receives
             // NULL and must compute the order itself.
             var orderParam = new SqlParameter("@Order", SqlDbType.Int) { Direction = ParameterDirection.InputOutput };
-            ExecuteStoredProcedure<int>("[cms].[Attachments_AddOrEdit]", transaction, null,
+            ExecuteStoredProcedure<int>("[cms].[Attachments_AddOrEdit]", transaction, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@UserId", userId),
                 new SqlParameter("@AttachmentId", DBNull.Value),
                 new SqlParameter("@TreeItemId", treeItemId != null ? treeItemId.Value : DBNull.Value),
@@ -228,7 +228,7 @@ namespace Obrovio.CMS.DAL
             SqlTransactionContainer transaction = null)
         {
             SqlParameter resultParam = SqlParameterEx.CreateOutput("@Result_NewAttachmentId", SqlDbType.Int);
-            ExecuteStoredProcedure<int>("[cms].[Attachments_AddOrEdit]", transaction, null,
+            ExecuteStoredProcedure<int>("[cms].[Attachments_AddOrEdit]", transaction, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@UserId", userId),
                 new SqlParameter("@AttachmentId", attachmentId),
                 new SqlParameter("@TreeItemId", DBNull.Value),
@@ -251,7 +251,7 @@ namespace Obrovio.CMS.DAL
             int userId, string login, int clientIp, string attachmentLocation,
             DateTime dateDeleted, bool permanent, SqlTransactionContainer transaction = null)
         {
-            ExecuteStoredProcedure<int>("[cms].[Attachments_Remove]", transaction, null,
+            ExecuteStoredProcedure<int>("[cms].[Attachments_Remove]", transaction, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@AttachmentId", attachmentId),
                 new SqlParameter("@UserId", userId),
                 new SqlParameter("@UserLogin", login),
@@ -268,7 +268,7 @@ namespace Obrovio.CMS.DAL
         internal void Attachments_Restore(int attachmentId, int? parentAttachmentId, string name, 
             SqlTransactionContainer transaction = null)
         {
-            ExecuteStoredProcedure<int>("[cms].[Attachments_Restore]", transaction, null,
+            ExecuteStoredProcedure<int>("[cms].[Attachments_Restore]", transaction, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@AttachmentId", attachmentId),
                 new SqlParameter("@ParentAttachmentId", parentAttachmentId != null ? parentAttachmentId.Value : DBNull.Value),
                 new SqlParameter("@Name", name));
@@ -277,7 +277,7 @@ namespace Obrovio.CMS.DAL
         internal void AttachmentGroups_Restore(int groupId,
             SqlTransactionContainer transaction = null)
         {
-            ExecuteStoredProcedure<int>("[cms].[AttachmentGroups_Restore]", transaction, null,
+            ExecuteStoredProcedure<int>("[cms].[AttachmentGroups_Restore]", transaction, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@GroupId", groupId));
         }
 
@@ -303,7 +303,7 @@ namespace Obrovio.CMS.DAL
         /// </summary>
         internal void Attachments_SetLanguageNullForAll(SqlTransactionContainer transaction = null)
         {
-            ExecuteStoredProcedure<int>("[cms].[Attachments_SetLanguageNullForAll]", transaction, null);
+            ExecuteStoredProcedure<int>("[cms].[Attachments_SetLanguageNullForAll]", transaction, cmd => cmd.ExecuteNonQuery());
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace Obrovio.CMS.DAL
         internal void Attachments_Languages_AddOrEdit(int userId, int attachmentId, int languageId, string title,
             SqlTransactionContainer transaction = null)
         {
-            ExecuteStoredProcedure<int>("[cms].[Attachments_Languages_AddOrEdit]", transaction, null,
+            ExecuteStoredProcedure<int>("[cms].[Attachments_Languages_AddOrEdit]", transaction, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@UserId", userId),
                 new SqlParameter("@AttachmentId", attachmentId),
                 new SqlParameter("@LanguageId", languageId),
@@ -326,7 +326,7 @@ namespace Obrovio.CMS.DAL
         internal void AttachmentsContents_AddOrEdit(int attachmentId, byte[] content, 
             SqlTransactionContainer transaction = null)
         {
-            ExecuteStoredProcedure<int>("[cms].[Attachments_Contents_AddOrEdit]", transaction, null,
+            ExecuteStoredProcedure<int>("[cms].[Attachments_Contents_AddOrEdit]", transaction, cmd => cmd.ExecuteNonQuery(),
                 new SqlParameter("@AttachmentId", attachmentId),
                 new SqlParameter("@Content", content));
         }
