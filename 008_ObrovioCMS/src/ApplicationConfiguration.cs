@@ -57,6 +57,16 @@ namespace Obrovio.CMS
 			          	};
 		}
 
+		/// <summary>
+		/// The start a web application calls once with its configuration: sets Current, then
+		/// creates the missing CMS settings in 001's settings store.
+		/// </summary>
+		public static void Init(ConfigurationEventArgs eventArgs)
+		{
+			InitApplicationConfiguration(eventArgs);
+			Settings.Configuration.Init();
+		}
+
 		public static ApplicationConfiguration Current
 		{
 			get { return current; }
