@@ -1,7 +1,5 @@
 using Obrovio.Common.DAL.Paging;
-using Obrovio.Common.DAL.Sorting;
 using Obrovio.Common.Mail;
-using Obrovio.Common.Serialization;
 using System;
 using System.Configuration;
 using Microsoft.Data.SqlClient;
@@ -436,7 +434,7 @@ namespace Obrovio.Common.DAL
 			}
 		}
 
-		protected IEnumerable<RowContainer<T_ColumnMapper>> GetTable<T_ColumnMapper>(string sqlQuery, SqlTransactionContainer transaction, bool isProcedure, params SqlParameter[] parameters)
+		protected IEnumerable<RowContainer<T_ColumnMapper>> GetTable<T_ColumnMapper>(string sqlQuery, SqlTransactionContainer transaction = null, bool isProcedure = false, params SqlParameter[] parameters)
 			where T_ColumnMapper : ColumnMapping, new()
 		{
 			using (var connection = this.GetSqlConnection())
