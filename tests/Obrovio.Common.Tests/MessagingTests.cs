@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
-using Obrovio.CMS.Common.Messaging;
+using Obrovio.Common.Communication.Messaging;
 using Obrovio.Common.Communication.Messaging;
 using Xunit;
 

@@ -65,7 +65,7 @@ namespace Obrovio.Common.Mail
                     // A blank user name falls back to the configured customer. The sender stays
                     // null when the message is not a ObrovioSmsMessage; otherwise the configured
                     // sender is used if the message has none.
-                    var message = new Obrovio.CMS.Common.Messaging.SmsMessage
+                    var message = new Obrovio.Common.Communication.Messaging.SmsMessage
                     {
                         Message = mc.Message.MailBody,
                         To = recipient,
@@ -114,12 +114,12 @@ namespace Obrovio.Common.Mail
             {
                 // Abandons only when every recipient is invalid; an empty recipient list also
                 // counts as all invalid.
-                if (msg.Recipients.TrueForAll(Obrovio.CMS.Common.Messaging.SmsMessage.IsRecipientNumberIncorrect))
+                if (msg.Recipients.TrueForAll(Obrovio.Common.Communication.Messaging.SmsMessage.IsRecipientNumberIncorrect))
                 {
                     return "abandoned due to no recipients having valid phone number";
                 }
 
-                if (Obrovio.CMS.Common.Messaging.SmsMessage.IsMaxLengthExceeded(msg.MailBody))
+                if (Obrovio.Common.Communication.Messaging.SmsMessage.IsMaxLengthExceeded(msg.MailBody))
                 {
                     return "abandoned due to maximum message length exceeded";
                 }

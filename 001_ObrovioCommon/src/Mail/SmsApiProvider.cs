@@ -75,13 +75,13 @@ namespace Obrovio.Common.Mail
                 var smsMessage = mc.Message as SmsMessage;
                 // The length check does not depend on the recipient, so a too long body fails on
                 // the first recipient.
-                if (Obrovio.CMS.Common.Messaging.SmsMessage.IsMaxLengthExceeded(smsMessage.MailBody))
+                if (Obrovio.Common.Communication.Messaging.SmsMessage.IsMaxLengthExceeded(smsMessage.MailBody))
                 {
                     EMailsManager.AddHistory(mc.Message, MessageStatus.Sending, C_MaxLengthExceeded, false);
                     result = false;
                 }
 
-                if (Obrovio.CMS.Common.Messaging.SmsMessage.IsRecipientNumberIncorrect(recipient))
+                if (Obrovio.Common.Communication.Messaging.SmsMessage.IsRecipientNumberIncorrect(recipient))
                 {
                     EMailsManager.AddHistory(mc.Message, MessageStatus.Sending, C_RecipientNumberIncorrect, false);
                     result = false;
@@ -103,12 +103,12 @@ namespace Obrovio.Common.Mail
             {
                 // Abandons only when every recipient is invalid; an empty recipient list also
                 // counts as all invalid.
-                if (msg.Recipients.TrueForAll(Obrovio.CMS.Common.Messaging.SmsMessage.IsRecipientNumberIncorrect))                
+                if (msg.Recipients.TrueForAll(Obrovio.Common.Communication.Messaging.SmsMessage.IsRecipientNumberIncorrect))                
                 {
                     return "abandoned due to no recipients having valid phone number";
                 }
 
-                if (Obrovio.CMS.Common.Messaging.SmsMessage.IsMaxLengthExceeded(msg.MailBody))
+                if (Obrovio.Common.Communication.Messaging.SmsMessage.IsMaxLengthExceeded(msg.MailBody))
                 {
                     return "abandoned due to maximum message length exceeded";
                 }

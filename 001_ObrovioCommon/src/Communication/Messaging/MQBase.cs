@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Runtime.Serialization.Formatters;
-using Obrovio.CMS.Common.Messaging;
+using Obrovio.Common.Communication.Messaging;
 
 namespace Obrovio.Common.Communication.Messaging
 {

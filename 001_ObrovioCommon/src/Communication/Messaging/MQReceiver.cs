@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using Experimental.System.Messaging;
-using Obrovio.CMS.Common.Messaging;
+using Obrovio.Common.Communication.Messaging;
 
 namespace Obrovio.Common.Communication.Messaging
 {
@@ -74,7 +74,7 @@ namespace Obrovio.Common.Communication.Messaging
             try
             {
                 Experimental.System.Messaging.Message nextMessage = msgQueue.EndPeek(e.AsyncResult);
-                var messageObject = e.Message.Body as Obrovio.CMS.Common.Messaging.Message;
+                var messageObject = e.Message.Body as Obrovio.Common.Communication.Messaging.Message;
                 var messageString = e.Message.Body as string;
 
                 // && binds tighter than ||, so a plain string body passes unfiltered; a typed
@@ -111,7 +111,7 @@ namespace Obrovio.Common.Communication.Messaging
             try
             {
                 Experimental.System.Messaging.Message nextMessage = msgQueue.EndReceive(e.AsyncResult);
-                var messageObject = e.Message.Body as Obrovio.CMS.Common.Messaging.Message;
+                var messageObject = e.Message.Body as Obrovio.Common.Communication.Messaging.Message;
                 var messageString = e.Message.Body as string;
 
                 if (messageString != null || messageObject != null

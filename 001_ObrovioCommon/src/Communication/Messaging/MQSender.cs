@@ -1,7 +1,7 @@
 using System;
 using Experimental.System.Messaging;
 using Newtonsoft.Json;
-using Obrovio.CMS.Common.Messaging;
+using Obrovio.Common.Communication.Messaging;
 
 namespace Obrovio.Common.Communication.Messaging
 {
@@ -57,7 +57,7 @@ namespace Obrovio.Common.Communication.Messaging
         /// Overwrites the instance id, message id, machine name and ticks on objectToSend before
         /// serializing, so caller values for these are lost.
         /// </summary>
-        public string Send(Obrovio.CMS.Common.Messaging.Message objectToSend, string label, string corelationId)
+        public string Send(Obrovio.Common.Communication.Messaging.Message objectToSend, string label, string corelationId)
         {
             objectToSend.ThisInstanceId = InstantiationUniqueId;
             objectToSend.ThisMessageId = Guid.NewGuid();
