@@ -19,6 +19,7 @@ namespace Obrovio.Common.Enums
         invalid_token,
         invalid_code,
         unauthorized_client,
-        sms_authorization_required
+        sms_authorization_required,
+        server_error
     }
 }

@@ -82,12 +82,12 @@ namespace Obrovio.CMS.WebApi
 
                 if (SecuritySettings.SmsAuthorizationEnabledInApi)
                 {
-                    return new AuthenticationResultResponse(AuthenticationResult.MfaRequired, null);
+                    return new AuthenticationResultResponse(AuthenticationResult.sms_authorization_required, null);
                 }
                 else
                 {
                     AuthenticationResult validateResult = ValidateUser(model, onlySpecifiedAccountType, out user, out tokenExpirationTime);
-                    return validateResult == AuthenticationResult.Success ? ValidatedGetResponse(model, user.UserId, user.UserName, accountType, ApplicationContext.Current.MembershipProvider.GetUsersExternalAuthenticationClient(model.client_id), tokenExpirationTime) : new AuthenticationResultResponse(validateResult);
+                    return validateResult == AuthenticationResult.ok ? ValidatedGetResponse(model, user.UserId, user.UserName, accountType, ApplicationContext.Current.MembershipProvider.GetUsersExternalAuthenticationClient(model.client_id), tokenExpirationTime) : new AuthenticationResultResponse(validateResult);
                 }
             }
             else if (model.grant_type == C_GrantTypeAuthorizationCode) // Authorization Code.
@@ -126,11 +126,11 @@ namespace Obrovio.CMS.WebApi
                             string username = user.UserName;
                             return ValidatedGetResponse(model, client.UserId.Value, username, DefaultAccountTypeName, client, tokenExpirationTime);
                         }
-                        return new AuthenticationResultResponse(AuthenticationResult.ClientNotAuthorized, null);
+                        return new AuthenticationResultResponse(AuthenticationResult.unauthorized_client, null);
                     }
                 }
             }
-            return new AuthenticationResultResponse(AuthenticationResult.AuthFailed);
+            return new AuthenticationResultResponse(AuthenticationResult.invalid_grant);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Obrovio.CMS.WebApi
         /// <param name="model">Describes the access token request.</param>
         /// <param name="user">If the request is valid, must receive the respective user. Otherwise, returns null.</param>
         /// <param name="onlySpecifiedAccountType">Determines whether or not it should limit the response to the specified account type.</param>
-        /// <returns>The result of the validation which should be <c>AuthenticationResult.Success</c> for a valid login.</returns>
+        /// <returns>The result of the validation which should be <c>AuthenticationResult.ok</c> for a valid login.</returns>
         public Obrovio.Common.Enums.AuthenticationResult ValidateUser(AccessTokenRequestModel model, bool onlySpecifiedAccountType, out MembershipUser user, out DateTime? tokenExpirationTime)
         {
             tokenExpirationTime = default(DateTime?);
@@ -153,7 +153,7 @@ namespace Obrovio.CMS.WebApi
             else
             {
                 validateResult = UsersAccountsAuthentication.Instance.ValidateUser(model.username, model.password, out tokenExpirationTime);
-                if(validateResult == AuthenticationResult.Success)
+                if(validateResult == AuthenticationResult.ok)
                 {
                     user = ApplicationContext.Current.MembershipProvider.GetUser(model.username);
                 }
@@ -195,7 +195,7 @@ namespace Obrovio.CMS.WebApi
             string deviceId = GetDeviceIdHeader();
             if (string.IsNullOrWhiteSpace(deviceId))
             {
-                return new AuthenticationResultResponse(AuthenticationResult.AdditionalDeviceAuthorizationRequired);
+                return new AuthenticationResultResponse(AuthenticationResult.device_authorization_required);
             }
             MembershipUser user = ApplicationContext.Current.MembershipProvider.GetUser(userId);
             if (string.Compare(user.UserName, SecuritySettings.DeviceAuthorizationExcludedUserName, StringComparison.InvariantCultureIgnoreCase) == 0)
@@ -214,13 +214,13 @@ namespace Obrovio.CMS.WebApi
                 short.TryParse(model.authorization_code, out authorizationCode);
                 if (authorizationCode <= 0)
                 {
-                    return new AuthenticationResultResponse(AuthenticationResult.AdditionalDeviceAuthorizationRequired);//Invalid authorization code.
+                    return new AuthenticationResultResponse(AuthenticationResult.device_authorization_required);//Invalid authorization code.
                 }
                 else if (ApplicationContext.Current.MembershipProvider.ValidateLoginToken(user.UserName, authorizationCode, context.RemoteIpAddress))
                 {
                     return null;//Valid authorization code.
                 }
-                return new AuthenticationResultResponse(AuthenticationResult.AdditionalDeviceAuthorizationRequired);//Invalid authorization code.
+                return new AuthenticationResultResponse(AuthenticationResult.device_authorization_required);//Invalid authorization code.
             }
             short? tokenId = ApplicationContext.Current.MembershipProvider.CreateLoginToken(userId, context.RemoteIpAddress);
             ApplicationContext.Current.MembershipProvider.SendToken(tokenId, user, true);
@@ -234,7 +234,7 @@ namespace Obrovio.CMS.WebApi
                 }
                 else phone = "";
             }
-            return new AuthenticationResultResponse(AuthenticationResult.AdditionalDeviceAuthorizationRequired, phone);//Authorization code was sent by SMS.
+            return new AuthenticationResultResponse(AuthenticationResult.device_authorization_required, phone);//Authorization code was sent by SMS.
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace Obrovio.CMS.WebApi
                                         deleteExistingTokens: SecuritySettings.SingleDeviceAuthorizationLimit)
                 )
             {
-                return new AuthenticationResultResponse(AuthenticationResult.CouldNotStoreToken);
+                return new AuthenticationResultResponse(AuthenticationResult.server_error);
             }
             if (!string.IsNullOrWhiteSpace(authCode))
             {
@@ -296,13 +296,13 @@ namespace Obrovio.CMS.WebApi
         /// <returns>Returns an object that can be further processed in any output content type.</returns>
         public AuthenticationResultResponse GetRefreshTokenResponse(RefreshTokenRequestModel model)
         {
-            var response = new AuthenticationResultResponse(AuthenticationResult.AuthTokenExpired);
+            var response = new AuthenticationResultResponse(AuthenticationResult.invalid_token);
             if (model.grant_type == C_GrantTypeRefreshToken)
             {
                 OAuthToken refreshTokenValidation = OAuthToken.GetFromEncryptedBase64(model.refresh_token);
                 if (refreshTokenValidation == null)
                 {
-                    return new AuthenticationResultResponse(AuthenticationResult.AuthTokenInvalid);
+                    return new AuthenticationResultResponse(AuthenticationResult.invalid_token);
                 }
                 else
                 {
@@ -312,7 +312,7 @@ namespace Obrovio.CMS.WebApi
                         string deviceId = GetDeviceIdHeader();
                         if (SecuritySettings.RequiresAdditionalDeviceAuthorization && string.IsNullOrWhiteSpace(deviceId))
                         {
-                            response = new AuthenticationResultResponse(AuthenticationResult.AdditionalDeviceAuthorizationRequired);
+                            response = new AuthenticationResultResponse(AuthenticationResult.device_authorization_required);
                         }
                         else
                         {
@@ -321,7 +321,7 @@ namespace Obrovio.CMS.WebApi
                             int? refreshTokenId = UniformDatabaseAccess<MembershipDALBase>.Instance.GetValidRefreshTokenId(refreshTokenValidation.UserId, null, deviceId, refreshTokenValidation.GetBase64Hash(), extClient?.UsersExternalAuthenticationClientId);
                             if (refreshTokenId == null)
                             {
-                                response = new AuthenticationResultResponse(AuthenticationResult.AuthTokenInvalid);
+                                response = new AuthenticationResultResponse(AuthenticationResult.invalid_token);
                             }
                             else
                             {
@@ -331,7 +331,7 @@ namespace Obrovio.CMS.WebApi
                     }
                     else
                     {
-                        response = new AuthenticationResultResponse(AuthenticationResult.AuthTokenExpired);
+                        response = new AuthenticationResultResponse(AuthenticationResult.invalid_token);
                     }
                 }
             }
@@ -389,7 +389,7 @@ namespace Obrovio.CMS.WebApi
             MembershipUser user;
             DateTime? tokenExpirationTime;
             AuthenticationResult result = ValidateUser(model, false, out user, out tokenExpirationTime);
-            if (result == AuthenticationResult.Success)
+            if (result == AuthenticationResult.ok)
             {
                 return await CreateRedirectToSmsStep2Async(new SmsLoginUserRequestModel() { username = user.UserName, authorization_code = model.authorization_code, code = model.code, client_id = model.client_id, token_expiration_time = tokenExpirationTime }).ConfigureAwait(true);
             }

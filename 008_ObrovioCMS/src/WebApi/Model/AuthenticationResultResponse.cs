@@ -23,7 +23,7 @@ namespace Obrovio.CMS.WebApi.Model
 
 		public AuthenticationResultResponse(TokenModel model)
 		{
-			Result = AuthenticationResult.OK;
+			Result = AuthenticationResult.ok;
 			TokenModel = model;
 		}
 	}
