@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
 using Obrovio.Common.Communication.Messaging;
-using Obrovio.Common.Communication.Messaging;
 using Xunit;
 
 namespace Obrovio.Common.Tests;
