@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Obrovio.Common;
-using Obrovio.Common.AspNet;
 using System.Web;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -16,7 +15,6 @@ using Obrovio.CMS.Templates;
 using Obrovio.Common.Security.ACLs;
 using Obrovio.CMS.Settings;
 using Configuration = Obrovio.CMS.Settings.Configuration;
-using Obrovio.CMS.Extensions;
 using Obrovio.CMS.Http;
 using Obrovio.CMS.DAL;
 using Obrovio.CMS.Gallery;
@@ -1545,7 +1543,7 @@ namespace Obrovio.CMS.Pages
                     {
                         TemplateDataItem itemDataOriginal = TemplatesDataAccess.Instance.GetControlsValues(TemplateDataSourceKey.CreateDatabase(item.TreeItemId), l.LanguageId, httpContext, false, transaction);
 
-                        var pai = (TreeItems.PathAndMetaInfo)itemDataOriginal;
+                        var pai = (PathAndMetaInfo)itemDataOriginal;
                         pai.Path = PickNewPath(item.Parent, item.GetPath(l.LanguageId), httpContext);
                         pai.Enabled = true;
                         // With workflow enabled and a workflow assigned, copied languages start

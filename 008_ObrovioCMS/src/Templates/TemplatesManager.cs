@@ -14,8 +14,6 @@ using System.Xml;
 using Obrovio.CMS.Pages;
 
 using Obrovio.CMS.Pages.TreeItems;
-using Obrovio.CMS.TreeDirectory;
-using Obrovio.CMS.Permissions;
 using Obrovio.CMS.Http;
 using Obrovio.CMS.Enums;
 
@@ -471,7 +469,7 @@ namespace Obrovio.CMS.Templates
                                        false,
                                        controlType2,
                                        String.Empty,
-                                       MetaBinding.Meta1,
+                                       MetaBinding.Meta,
                                        null, 
                                        new TemplateControlDescription[] {
                                            new TemplateControlDescription(1, controlName, String.Empty),
@@ -504,7 +502,7 @@ namespace Obrovio.CMS.Templates
                 Template tpl = new Template(name,
                                             null,
                                             dynamicUrl,
-                                            BackendControlType.MVC,FrontendType.MVC,
+                                            BackendControlType.ExternalFile,FrontendType.ExternalFile,
                                             String.Empty,
                                             defaultPageUrl,
                                             String.Empty,
