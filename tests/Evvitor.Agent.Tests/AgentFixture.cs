@@ -23,7 +23,7 @@ public class AgentFixture : IDisposable
     /// <summary>The local password a new agent database is seeded with.</summary>
     public const string LocalPassword = "Abcd1234";
 
-    private readonly Process socat;
+    private Process socat;
     private readonly StringBuilder output = new();
     private Process agent;
 
@@ -41,9 +41,7 @@ public class AgentFixture : IDisposable
         Directory.CreateDirectory(Path.GetDirectoryName(AgentDbPath));
         Http = new HttpClient { BaseAddress = new Uri(ApiBaseUrl), Timeout = TimeSpan.FromSeconds(30) };
 
-        socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={ControllerLine} pty,raw,echo=0,link={AgentLine}"));
-        WaitFor(() => File.Exists(ControllerLine) && File.Exists(AgentLine), TimeSpan.FromSeconds(10), "the socat pty pair");
-        StartController();
+        StartLine();
 
         SetSetting("AgentDbFilePath", AgentDbPath);
         SetSetting("OdczytyDbFilePath", OdczytyDbPath);
@@ -94,6 +92,25 @@ public class AgentFixture : IDisposable
         values.Add(new XElement("value", new XAttribute("name", name), new XAttribute("type", value is int ? "int" : "string"), value.ToString()));
         values.Save(file + ".tmp");
         File.Move(file + ".tmp", file, true);
+    }
+
+    /// <summary>Starts the socat pty pair and the controller stand-in on it.</summary>
+    public void StartLine()
+    {
+        socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={ControllerLine} pty,raw,echo=0,link={AgentLine}"));
+        WaitFor(() => File.Exists(ControllerLine) && File.Exists(AgentLine), TimeSpan.FromSeconds(10), "the socat pty pair");
+        StartController();
+    }
+
+    /// <summary>Takes the whole line away, as an unplugged cable: the stand-in and the pty pair.</summary>
+    public void StopLine()
+    {
+        StopController();
+        socat.Kill();
+        socat.WaitForExit();
+        socat.Dispose();
+        File.Delete(ControllerLine);
+        File.Delete(AgentLine);
     }
 
     public void StartController()

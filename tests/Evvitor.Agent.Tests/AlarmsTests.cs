@@ -1,0 +1,325 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Evvitor.Agent.Tests;
+
+/// <summary>
+/// The agent's alarms and their events (issue 5), through the service process against the
+/// controller stand-in: settings through the local API, inputs on the stand-in's registers, what
+/// the controller is told in its outputs register (52: lamp bit 10, buzzer bit 11, on at 0).
+/// </summary>
+public class AlarmsTests : IClassFixture<AgentFixture>
+{
+    private const int Lamp = 10;
+    private const int Buzzer = 11;
+    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
+    private readonly AgentFixture agent;
+
+    public AlarmsTests(AgentFixture agent)
+    {
+        this.agent = agent;
+    }
+
+    [Fact]
+    public async Task ClosingAlarmLevelsStartAndEndWithTheirRecordEventsLampAndBuzzer()
+    {
+        var since = LastEventId();
+        await Channels(c => { for (var k = 1; k <= 8; k++) c[$"M0{k}"] = true; });
+        await Save("api/alarms-configuration/close-settings-save", Closing(1, liczbaMalzy: 1, lampa: true, dzwiek: false));
+        await Save("api/alarms-configuration/close-settings-save", Closing(2, liczbaMalzy: 2, lampa: false, dzwiek: true));
+        try
+        {
+            agent.Controller[18] = 0;
+            WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 1, START");
+            Assert.True(Events(since, 4, "Zamknięcie małży w kanale: M01") == 1);
+            Assert.True(Events(since, 21, "Włączenie kanału: M08") == 1);
+            WaitForAlarm(1, 1, on: true);
+            AgentFixture.WaitFor(() => !Bit(Lamp), Timeout, "the lamp on");
+            Assert.True(Bit(Buzzer));
+            Assert.Equal(0, Events(since, 6, "Alarm - zamknięcie małży. Stopień: 2, START"));
+
+            agent.Controller[19] = 0;
+            WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 2, START");
+            AgentFixture.WaitFor(() => !Bit(Buzzer), Timeout, "the buzzer on");
+
+            agent.Controller[19] = 50;
+            WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 2, STOP");
+            WaitForAlarm(1, 2, on: false);
+            AgentFixture.WaitFor(() => Bit(Buzzer), Timeout, "the buzzer off");
+            Assert.False(Bit(Lamp));
+
+            agent.Controller[18] = 50;
+            WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 1, STOP");
+            WaitForAlarm(1, 1, on: false);
+            AgentFixture.WaitFor(() => Bit(Lamp), Timeout, "the lamp off");
+        }
+        finally
+        {
+            agent.Controller[18] = 50;
+            agent.Controller[19] = 55;
+            await Save("api/alarms-configuration/close-settings-save", Closing(1, 1, false, false, on: false));
+            await Save("api/alarms-configuration/close-settings-save", Closing(2, 2, false, false, on: false));
+        }
+    }
+
+    [Fact]
+    public async Task DeathAlarmStartsWhenMusselsOpenApartAndEndsWithItsLevelsLampAndBuzzer()
+    {
+        var since = LastEventId();
+        await Channels(c => { for (var k = 1; k <= 8; k++) c[$"M0{k}"] = true; });
+        await Save("api/alarms-configuration/death-settings-save", Death(3, lampa: true, dzwiek: true));
+        try
+        {
+            agent.Controller[20] = 120;
+            WaitForEvent(since, 3, "Otwarcie małży w kanale: M03");
+            Thread.Sleep(2000);
+            agent.Controller[21] = 120;
+            WaitForEvent(since, 6, "Alarm obumarcia małży. Stopień: 3, START");
+            WaitForAlarm(2, 3, on: true);
+            AgentFixture.WaitFor(() => !Bit(Lamp) && !Bit(Buzzer), Timeout, "the lamp and buzzer on");
+
+            agent.Controller[20] = 50;
+            WaitForEvent(since, 6, "Alarm obumarcia małży. Stopień: 3, STOP");
+            WaitForAlarm(2, 3, on: false);
+            AgentFixture.WaitFor(() => Bit(Lamp) && Bit(Buzzer), Timeout, "the lamp and buzzer off");
+        }
+        finally
+        {
+            agent.Controller[20] = 60;
+            agent.Controller[21] = 65;
+            await Save("api/alarms-configuration/death-settings-save", Death(3, false, false, on: false));
+        }
+    }
+
+    private static object Death(byte stopien, bool lampa, bool dzwiek, bool on = true) => new
+    {
+        Stopien = stopien,
+        CzyWlaczony = on,
+        CzySygnalizacjaProgram = true,
+        CzySygnalizacjaDzwiek = dzwiek,
+        CzySygnalizacjaLampa = lampa,
+        LiczbaMalzy = 2,
+        CzasOdpiecia = 0,
+        ProgOtwarcia = 100,
+    };
+
+    [Fact]
+    public async Task TemperatureAndFlowOutsideTheirLimitsGiveValueAlarmsUntilBackInside()
+    {
+        var since = LastEventId();
+        await Channels(c =>
+        {
+            c["TermometrNumerKanalu"] = 9;
+            c["TemperaturaPunktNiskiWartoscSurowa"] = 0;
+            c["TemperaturaPunktNiskiStopnieCelsjusza"] = 0;
+            c["TemperaturaPunktWysokiWartoscSurowa"] = 1000;
+            c["TemperaturaPunktWysokiStopnieCelsjusza"] = 100;
+            c["PrzeplywomierzNumerKanalu"] = 10;
+            c["PrzepływomierzLitryNaImpuls"] = 1;
+        });
+        await OtherSettings(o =>
+        {
+            o["TemperaturaPozaSkalaTemperaturaMinimalna"] = 5;
+            o["TemperaturaPozaSkalaTemperaturaMaksymalna"] = 25;
+            o["PrzeplywPozaZakresemParametrowPrzeplywMinimalny"] = 10;
+            o["PrzeplywPozaZakresemParametrowPrzeplywMaksymalny"] = 50;
+        });
+        try
+        {
+            agent.Controller[9] = 300;
+            agent.Controller[10] = 100;
+            WaitForEvent(since, 15, "Temperatura poza skalą.");
+            WaitForEvent(since, 17, "Przepływ poza skalą.");
+            WaitForAlarm(3, null, on: true);
+            WaitForAlarm(4, null, on: true);
+
+            agent.Controller[9] = 200;
+            agent.Controller[10] = 5;
+            WaitForEvent(since, 16, "Temperatura w normie.");
+            WaitForAlarm(3, null, on: false);
+            Assert.Equal(0, Events(since, 18, "Przepływ w normie."));
+
+            agent.Controller[10] = 20;
+            WaitForEvent(since, 18, "Przepływ w normie.");
+            WaitForAlarm(4, null, on: false);
+
+            var alarm = agent.Query(agent.AgentDbPath, "SELECT DataRozpoczęcia, DataZakończenia FROM Alarmy WHERE RodzajAlarmu = 3 ORDER BY Id DESC LIMIT 1")[0];
+            var csv = await Export("api/alarmy/get-export", "alarmy.csv");
+            Assert.StartsWith("sep=;\r\nData rozpoczecia; Data zakonczenia; Rodzaj; Stopien;", csv);
+            Assert.Contains($"{DateTime.Parse((string)alarm["DataRozpoczęcia"]):dd-MM-yyyy HH:mm:ss};{DateTime.Parse((string)alarm["DataZakończenia"]):dd-MM-yyyy HH:mm:ss};temperatura poza skala;;", csv);
+            Assert.Contains(";przeplyw poza zakresem parametrow;;", csv);
+        }
+        finally
+        {
+            agent.Controller[9] = 200;
+            agent.Controller[10] = 20;
+            await OtherSettings(o =>
+            {
+                o["TemperaturaPozaSkalaTemperaturaMaksymalna"] = null;
+                o["PrzeplywPozaZakresemParametrowPrzeplywMaksymalny"] = null;
+            });
+        }
+    }
+
+    [Fact]
+    public async Task LidsAndPumpGiveStateAlarmsAndEventsBothWays()
+    {
+        var since = LastEventId();
+        await Channels(c =>
+        {
+            c["CzujnikOtwarciaPokrywyPrzodNumerKanalu"] = 1;
+            c["CzujnikOtwarciaPokrywyTylNumerKanalu"] = 2;
+            c["CzujnikPompyNumerKanalu"] = 9;
+        });
+        await OtherSettings(o =>
+        {
+            o["OtwarciePokrywyCzyKontaktron"] = true;
+            o["OtwarciePokrywyTylneCzyKontaktron"] = true;
+            o["PompaCzyPodłączona"] = true;
+        });
+        try
+        {
+            agent.Controller[51] = 0b01;
+            WaitForEvent(since, 11, "Otwarcie pokrywy przedniej.");
+            WaitForEvent(since, 11, "Otwarcie pokrywy (przód).");
+            WaitForAlarm(6, null, on: true);
+            agent.Controller[51] = 0b10;
+            WaitForEvent(since, 12, "Zamknięcie pokrywy przedniej.");
+            WaitForEvent(since, 12, "Zamknięcie pokrywy (przód).");
+            WaitForEvent(since, 11, "Otwarcie pokrywy tylnej.");
+            WaitForEvent(since, 11, "Otwarcie pokrywy (tył).");
+            WaitForAlarm(6, null, on: false);
+            WaitForAlarm(7, null, on: true);
+            agent.Controller[51] = 0;
+            WaitForEvent(since, 12, "Zamknięcie pokrywy tylnej.");
+            WaitForEvent(since, 12, "Zamknięcie pokrywy (tył).");
+            WaitForAlarm(7, null, on: false);
+
+            agent.Controller[52] |= 1 << 9;
+            WaitForEvent(since, 20, "Wyłączenie pompy.");
+            WaitForAlarm(8, null, on: true);
+            agent.Controller[52] &= unchecked((ushort)~(1 << 9));
+            WaitForEvent(since, 19, "Włączenie pompy.");
+            WaitForAlarm(8, null, on: false);
+        }
+        finally
+        {
+            agent.Controller[51] = 0;
+            await OtherSettings(o =>
+            {
+                o["OtwarciePokrywyCzyKontaktron"] = false;
+                o["OtwarciePokrywyTylneCzyKontaktron"] = false;
+                o["PompaCzyPodłączona"] = false;
+            });
+        }
+    }
+
+    [Fact]
+    public void ALostControllerLineGivesTheLinkAlarmAndItsEventsUntilTheLineIsBack()
+    {
+        // Two tries at opening the line per read instead of ten, so a failed read takes about 2 s.
+        agent.SetSetting("ConnectRetryCountBeforeFailure", 2);
+        var since = LastEventId();
+        agent.StopLine();
+        try
+        {
+            WaitForEvent(since, 1, "Utrata łączności z kontrolerem.");
+            WaitForEvent(since, 1, "Brak komunikacji ze sterownikiem.");
+            WaitForAlarm(5, null, on: true);
+        }
+        finally
+        {
+            agent.StartLine();
+        }
+
+        WaitForEvent(since, 23, "Uzyskano komunikację ze sterownikiem.");
+        WaitForAlarm(5, null, on: false);
+    }
+
+    [Fact]
+    public async Task EventsComeNewestFirstInPagesAndInTheExport()
+    {
+        var since = LastEventId();
+        await Channels(c => c["M07"] = true);
+        AgentFixture.WaitFor(() => agent.Query(agent.AgentDbPath, "SELECT AktualnyStan FROM StanMalzy WHERE IndexKanalu = 7 AND AktualnyStan <> 0").Count == 1, Timeout, "M07 on");
+        await Channels(c => c["M07"] = false);
+        WaitForEvent(since, 13, "Wyłączenie kanału: M07");
+
+        var page = (await agent.Post("api/zdarzenia/get-page", new { take = 2, skip = 0 })).GetProperty("ResultObject");
+        var count = (long)agent.Query(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Zdarzenia")[0]["N"];
+        Assert.Equal(count, page.GetProperty("Count").GetInt64());
+        Assert.Equal(1, page.GetProperty("PageNumber").GetInt32());
+        var rows = page.GetProperty("Rows").EnumerateArray().ToList();
+        Assert.Equal(2, rows.Count);
+        Assert.Equal("Wyłączenie kanału: M07", rows[0].GetProperty("Opis").GetString());
+        var second = (await agent.Post("api/zdarzenia/get-page", new { take = 1, skip = 1 })).GetProperty("ResultObject");
+        Assert.Equal(2, second.GetProperty("PageNumber").GetInt32());
+        Assert.Equal(rows[1].GetRawText(), second.GetProperty("Rows")[0].GetRawText());
+
+        var csv = await Export("api/zdarzenia/get-export", "zdarzenia.csv");
+        Assert.StartsWith("sep=;\r\nData; Typ; Zdarzenie; Opis;", csv);
+        Assert.Contains(";Informacja;wlaczenie kanalu;Wlaczenie kanalu: M07;", csv);
+        Assert.Contains(";Informacja;wylaczenie kanalu;Wylaczenie kanalu: M07;", csv);
+    }
+
+    /// <summary>An export of the last hour, as the desktop program asks for it.</summary>
+    private async Task<string> Export(string path, string fileName)
+    {
+        using var response = await agent.Http.PostAsJsonAsync(path, new { DateMin = DateTime.Now.AddHours(-1), DateMax = DateTime.Now.AddMinutes(1) });
+        Assert.Equal(fileName, response.Content.Headers.ContentDisposition?.FileName);
+        return await response.Content.ReadAsStringAsync();
+    }
+
+    private static object Closing(byte stopien, int liczbaMalzy, bool lampa, bool dzwiek, bool on = true) => new
+    {
+        Stopien = stopien,
+        CzyWlaczony = on,
+        CzySygnalizacjaProgram = true,
+        CzySygnalizacjaDzwiek = dzwiek,
+        CzySygnalizacjaLampa = lampa,
+        LiczbaMalzy = liczbaMalzy,
+        CzasZamkniecia = 1,
+        CzasUtrzymaniaZamknietych = 0,
+    };
+
+    private async Task Save(string path, object body)
+    {
+        var answer = await agent.Post(path, body, withPassword: true);
+        Assert.True(answer.GetProperty("Succeeded").GetBoolean(), answer.ToString());
+    }
+
+    /// <summary>Saves the channel settings as read, with the given changes.</summary>
+    private async Task Channels(Action<JsonObject> change)
+    {
+        var settings = JsonNode.Parse((await agent.Post("api/configuration/channels-get")).GetProperty("ResultObject").GetRawText())!.AsObject();
+        change(settings);
+        await Save("api/configuration/channels-save", settings);
+    }
+
+    /// <summary>Saves the other alarms' settings as read, with the given changes.</summary>
+    private async Task OtherSettings(Action<JsonObject> change)
+    {
+        var settings = JsonNode.Parse((await agent.Post("api/alarms-configuration/other-settings-get")).GetProperty("ResultObject").GetRawText())!.AsObject();
+        change(settings);
+        await Save("api/alarms-configuration/other-settings-save", settings);
+    }
+
+    private bool Bit(int bit) => (agent.Controller[52] >> bit & 1) == 1;
+
+    private long LastEventId() => (long)(agent.Query(agent.AgentDbPath, "SELECT IFNULL(MAX(Id), 0) AS N FROM Zdarzenia")[0]["N"]);
+
+    private long Events(long since, int rodzaj, string opis) => (long)agent.Query(agent.AgentDbPath,
+        $"SELECT COUNT(*) AS N FROM Zdarzenia WHERE Id > {since} AND RodzajZdarzenia = {rodzaj} AND Opis = '{opis}'")[0]["N"];
+
+    private void WaitForEvent(long since, int rodzaj, string opis) =>
+        AgentFixture.WaitFor(() => Events(since, rodzaj, opis) > 0, Timeout, $"the event {rodzaj} '{opis}'");
+
+    /// <summary>Waits until the latest record of that alarm is on (no end) or ended.</summary>
+    private void WaitForAlarm(int rodzaj, int? stopien, bool on) => AgentFixture.WaitFor(() =>
+    {
+        var rows = agent.Query(agent.AgentDbPath, $"SELECT StanAlarmu, DataZakończenia FROM Alarmy WHERE RodzajAlarmu = {rodzaj} AND IFNULL(StopienAlarmu, 0) = {stopien ?? 0} ORDER BY Id DESC LIMIT 1");
+        return rows.Count == 1 && (long)rows[0]["StanAlarmu"] == (on ? 1 : 0) && (rows[0]["DataZakończenia"] == null) == on;
+    }, Timeout, $"alarm {rodzaj}/{stopien} {(on ? "on" : "ended")}");
+}
