@@ -248,7 +248,7 @@ public class AgentFixture : IDisposable
         }
     }
 
-    private static string RepositoryRoot
+    protected static string RepositoryRoot
     {
         get
         {
@@ -263,9 +263,9 @@ public class AgentFixture : IDisposable
     }
 
     /// <summary>The build configuration of these tests (bin/&lt;configuration&gt;/net10.0), which 007 is built in too.</summary>
-    private static string Configuration => new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name;
+    protected static string Configuration => new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name;
 
-    private static int FreePort()
+    protected static int FreePort()
     {
         using var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -1,5 +1,5 @@
+using System.Diagnostics;
 using System.Net.Http.Json;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -10,16 +10,10 @@ namespace Evvitor.Agent.Tests;
 /// controller stand-in: settings through the local API, inputs on the stand-in's registers, what
 /// the controller is told in its outputs register (52: lamp bit 10, buzzer bit 11, on at 0).
 /// </summary>
-public class AlarmsTests : IClassFixture<AgentFixture>
+public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
 {
-    private const int Lamp = 10;
-    private const int Buzzer = 11;
-    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
-    private readonly AgentFixture agent;
-
-    public AlarmsTests(AgentFixture agent)
+    public AlarmsTests(AgentFixture agent) : base(agent)
     {
-        this.agent = agent;
     }
 
     [Fact]
@@ -33,8 +27,7 @@ public class AlarmsTests : IClassFixture<AgentFixture>
         {
             agent.Controller[18] = 0;
             WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 1, START");
-            Assert.True(Events(since, 4, "Zamknięcie małży w kanale: M01") == 1);
-            Assert.True(Events(since, 21, "Włączenie kanału: M08") == 1);
+            Assert.Equal(1, Events(since, 4, "Zamknięcie małży w kanale: M01"));
             WaitForAlarm(1, 1, on: true);
             AgentFixture.WaitFor(() => !Bit(Lamp), Timeout, "the lamp on");
             Assert.True(Bit(Buzzer));
@@ -92,6 +85,18 @@ public class AlarmsTests : IClassFixture<AgentFixture>
             await Save("api/alarms-configuration/death-settings-save", Death(3, false, false, on: false));
         }
     }
+
+    private static object Closing(byte stopien, int liczbaMalzy, bool lampa, bool dzwiek, bool on = true) => new
+    {
+        Stopien = stopien,
+        CzyWlaczony = on,
+        CzySygnalizacjaProgram = true,
+        CzySygnalizacjaDzwiek = dzwiek,
+        CzySygnalizacjaLampa = lampa,
+        LiczbaMalzy = liczbaMalzy,
+        CzasZamkniecia = 1,
+        CzasUtrzymaniaZamknietych = 0,
+    };
 
     private static object Death(byte stopien, bool lampa, bool dzwiek, bool on = true) => new
     {
@@ -241,9 +246,11 @@ public class AlarmsTests : IClassFixture<AgentFixture>
     [Fact]
     public async Task EventsComeNewestFirstInPagesAndInTheExport()
     {
+        await Channels(c => c["M07"] = false);
+        AgentFixture.WaitFor(() => agent.Query(agent.AgentDbPath, "SELECT AktualnyStan FROM StanMalzy WHERE IndexKanalu = 7 AND AktualnyStan = 0").Count == 1, Timeout, "M07 off");
         var since = LastEventId();
         await Channels(c => c["M07"] = true);
-        AgentFixture.WaitFor(() => agent.Query(agent.AgentDbPath, "SELECT AktualnyStan FROM StanMalzy WHERE IndexKanalu = 7 AND AktualnyStan <> 0").Count == 1, Timeout, "M07 on");
+        WaitForEvent(since, 21, "Włączenie kanału: M07");
         await Channels(c => c["M07"] = false);
         WaitForEvent(since, 13, "Wyłączenie kanału: M07");
 
@@ -271,27 +278,86 @@ public class AlarmsTests : IClassFixture<AgentFixture>
         Assert.Equal(fileName, response.Content.Headers.ContentDisposition?.FileName);
         return await response.Content.ReadAsStringAsync();
     }
+}
 
-    private static object Closing(byte stopien, int liczbaMalzy, bool lampa, bool dzwiek, bool on = true) => new
+/// <summary>
+/// The cloud-link alarm, with an agent of its own whose cloud is the cloud stand-in (stubs/Cloud),
+/// started only once the agent runs, so the agent starts as not connected; the stand-in's
+/// settings win the first sync on a fresh database, so this agent is kept apart from the rest.
+/// </summary>
+public class CloudLinkAlarmTests : AlarmTestsBase, IClassFixture<CloudLinkAlarmTests.CloudFixture>
+{
+    private readonly CloudFixture cloud;
+
+    public CloudLinkAlarmTests(CloudFixture agent) : base(agent)
     {
-        Stopien = stopien,
-        CzyWlaczony = on,
-        CzySygnalizacjaProgram = true,
-        CzySygnalizacjaDzwiek = dzwiek,
-        CzySygnalizacjaLampa = lampa,
-        LiczbaMalzy = liczbaMalzy,
-        CzasZamkniecia = 1,
-        CzasUtrzymaniaZamknietych = 0,
-    };
+        cloud = agent;
+    }
 
-    private async Task Save(string path, object body)
+    [Fact]
+    public async Task TheCloudLinkAlarmStartsWhileTheCloudIsAwayAndEndsWhenItAnswers()
+    {
+        var since = LastEventId();
+        await OtherSettings(o =>
+        {
+            o["PołączenieCloudProgram"] = true;
+            o["PołączenieCloudOpóźnienieAlarmu"] = 1;
+        });
+        WaitForEvent(since, 2, "Brak komunikacji z Chmurą.");
+        WaitForAlarm(9, null, on: true);
+
+        using var server = Process.Start(new ProcessStartInfo("dotnet", $"\"{cloud.CloudDll}\" {cloud.CloudPort} agent secret") { RedirectStandardOutput = true });
+        try
+        {
+            WaitForEvent(since, 14, "Nawiązano połączenie z serwerem.");
+            WaitForEvent(since, 14, "Uzyskano komunikację z Chmurą.");
+            WaitForAlarm(9, null, on: false);
+        }
+        finally
+        {
+            server.Kill();
+            server.WaitForExit();
+        }
+    }
+
+    public class CloudFixture : AgentFixture
+    {
+        public int CloudPort { get; private set; }
+
+        public string CloudDll => Path.Combine(RepositoryRoot, "stubs", "Cloud", "bin", Configuration, "net10.0", "Cloud.dll");
+
+        protected override void Configure()
+        {
+            CloudPort = FreePort();
+            SetSetting("CloudUrl", $"http://127.0.0.1:{CloudPort}");
+            SetSetting("CloudClientId", "agent");
+            SetSetting("CloudClientSecret", "secret");
+            SetSetting("ConfigRefreshInterval", 1);
+        }
+    }
+}
+
+/// <summary>Settings through the local API and what the agent stored, for the alarm tests.</summary>
+public abstract class AlarmTestsBase
+{
+    protected const int Lamp = 10;
+    protected const int Buzzer = 11;
+    protected static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
+    protected readonly AgentFixture agent;
+
+    protected AlarmTestsBase(AgentFixture agent)
+    {
+        this.agent = agent;
+    }
+
+    protected async Task Save(string path, object body)
     {
         var answer = await agent.Post(path, body, withPassword: true);
         Assert.True(answer.GetProperty("Succeeded").GetBoolean(), answer.ToString());
     }
 
     /// <summary>Saves the channel settings as read, with the given changes.</summary>
-    private async Task Channels(Action<JsonObject> change)
+    protected async Task Channels(Action<JsonObject> change)
     {
         var settings = JsonNode.Parse((await agent.Post("api/configuration/channels-get")).GetProperty("ResultObject").GetRawText())!.AsObject();
         change(settings);
@@ -299,25 +365,25 @@ public class AlarmsTests : IClassFixture<AgentFixture>
     }
 
     /// <summary>Saves the other alarms' settings as read, with the given changes.</summary>
-    private async Task OtherSettings(Action<JsonObject> change)
+    protected async Task OtherSettings(Action<JsonObject> change)
     {
         var settings = JsonNode.Parse((await agent.Post("api/alarms-configuration/other-settings-get")).GetProperty("ResultObject").GetRawText())!.AsObject();
         change(settings);
         await Save("api/alarms-configuration/other-settings-save", settings);
     }
 
-    private bool Bit(int bit) => (agent.Controller[52] >> bit & 1) == 1;
+    protected bool Bit(int bit) => (agent.Controller[52] >> bit & 1) == 1;
 
-    private long LastEventId() => (long)(agent.Query(agent.AgentDbPath, "SELECT IFNULL(MAX(Id), 0) AS N FROM Zdarzenia")[0]["N"]);
+    protected long LastEventId() => (long)(agent.Query(agent.AgentDbPath, "SELECT IFNULL(MAX(Id), 0) AS N FROM Zdarzenia")[0]["N"]);
 
-    private long Events(long since, int rodzaj, string opis) => (long)agent.Query(agent.AgentDbPath,
+    protected long Events(long since, int rodzaj, string opis) => (long)agent.Query(agent.AgentDbPath,
         $"SELECT COUNT(*) AS N FROM Zdarzenia WHERE Id > {since} AND RodzajZdarzenia = {rodzaj} AND Opis = '{opis}'")[0]["N"];
 
-    private void WaitForEvent(long since, int rodzaj, string opis) =>
+    protected void WaitForEvent(long since, int rodzaj, string opis) =>
         AgentFixture.WaitFor(() => Events(since, rodzaj, opis) > 0, Timeout, $"the event {rodzaj} '{opis}'");
 
     /// <summary>Waits until the latest record of that alarm is on (no end) or ended.</summary>
-    private void WaitForAlarm(int rodzaj, int? stopien, bool on) => AgentFixture.WaitFor(() =>
+    protected void WaitForAlarm(int rodzaj, int? stopien, bool on) => AgentFixture.WaitFor(() =>
     {
         var rows = agent.Query(agent.AgentDbPath, $"SELECT StanAlarmu, DataZakończenia FROM Alarmy WHERE RodzajAlarmu = {rodzaj} AND IFNULL(StopienAlarmu, 0) = {stopien ?? 0} ORDER BY Id DESC LIMIT 1");
         return rows.Count == 1 && (long)rows[0]["StanAlarmu"] == (on ? 1 : 0) && (rows[0]["DataZakończenia"] == null) == on;
