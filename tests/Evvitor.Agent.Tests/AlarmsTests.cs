@@ -67,6 +67,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         {
             agent.Controller[20] = 120;
             WaitForEvent(since, 3, "Otwarcie małży w kanale: M03");
+            // To start, the open times must differ by more than CzasOdpięcia (0 minutes).
             Thread.Sleep(2000);
             agent.Controller[21] = 120;
             WaitForEvent(since, 6, "Alarm obumarcia małży. Stopień: 3, START");
@@ -85,30 +86,6 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
             await Save("api/alarms-configuration/death-settings-save", Death(3, false, false, on: false));
         }
     }
-
-    private static object Closing(byte stopien, int liczbaMalzy, bool lampa, bool dzwiek, bool on = true) => new
-    {
-        Stopien = stopien,
-        CzyWlaczony = on,
-        CzySygnalizacjaProgram = true,
-        CzySygnalizacjaDzwiek = dzwiek,
-        CzySygnalizacjaLampa = lampa,
-        LiczbaMalzy = liczbaMalzy,
-        CzasZamkniecia = 1,
-        CzasUtrzymaniaZamknietych = 0,
-    };
-
-    private static object Death(byte stopien, bool lampa, bool dzwiek, bool on = true) => new
-    {
-        Stopien = stopien,
-        CzyWlaczony = on,
-        CzySygnalizacjaProgram = true,
-        CzySygnalizacjaDzwiek = dzwiek,
-        CzySygnalizacjaLampa = lampa,
-        LiczbaMalzy = 2,
-        CzasOdpiecia = 0,
-        ProgOtwarcia = 100,
-    };
 
     [Fact]
     public async Task TemperatureAndFlowOutsideTheirLimitsGiveValueAlarmsUntilBackInside()
@@ -270,6 +247,30 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         Assert.Contains(";Informacja;wlaczenie kanalu;Wlaczenie kanalu: M07;", csv);
         Assert.Contains(";Informacja;wylaczenie kanalu;Wylaczenie kanalu: M07;", csv);
     }
+
+    private static object Closing(byte stopien, int liczbaMalzy, bool lampa, bool dzwiek, bool on = true) => new
+    {
+        Stopien = stopien,
+        CzyWlaczony = on,
+        CzySygnalizacjaProgram = true,
+        CzySygnalizacjaDzwiek = dzwiek,
+        CzySygnalizacjaLampa = lampa,
+        LiczbaMalzy = liczbaMalzy,
+        CzasZamkniecia = 1,
+        CzasUtrzymaniaZamknietych = 0,
+    };
+
+    private static object Death(byte stopien, bool lampa, bool dzwiek, bool on = true) => new
+    {
+        Stopien = stopien,
+        CzyWlaczony = on,
+        CzySygnalizacjaProgram = true,
+        CzySygnalizacjaDzwiek = dzwiek,
+        CzySygnalizacjaLampa = lampa,
+        LiczbaMalzy = 2,
+        CzasOdpiecia = 0,
+        ProgOtwarcia = 100,
+    };
 
     /// <summary>An export of the last hour, as the desktop program asks for it.</summary>
     private async Task<string> Export(string path, string fileName)
