@@ -48,8 +48,8 @@ namespace Evvitor.Agent.Tasks.ApiEnqueueUnsent
             do
             {
                 unsentBatchDAL = agent.OdczytyDAL.Odczyty_GetUnsent(parameters.BatchSize, lastKnownId: lastKnownIdFromQueue);
-                // While the queue is full, batches are still fetched and the loop only ends once a
-                // fetch returns nothing, so no further readings are enqueued meanwhile.
+                // Once the queue is full the pass ends; the readings left in the database are
+                // enqueued by a later pass.
                 if (!agent.IsOdczytyQueueFull)
                 {
                     if (unsentBatchDAL.Length > 0)
@@ -73,7 +73,7 @@ namespace Evvitor.Agent.Tasks.ApiEnqueueUnsent
                         }
                     }
                 }
-            } while (unsentBatchDAL.Length > 0);
+            } while (unsentBatchDAL.Length > 0 && !agent.IsOdczytyQueueFull);
             
             return new TaskResult(result: true, resultCode: 1, result);
         }
