@@ -401,8 +401,8 @@ namespace Evvitor.Agent
 
         private void EnqueueUnsent()
         {
-            // Each pass queues at most 10 unsent readings. Result blocks this pool thread until
-            // the task finishes.
+            // Each pass queues unsent readings in batches of 10 until none are left or the send
+            // queue is full. Result blocks this pool thread until the task finishes.
             var enqueued = new ApiEnqueueUnsentTask(this)
                                                       .ExecuteTask(new ApiEnqueueUnsentParameters() { BatchSize = 10 });
 
