@@ -5,9 +5,11 @@
 # (MONO_REGISTRY_PATH, the store the Registry replacement and Mono share), the databases and the log
 # in a folder of their own. Ctrl+C or SIGTERM stops the service, then the stand-in and socat.
 # Usage: stubs/run-agent.sh [folder, default ~/.evvitor-agent]
-# Settings it writes: AgentDbFilePath, OdczytyDbFilePath, LoggerFilePath, ComPort, and CloudUrl from
-# $EVVITOR_CLOUD_URL (default http://127.0.0.1:8030, where nothing answers unless the cloud
-# stand-in, stubs/Cloud, runs there). The rest stays as saved, for example by 002, or the defaults.
+# Settings it writes: AgentDbFilePath, OdczytyDbFilePath, LoggerFilePath, ComPort, and CloudUrl,
+# CloudClientId, CloudClientSecret: the cloud stand-in (stubs/Cloud) it starts on 127.0.0.1:8030
+# with client "agent" and secret "secret", or $EVVITOR_CLOUD_URL, $EVVITOR_CLOUD_CLIENT_ID,
+# $EVVITOR_CLOUD_CLIENT_SECRET when given (no stand-in is started for a given URL). The rest stays
+# as saved, for example by 002, or the defaults.
 set -euo pipefail
 repo="$(cd "$(dirname "$0")/.." && pwd)"
 home="$(mkdir -p "${1:-$HOME/.evvitor-agent}" && cd "${1:-$HOME/.evvitor-agent}" && pwd)"
@@ -16,11 +18,13 @@ mkdir -p "$home/data" "$home/log" "$home/tty"
 
 dotnet build -v q -nologo "$repo/stubs/Controller/Controller.csproj" >/dev/null
 dotnet build -v q -nologo "$repo/007_EvvitorAgentService/Evvitor.Agent.Service.csproj" >/dev/null
+dotnet build -v q -nologo "$repo/stubs/Cloud/Cloud.csproj" >/dev/null
+cloud_id="${EVVITOR_CLOUD_CLIENT_ID:-agent}" cloud_secret="${EVVITOR_CLOUD_CLIENT_SECRET:-secret}"
 
 python3 - "$MONO_REGISTRY_PATH/LocalMachine/software/evvitor/agent/values.xml" \
   AgentDbFilePath "$home/data/Evvitor.db" OdczytyDbFilePath "$home/data/Odczyty.db" \
   LoggerFilePath "$home/log/Log.txt" ComPort "$home/tty/agent" \
-  CloudUrl "${EVVITOR_CLOUD_URL:-http://127.0.0.1:8030}" <<'EOF'
+  CloudUrl "${EVVITOR_CLOUD_URL:-http://127.0.0.1:8030}" CloudClientId "$cloud_id" CloudClientSecret "$cloud_secret" <<'EOF'
 import os, sys, xml.etree.ElementTree as ET
 path, pairs = sys.argv[1], sys.argv[2:]
 os.makedirs(os.path.dirname(path), exist_ok=True)
@@ -43,10 +47,15 @@ pids+=($!)
 until [ -e "$home/tty/ctl" ] && [ -e "$home/tty/agent" ]; do sleep 0.1; done
 dotnet "$repo/stubs/Controller/bin/Debug/net10.0/Controller.dll" "$home/tty/ctl" &
 pids+=($!)
+if [ -z "${EVVITOR_CLOUD_URL:-}" ]; then
+  dotnet "$repo/stubs/Cloud/bin/Debug/net10.0/Cloud.dll" 8030 "$cloud_id" "$cloud_secret" &
+  pids+=($!)
+  until (exec 3<>/dev/tcp/127.0.0.1/8030) 2>/dev/null; do sleep 0.1; done
+fi
 sleep 1
 
 echo "Agent service: settings in $MONO_REGISTRY_PATH, data in $home/data, log in $home/log; Ctrl+C stops it"
 # The worker's own 'running at' line every 100 ms is left out of the console.
 Logging__LogLevel__Evvitor=Warning dotnet "$repo/007_EvvitorAgentService/bin/Debug/net10.0/Evvitor.Agent.Service.dll" &
 pids+=($!)
-wait "${pids[2]}"
+wait "${pids[-1]}"
