@@ -67,6 +67,9 @@ public class AgentFixture : IDisposable
     public string ApiBaseUrl { get; }
     public HttpClient Http { get; }
 
+    /// <summary>The service process's id while it runs.</summary>
+    public int ProcessId => agent.Id;
+
     /// <summary>The controller stand-in while it runs (null between StopController and StartController).</summary>
     public ControllerStandIn Controller { get; private set; }
 
