@@ -24,12 +24,12 @@ public class CloudSyncTests
     [Fact]
     public void AWrongSecretLeavesTheAgentNotConnectedAndTheRightOneGetsATokenKeptUntilAboutToExpire()
     {
-        using var agent = new CloudAgent(agentSecret: "other", tokenLifetimeSeconds: 34);
+        using var agent = new CloudAgent(agentSecret: "other", tokenLifetimeSeconds: 36);
         AgentFixture.WaitFor(() => Events(agent, "Brak połączenia z serwerem.") == 1, Timeout, "the not-connected event");
         Assert.Equal(0, Events(agent, "Nawiązano połączenie z serwerem."));
         Assert.Empty(agent.Cloud.State()["Odczyty"].AsArray());
 
-        // The cloud now takes the agent's secret; a token lives 34 s and is kept until 30 s before.
+        // The cloud now takes the agent's secret; a token lives 36 s and is kept until 30 s before.
         agent.RestartCloud("other");
         AgentFixture.WaitFor(() => Events(agent, "Nawiązano połączenie z serwerem.") == 1, Timeout, "the connected event");
         AgentFixture.WaitFor(() => agent.Cloud.Requests("api/login/single-step-default-scope") >= 2, Timeout, "a second token");
