@@ -36,7 +36,7 @@ for name, text in zip(pairs[::2], pairs[1::2]):
 ET.ElementTree(root).write(path, encoding="unicode")
 EOF
 
-# The three run in sessions of their own, away from the terminal's Ctrl+C, and are stopped here in
+# They run in sessions of their own, away from the terminal's Ctrl+C, and are stopped here in
 # turn: the service first, the line last.
 pids=()
 stop() { for ((i=${#pids[@]}-1; i>=0; i--)); do kill -TERM "${pids[i]}" 2>/dev/null && wait "${pids[i]}" 2>/dev/null || true; done; }
@@ -50,7 +50,7 @@ until [ -e "$home/tty/ctl" ] && [ -e "$home/tty/agent" ]; do sleep 0.1; done
 setsid dotnet "$repo/stubs/Controller/bin/Debug/net10.0/Controller.dll" "$home/tty/ctl" &
 pids+=($!)
 if [ -z "${EVVITOR_CLOUD_URL:-}" ]; then
-  dotnet "$repo/stubs/Cloud/bin/Debug/net10.0/Cloud.dll" 8030 "$cloud_id" "$cloud_secret" &
+  setsid dotnet "$repo/stubs/Cloud/bin/Debug/net10.0/Cloud.dll" 8030 "$cloud_id" "$cloud_secret" &
   pids+=($!)
   until (exec 3<>/dev/tcp/127.0.0.1/8030) 2>/dev/null; do sleep 0.1; done
 fi
