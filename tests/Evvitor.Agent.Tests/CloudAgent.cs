@@ -29,6 +29,8 @@ public sealed class CloudStandIn : IDisposable
         var bin = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/'));
         var dll = Path.Combine(bin.FullName, "../../../../../stubs/Cloud/bin", bin.Parent.Name, "net10.0/Cloud.dll");
         process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {port} {clientId} {clientSecret} {tokenLifetimeSeconds}"));
+        // Stopped with the tests also when the agent fixture fails in its constructor.
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => Dispose();
         AgentFixture.WaitFor(() => Answers(), TimeSpan.FromSeconds(30), "the cloud stand-in");
     }
 
