@@ -15,6 +15,7 @@
 //   392     parameters (403 = Modbus address)
 //   512..528 version text, two ASCII characters per register, high byte first
 using System.IO.Ports;
+using AMWD.Modbus.Serial.Client;
 
 namespace Stubs.Controller;
 
@@ -182,7 +183,7 @@ public sealed class ControllerStandIn : IDisposable
     /// </summary>
     private byte[]? Answer(byte[] request)
     {
-        if (request[0] != deviceId || Crc(request, request.Length - 2) != (request[^2] | (request[^1] << 8)))
+        if (request[0] != deviceId || ModbusClient.Crc(request, request.Length - 2) != (request[^2] | (request[^1] << 8)))
         {
             return null;
         }
@@ -257,27 +258,9 @@ public sealed class ControllerStandIn : IDisposable
 
     private static byte[] WithCrc(List<byte> frame)
     {
-        var crc = Crc(frame.ToArray(), frame.Count);
+        var crc = ModbusClient.Crc(frame.ToArray(), frame.Count);
         frame.Add((byte)crc);
         frame.Add((byte)(crc >> 8));
         return frame.ToArray();
-    }
-
-    /// <summary>
-    /// CRC-16/MODBUS: initial 0xFFFF, reflected polynomial 0xA001.
-    /// </summary>
-    private static ushort Crc(byte[] data, int length)
-    {
-        ushort crc = 0xFFFF;
-        for (var i = 0; i < length; i++)
-        {
-            crc ^= data[i];
-            for (var bit = 0; bit < 8; bit++)
-            {
-                crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
-            }
-        }
-
-        return crc;
     }
 }

@@ -303,7 +303,7 @@ public class ModbusClient : IDisposable
     /// <summary>
     /// CRC-16/MODBUS: initial 0xFFFF, reflected polynomial 0xA001.
     /// </summary>
-    private static ushort Crc(byte[] data, int length)
+    internal static ushort Crc(byte[] data, int length)
     {
         ushort crc = 0xFFFF;
         for (var i = 0; i < length; i++)
