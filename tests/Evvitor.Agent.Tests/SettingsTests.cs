@@ -1,0 +1,182 @@
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Evvitor.Agent.Tests;
+
+/// <summary>
+/// The agent's settings and outputs through its local API (issue 5), against the controller
+/// stand-in; every test leaves the service out of service mode with the seeded password.
+/// </summary>
+public class SettingsTests : IClassFixture<AgentFixture>
+{
+    private const int Pump = 1 << 9, Lamp = 1 << 10, Buzzer = 1 << 11;
+
+    private readonly AgentFixture agent;
+
+    public SettingsTests(AgentFixture agent)
+    {
+        this.agent = agent;
+    }
+
+    private int Outputs => agent.Controller[52];
+
+    private static JsonElement Result(JsonElement answer)
+    {
+        Assert.True(answer.GetProperty("Succeeded").GetBoolean(), answer.ToString());
+        return answer.GetProperty("ResultObject");
+    }
+
+    private static int ErrorCode(JsonElement answer) => answer.GetProperty("ErrorDetails").GetProperty("ErrorCode").GetInt32();
+
+    private Dictionary<string, object> Row(string sql) => agent.Query(agent.AgentDbPath, sql).Single();
+
+    private async Task<JsonObject> Edit(string path) => JsonNode.Parse(Result(await agent.Post(path)).GetRawText())!.AsObject();
+
+    [Fact]
+    public async Task ServiceModeTurnsLampAndBuzzerOffAndIsReported()
+    {
+        agent.Controller[52] = (ushort)(Outputs & ~(Lamp | Buzzer));
+        Assert.True(Result(await agent.Post("api/configuration/set-service-mode", true, withPassword: true)).GetBoolean());
+        try
+        {
+            Assert.Equal(Lamp | Buzzer, Outputs & (Lamp | Buzzer));
+            Assert.True(Result(await agent.Post("api/service/check-service-mode")).GetBoolean());
+            Assert.Equal(1L, Row("SELECT TrybSerwisowy FROM UstawieniaAgenta")["TrybSerwisowy"]);
+        }
+        finally
+        {
+            Assert.False(Result(await agent.Post("api/configuration/set-service-mode", false, withPassword: true)).GetBoolean());
+        }
+
+        Assert.False(Result(await agent.Post("api/service/check-service-mode")).GetBoolean());
+    }
+
+    [Fact]
+    public async Task SetPumpEndsInTheStateSentAndSwitchingOffNeedsServiceMode()
+    {
+        Result(await agent.Post("api/dashboard/set-pump", true));
+        Assert.Equal(Pump, Outputs & Pump);
+        Result(await agent.Post("api/dashboard/set-pump", true));
+        Assert.Equal(Pump, Outputs & Pump);
+
+        Assert.Equal(-40, ErrorCode(await agent.Post("api/dashboard/set-pump", false)));
+        Assert.Equal(Pump, Outputs & Pump);
+
+        Result(await agent.Post("api/configuration/set-service-mode", true, withPassword: true));
+        try
+        {
+            Result(await agent.Post("api/dashboard/set-pump", false));
+            Assert.Equal(0, Outputs & Pump);
+        }
+        finally
+        {
+            Result(await agent.Post("api/configuration/set-service-mode", false, withPassword: true));
+        }
+    }
+
+    [Fact]
+    public async Task ChannelsSaveStoresTheChannelsAndWritesTheNewSensorChannelTypes()
+    {
+        var channels = await Edit("api/configuration/channels-get");
+        channels["M03"] = true;
+        channels["TermometrNumerKanalu"] = 11;
+        channels["PrzeplywomierzNumerKanalu"] = 12;
+        Assert.True(Result(await agent.Post("api/configuration/channels-save", channels, withPassword: true)).GetBoolean());
+
+        var saved = Result(await agent.Post("api/configuration/channels-get"));
+        Assert.True(saved.GetProperty("M03").GetBoolean());
+        Assert.Equal((11, 12), (saved.GetProperty("TermometrNumerKanalu").GetInt32(), saved.GetProperty("PrzeplywomierzNumerKanalu").GetInt32()));
+        Assert.Equal(1, agent.Controller[256 + 8 * 11 + 7] & 0xFF);
+        Assert.Equal(3, agent.Controller[256 + 8 * 12 + 7] & 0xFF);
+    }
+
+    [Fact]
+    public async Task AutocalibrationStartAndStopAndClamReplacementAreStoredAndReported()
+    {
+        var hours = (long)Row("SELECT CzasTrwaniaAutokalibracjiWGodzinach AS H FROM UstawieniaAgenta")["H"];
+        Result(await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 2, CzyTrwaAutokalibracja = true }));
+        var running = Result(await agent.Post("api/configuration/autocalibration-get-for-channel", new { NumerKanalu = 2 }));
+        Assert.True(running.GetProperty("CzyTrwaAutokalibracja").GetBoolean());
+        var start = DateTime.Parse(running.GetProperty("DataRozpoczeciaAutokalibracji").GetString());
+        Assert.InRange(start, DateTime.Now.AddMinutes(-1), DateTime.Now);
+        Assert.Equal(start.AddHours(hours), DateTime.Parse(running.GetProperty("DataZakonczeniaAutokalibracji").GetString()));
+
+        Result(await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 2, CzyTrwaAutokalibracja = false }));
+        var row = Row("SELECT CzyTrwaAutokalibracja, DataRozpoczęciaAutokalibracji FROM UstawieniaMałże WHERE NazwaKanału = 'M02'");
+        Assert.Equal(new object[] { 0L, null }, row.Values);
+
+        Result(await agent.Post("api/configuration/clam-replacement-save", new { NumerKanalu = 2 }));
+        var replaced = Result(await agent.Post("api/configuration/autocalibration-get-for-channel", new { NumerKanalu = 2 }));
+        Assert.InRange(DateTime.Parse(replaced.GetProperty("DataOstatniejWymianyOsobnika").GetString()), DateTime.Now.AddMinutes(-1), DateTime.Now);
+    }
+
+    [Fact]
+    public async Task DataSettingsTellThePortAndTheMachine()
+    {
+        var data = Result(await agent.Post("api/configuration/data-settings-get"));
+        Assert.Equal(agent.AgentLine, data.GetProperty("PortKomunikacyjny").GetString());
+        Assert.Equal(Environment.MachineName, data.GetProperty("IdentyfikatorAgenta").GetString());
+        Assert.False(string.IsNullOrEmpty(data.GetProperty("WersjaAgenta").GetString()));
+    }
+
+    [Fact]
+    public async Task CloudAndLocalSettingsAreSavedAndReturned()
+    {
+        var settings = await Edit("api/configuration/cloud-and-local-settings-get");
+        settings["LiczbaDniLokalnieTrzymanejHistorii"] = 45;
+        settings["CzasTrwaniaAutokalibracjiWGodzinach"] = 170;
+        settings["TrybPracyCloud"] = false;
+        Assert.True(Result(await agent.Post("api/configuration/cloud-and-local-settings-save", settings, withPassword: true)).GetBoolean());
+
+        var saved = Result(await agent.Post("api/configuration/cloud-and-local-settings-get"));
+        Assert.Equal((45, 170, false), (saved.GetProperty("LiczbaDniLokalnieTrzymanejHistorii").GetInt32(), saved.GetProperty("CzasTrwaniaAutokalibracjiWGodzinach").GetInt32(), saved.GetProperty("TrybPracyCloud").GetBoolean()));
+    }
+
+    [Fact]
+    public async Task ChangeLocalPasswordChangesWhatIsConfirmed()
+    {
+        var mismatch = new { Password = AgentFixture.LocalPassword, NewPassword = "Nowe1", ConfirmationPassword = "Nowe2" };
+        Assert.Equal(-15, ErrorCode(await agent.Post("api/configuration/change-local-password", mismatch)));
+
+        Result(await agent.Post("api/configuration/change-local-password", new { Password = AgentFixture.LocalPassword, NewPassword = "Nowe1", ConfirmationPassword = "Nowe1" }));
+        try
+        {
+            Result(await agent.Post("api/service/confirm-local-password", "Nowe1"));
+            Assert.Equal(-45, ErrorCode(await agent.Post("api/service/confirm-local-password", AgentFixture.LocalPassword)));
+        }
+        finally
+        {
+            Result(await agent.Post("api/configuration/change-local-password", new { Password = "Nowe1", NewPassword = AgentFixture.LocalPassword, ConfirmationPassword = AgentFixture.LocalPassword }));
+        }
+
+        Result(await agent.Post("api/service/confirm-local-password", AgentFixture.LocalPassword));
+    }
+
+    [Fact]
+    public async Task NotificationSettingsAreSavedAndReturned()
+    {
+        var profile = new { Rodzaj = 1, Stopien = 2, CzyPowiadomieniaSMS = true, CzyPowiadomieniaEmail = false, NumeryTelefonow = new[] { "500100200" }, AdresyEmail = Array.Empty<string>() };
+        Assert.True(Result(await agent.Post("api/settings/notifications-save", new[] { profile })).GetBoolean());
+
+        var saved = Result(await agent.Post("api/settings/notifications-get")).EnumerateArray().Single(p => p.GetProperty("Stopien").GetInt32() == 2);
+        Assert.Equal("500100200", saved.GetProperty("NumeryTelefonow").EnumerateArray().Single().GetString());
+        Assert.True(saved.GetProperty("CzyPowiadomieniaSMS").GetBoolean());
+    }
+
+    [Theory]
+    [InlineData("api/configuration/channels-save", "{}", -45)]
+    [InlineData("api/zdarzenia/get-page", "", -39)]
+    [InlineData("api/odczyty/get-latest-reading-for-channel", "{\"NumerKanalu\":17}", -18)]
+    public async Task ErrorsGiveTheApiErrorReply(string path, string body, int apiError)
+    {
+        using var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new StringContent(body, System.Text.Encoding.UTF8, "application/json") };
+        request.Headers.TryAddWithoutValidation("Authorization", "Zle-haslo");
+        using var response = await agent.Http.SendAsync(request);
+
+        Assert.Equal(System.Net.HttpStatusCode.BadRequest, response.StatusCode);
+        var answer = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+        Assert.False(answer.GetProperty("Succeeded").GetBoolean());
+        Assert.Equal(apiError, ErrorCode(answer));
+    }
+}
