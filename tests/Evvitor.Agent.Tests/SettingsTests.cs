@@ -31,6 +31,8 @@ public class SettingsTests : IClassFixture<AgentFixture>
 
     private Dictionary<string, object> Row(string sql) => agent.Query(agent.AgentDbPath, sql).Single();
 
+    private long Events(string opis) => (long)agent.Query(agent.AgentDbPath, $"SELECT COUNT(*) AS N FROM Zdarzenia WHERE Opis = '{opis}'")[0]["N"];
+
     private async Task<JsonObject> Edit(string path) => JsonNode.Parse(Result(await agent.Post(path)).GetRawText())!.AsObject();
 
     [Fact]
@@ -151,6 +153,82 @@ public class SettingsTests : IClassFixture<AgentFixture>
         }
 
         Result(await agent.Post("api/service/confirm-local-password", AgentFixture.LocalPassword));
+    }
+
+    private async Task<JsonObject> Level(string kind, int level) =>
+        JsonNode.Parse(Result(await agent.Post($"api/alarms-configuration/{kind}-settings-get")).GetRawText())!.AsArray()
+            .Single(l => (int)l!["Stopien"] == level)!.AsObject();
+
+    private async Task SaveLevel(string kind, JsonObject settings) =>
+        Assert.True(Result(await agent.Post($"api/alarms-configuration/{kind}-settings-save", settings, withPassword: true)).GetBoolean());
+
+    [Fact]
+    public async Task AlarmSettingsAreSavedAndReturned()
+    {
+        Assert.Equal(4, Result(await agent.Post("api/alarms-configuration/close-settings-get")).GetArrayLength());
+        var close = await Level("close", 3);
+        close["LiczbaMalzy"] = 6;
+        close["CzasZamkniecia"] = 9;
+        await SaveLevel("close", close);
+        Assert.Equal((6, 9), ((int)(await Level("close", 3))["LiczbaMalzy"], (int)(await Level("close", 3))["CzasZamkniecia"]));
+
+        var death = await Level("death", 3);
+        death["CzasOdpiecia"] = 7;
+        death["ProgOtwarcia"] = 110;
+        await SaveLevel("death", death);
+        Assert.Equal((7, 110), ((int)(await Level("death", 3))["CzasOdpiecia"], (int)(await Level("death", 3))["ProgOtwarcia"]));
+
+        var other = await Edit("api/alarms-configuration/other-settings-get");
+        other["KomunikacjaSBMOpóźnienieAlarmu"] = 6;
+        Assert.True(Result(await agent.Post("api/alarms-configuration/other-settings-save", other, withPassword: true)).GetBoolean());
+        Assert.Equal(6, Result(await agent.Post("api/alarms-configuration/other-settings-get")).GetProperty("KomunikacjaSBMOpóźnienieAlarmu").GetInt32());
+    }
+
+    // A running level alarm (closing: M01 at 0 %; death: M01 and M02 opened 2 s apart) signals
+    // with what its level's settings say at each save.
+    [Theory]
+    [InlineData("close", "Alarm - zamknięcie małży. Stopień: 1, START", 0)]
+    [InlineData("death", "Alarm obumarcia małży. Stopień: 1, START", 120)]
+    public async Task LampAndBuzzerFollowTheSavedSettingsOfARunningAlarm(string kind, string start, int percent)
+    {
+        var channels = await Edit("api/configuration/channels-get");
+        channels["M01"] = true;
+        channels["M02"] = true;
+        Result(await agent.Post("api/configuration/channels-save", channels, withPassword: true));
+        var level = await Level(kind, 1);
+        level["CzyWlaczony"] = true;
+        level["CzySygnalizacjaLampa"] = false;
+        level["CzySygnalizacjaDzwiek"] = false;
+        level["LiczbaMalzy"] = 1;
+        level[kind == "close" ? "CzasUtrzymaniaZamknietych" : "CzasOdpiecia"] = 0;
+        await SaveLevel(kind, level);
+        var starts = Events(start);
+        try
+        {
+            agent.Controller[18] = (ushort)percent;
+            Thread.Sleep(2000);
+            agent.Controller[19] = (ushort)percent;
+            AgentFixture.WaitFor(() => Events(start) > starts, TimeSpan.FromSeconds(10), "the alarm");
+            Assert.Equal(Lamp | Buzzer, Outputs & (Lamp | Buzzer));
+
+            level["CzySygnalizacjaLampa"] = true;
+            await SaveLevel(kind, level);
+            Assert.Equal(Buzzer, Outputs & (Lamp | Buzzer));
+
+            level["CzySygnalizacjaLampa"] = false;
+            level["CzySygnalizacjaDzwiek"] = true;
+            await SaveLevel(kind, level);
+            Assert.Equal(Lamp, Outputs & (Lamp | Buzzer));
+        }
+        finally
+        {
+            level["CzyWlaczony"] = false;
+            await SaveLevel(kind, level);
+            agent.Controller[18] = 50;
+            agent.Controller[19] = 55;
+        }
+
+        AgentFixture.WaitFor(() => (Outputs & (Lamp | Buzzer)) == (Lamp | Buzzer), TimeSpan.FromSeconds(10), "lamp and buzzer off");
     }
 
     [Fact]

@@ -1,0 +1,57 @@
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace Evvitor.Agent.Tests;
+
+/// <summary>
+/// Autocalibration's end (issue 5): its window is whole hours and is checked at start and every
+/// 5 minutes, so a calibration started through the API has its window moved into the past and
+/// readings of that window stored while the service is stopped; the start that follows ends it.
+/// </summary>
+public class AutocalibrationTests : IClassFixture<AgentFixture>
+{
+    private readonly AgentFixture agent;
+
+    public AutocalibrationTests(AgentFixture agent)
+    {
+        this.agent = agent;
+    }
+
+    private static void Execute(string database, string sql, params object[] values)
+    {
+        using var connection = new SqliteConnection($"Data Source={database};Pooling=False");
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = sql;
+        for (var i = 0; i < values.Length; i++)
+        {
+            command.Parameters.AddWithValue($"$p{i}", values[i]);
+        }
+
+        Assert.Equal(1, command.ExecuteNonQuery());
+    }
+
+    [Fact]
+    public async Task AfterItsWindowTheChannelsCalibrationHoldsTheWindowsRawMinAndMax()
+    {
+        Assert.True((await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 1, CzyTrwaAutokalibracja = true })).GetProperty("Succeeded").GetBoolean());
+        Assert.Equal(0, agent.Stop());
+
+        var start = DateTime.Now.AddHours(-2);
+        Execute(agent.AgentDbPath, "UPDATE UstawieniaMałże SET DataRozpoczęciaAutokalibracji = $p0, DataZakończeniaAutokalibracji = $p1 WHERE NazwaKanału = 'M01'", start, start.AddHours(1));
+        // The first and last readings fall outside the window.
+        foreach (var (minutes, raw) in new[] { (-5, 950), (10, 450), (20, 300), (30, 700), (50, 500), (65, 50) })
+        {
+            Execute(agent.OdczytyDbPath, "INSERT INTO OdczytySterownika (Data, WartośćK1, ProcentK1, IsSentToServer) VALUES ($p0, $p1, 50, 0)", start.AddMinutes(minutes).ToUniversalTime().Ticks, raw);
+        }
+
+        agent.Start();
+        AgentFixture.WaitFor(() => agent.Controller[256 + 8 + 4] == 700 && agent.Controller[256 + 8 + 5] == 300, TimeSpan.FromSeconds(10), "ZMAX and ZMIN of channel 1");
+
+        const string sql = "SELECT CzyTrwaAutokalibracja, WartośćDlaZeraProcent, WartośćDlaStuProcent, DataZakończeniaOstatniejAutokalibracji FROM UstawieniaMałże WHERE NazwaKanału = 'M01'";
+        AgentFixture.WaitFor(() => (long)agent.Query(agent.AgentDbPath, sql).Single()["CzyTrwaAutokalibracja"] == 0, TimeSpan.FromSeconds(5), "the stored calibration");
+        var row = agent.Query(agent.AgentDbPath, sql).Single();
+        Assert.Equal(new[] { 300L, 700L }, new[] { (long)row["WartośćDlaZeraProcent"], (long)row["WartośćDlaStuProcent"] }.Order());
+        Assert.NotNull(row["DataZakończeniaOstatniejAutokalibracji"]);
+    }
+}
