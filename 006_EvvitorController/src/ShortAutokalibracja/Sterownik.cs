@@ -361,14 +361,15 @@ public class Sterownik : IDisposable
 
     /// <summary>
     /// Channel n's block starts at 256 + n*8. Channel 16 ends at register 391, just before
-    /// Parametry at 392.
+    /// Parametry at 392. A failed read (no registers) gives null, as Nastawy_GetAll and
+    /// GetClamChannelConfig expect.
     /// </summary>
     private static readonly FuncDefinition NastawyKanalu = new()
     {
         StartAddress = 256,
         Length = 8,
         IsWritable = true,
-        ReadFunction = value => new Nastawy(value.ToArray())
+        ReadFunction = value => value.Any() ? new Nastawy(value.ToArray()) : null
     };
 
     private static readonly FuncDefinition Parametry = new()

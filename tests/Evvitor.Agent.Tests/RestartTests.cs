@@ -4,15 +4,13 @@ using Xunit;
 namespace Evvitor.Agent.Tests;
 
 /// <summary>
-/// Autocalibration's end (issue 5): its window is whole hours and is checked at start and every
-/// 5 minutes, so a calibration started through the API has its window moved into the past and
-/// readings of that window stored while the service is stopped; the start that follows ends it.
+/// Jobs seen at the service's start (issue 5), each with a stop and a start of its own.
 /// </summary>
-public class AutocalibrationTests : IClassFixture<AgentFixture>
+public class RestartTests : IClassFixture<AgentFixture>
 {
     private readonly AgentFixture agent;
 
-    public AutocalibrationTests(AgentFixture agent)
+    public RestartTests(AgentFixture agent)
     {
         this.agent = agent;
     }
@@ -31,6 +29,9 @@ public class AutocalibrationTests : IClassFixture<AgentFixture>
         Assert.Equal(1, command.ExecuteNonQuery());
     }
 
+    // Autocalibration's window is whole hours and is checked at start and every 5 minutes: a
+    // calibration started through the API has its window moved into the past, and readings of
+    // that window stored, while the service is stopped; the start that follows ends it.
     [Fact]
     public async Task AfterItsWindowTheChannelsCalibrationHoldsTheWindowsRawMinAndMax()
     {
@@ -53,5 +54,25 @@ public class AutocalibrationTests : IClassFixture<AgentFixture>
         var row = agent.Query(agent.AgentDbPath, sql).Single();
         Assert.Equal(new[] { 300L, 700L }, new[] { (long)row["WartośćDlaZeraProcent"], (long)row["WartośćDlaStuProcent"] }.Order());
         Assert.NotNull(row["DataZakończeniaOstatniejAutokalibracji"]);
+    }
+
+    // A channel whose settings can't be read at start is left as it is (the service used to end
+    // there), and readings go on once the controller answers.
+    [Fact]
+    public void StartWhileTheControllerIsSilentRunsAndReadsOnceItAnswers()
+    {
+        Assert.Equal(0, agent.Stop());
+        agent.StopController();
+        try
+        {
+            agent.Start();
+        }
+        finally
+        {
+            agent.StartController();
+        }
+
+        agent.Controller[1] = 777;
+        AgentFixture.WaitFor(() => agent.Query(agent.OdczytyDbPath, "SELECT Id FROM OdczytySterownika WHERE WartośćK1 = 777").Count > 0, TimeSpan.FromSeconds(15), "a reading");
     }
 }
