@@ -168,9 +168,10 @@ namespace Evvitor.Agent
         /// </summary>
         public void Start()
         {
-            // Clamp channel settings must be read from the controller and the cloud sync must
-            // succeed before anything runs. If either fails, the process exits with -1 instead of
-            // running with incomplete configuration.
+            // Clamp channel settings are read from the controller (a channel that gives no answer
+            // is skipped) and the cloud sync runs before anything else. If storing the settings or
+            // the sync fails, the process exits with -1 instead of running with incomplete
+            // configuration.
             if (Config_Init() == false)
             {
                 Environment.Exit(-1);
