@@ -16,6 +16,10 @@ using System.Xml.Linq;
 using Microsoft.Data.Sqlite;
 using Stubs.Controller;
 
+// Each test class runs its own agent and stand-ins; one at a time, so a slow machine doesn't make
+// the controller's 1 s answers time out.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Evvitor.Agent.Tests;
 
 public class AgentFixture : IDisposable
