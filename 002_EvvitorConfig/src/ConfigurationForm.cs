@@ -3,6 +3,7 @@ using Evvitor.Config.Controllers;
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Evvitor.Config
@@ -132,6 +133,17 @@ namespace Evvitor.Config
         {
             try
             {
+                // Mono's NumericUpDown takes typed text into Value only while it counts the text as typed,
+                // and once it has written its own text back unchanged it counts the next typed text as its
+                // own: each field's Value is set here from the text it shows.
+                foreach (NumericUpDown numericUpDown in this.tableLayoutPanel.Controls.OfType<NumericUpDown>())
+                {
+                    if (decimal.TryParse(numericUpDown.Text, out decimal shown))
+                    {
+                        numericUpDown.Value = Math.Min(Math.Max(shown, numericUpDown.Minimum), numericUpDown.Maximum);
+                    }
+                }
+
                 this.agentConfig.AgentDbFilePath = this.agentDbFilePathTextBox.Text;
                 this.agentConfig.OdczytyDbFilePath = this.odczytyDbFilePathTextBox.Text;
                 this.agentConfig.ConfigRefreshInterval = (int)this.configRefreshIntervalNumericUpDown.Value;
@@ -176,6 +188,10 @@ namespace Evvitor.Config
             {
                 this.sterownikConfig.InitDefaults();
                 this.loggerConfig.InitDefaults();
+                // Under Mono, InitDefaults' closing of its key leaves the keys opened before it on the
+                // same path dead: the agent's settings are opened anew.
+                this.agentConfig.Dispose();
+                this.agentConfig = new AgentConfig();
                 LoadSettings();
             }
             catch (Exception ex)

@@ -64,6 +64,27 @@ namespace Evvitor.Config.Tests
             return (T)form.Controls.Find(name, true).Single();
         }
 
+        /// <summary>Clicks "Zapisz"; a message box that it shows is closed, and its caption returned (null when none shows).</summary>
+        static string Save(Form form)
+        {
+            string shown = null;
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                    if (box != null)
+                    {
+                        shown = box.Text;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                Get<Button>(form, "saveButton").PerformClick();
+            }
+            return shown;
+        }
+
         [Fact]
         public void Open_ShowsStoredValuesAndDefaults()
         {
@@ -103,6 +124,20 @@ namespace Evvitor.Config.Tests
         }
 
         [Fact]
+        public void Save_TakesTheTypedNumberEveryTime()
+        {
+            WithForm(form =>
+            {
+                foreach (string typed in new[] { "7", "1" })
+                {
+                    Get<NumericUpDown>(form, "deviceIdNumericUpDown").Text = typed;
+                    Assert.Null(Save(form));
+                    Assert.Equal(("int", typed), Stored("DeviceId"));
+                }
+            });
+        }
+
+        [Fact]
         public void ControllerVersion_SetsTypeAndReverseFlags()
         {
             WithForm(form =>
@@ -135,13 +170,18 @@ namespace Evvitor.Config.Tests
         [Fact]
         public void Defaults_WritesControllerAndLoggerDefaults()
         {
-            Seed(@"SOFTWARE\Evvitor\Agent", ("ComPort", "COM9"), ("ReadWaitMs", 999), ("MinimumLevel", "Fatal"), ("LoggerFilePath", "/tmp/x.log"));
+            Seed(@"SOFTWARE\Evvitor\Agent", ("ComPort", "COM9"), ("ReadWaitMs", 999), ("MinimumLevel", "Fatal"), ("LoggerFilePath", "/tmp/x.log"), ("CloudClientId", "agent"));
 
             WithForm(form =>
             {
                 Get<Button>(form, "defaultsButton").PerformClick();
                 Assert.Equal("COM5", Get<ComboBox>(form, "comPortComboBox").Text);
+                Assert.Equal("agent", Get<TextBox>(form, "cloudClientIdTextBox").Text);
+                Assert.Null(Save(form));
             });
+
+            Assert.Equal(("string", "agent"), Stored("CloudClientId"));
+            Assert.Equal(("int", "30"), Stored("ConfigRefreshInterval"));
 
             Assert.Equal(("string", "COM5"), Stored("ComPort"));
             Assert.Equal(("int", "400"), Stored("ReadWaitMs"));
