@@ -238,10 +238,11 @@ namespace Evvitor.WinForms
                     }
                     catch (Exception ex)
                     {
+                        this.BeginInvoke(new Action(() =>
                         MessageBox.Show(Properties.Resources.MainForm_OpenResultFile_Exception + Environment.NewLine + ex.Message,
                                         Properties.Resources.MainForm_ErrorCaption,
                                         MessageBoxButtons.OK, 
-                                        MessageBoxIcon.Error);
+                                        MessageBoxIcon.Error)));
                     }
 
                 });
@@ -273,10 +274,11 @@ namespace Evvitor.WinForms
                     }
                     catch (Exception ex)
                     {
+                        this.BeginInvoke(new Action(() =>
                         MessageBox.Show(Properties.Resources.MainForm_OpenResultFile_Exception + Environment.NewLine + ex.Message, 
                                         Properties.Resources.MainForm_ErrorCaption,
                                         MessageBoxButtons.OK, 
-                                        MessageBoxIcon.Error);
+                                        MessageBoxIcon.Error)));
                     }
 
                 });
@@ -308,10 +310,11 @@ namespace Evvitor.WinForms
                     }
                     catch (Exception ex)
                     {
+                        this.BeginInvoke(new Action(() =>
                         MessageBox.Show(Properties.Resources.MainForm_OpenResultFile_Exception + Environment.NewLine + ex.Message,
                                         Properties.Resources.MainForm_ErrorCaption,
                                         MessageBoxButtons.OK, 
-                                        MessageBoxIcon.Error);
+                                        MessageBoxIcon.Error)));
                     }
 
                 });

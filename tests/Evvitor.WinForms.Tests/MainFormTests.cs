@@ -262,6 +262,34 @@ namespace Evvitor.WinForms.Tests
             });
         }
 
+        [Fact]
+        public void Export_ToAMissingFolderShowsItsErrorBoxOnTheFormsThread()
+        {
+            Form box = null;
+            bool? onFormsThread = null;
+            WithMainForm(form =>
+            {
+                using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    closer.Tick += (sender, e) =>
+                    {
+                        box = box ?? Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().DeclaringType == typeof(MessageBox) && f.Visible);
+                        if (box != null && onFormsThread == null)
+                        {
+                            onFormsThread = !box.InvokeRequired;
+                            box.BeginInvoke(new Action(() => ((Button)box.AcceptButton).PerformClick()));
+                        }
+                    };
+                    closer.Start();
+                    AnswerFileDialogWith(Path.Combine(Root, "missing", "zdarzenia.csv"));
+                    Send(form, "{\"Command\":\"export-to-excel-zdarzenia\",\"Data\":{\"StartDate\":\"2024-01-01T00:00:00\",\"EndDate\":\"2024-01-02T00:00:00\",\"Interval\":60}}");
+                    Pump(() => box != null && !box.Visible, "the error box to close");
+                }
+            });
+
+            Assert.True(onFormsThread);
+        }
+
         /// <summary>The file's text once the program has closed it.</summary>
         static string ReadClosed(string file)
         {
