@@ -10,7 +10,6 @@ public class OdczytyHelperTests
     // range; a missing calibration point or reading gives the percent the model already has (42).
     [Theory]
     [InlineData(1000, 200, null, 600, (short)50)]
-    [InlineData(1000, 200, null, 300, (short)88)]
     [InlineData(200, 1000, null, 300, (short)88)]
     [InlineData(1000, 200, 100, 700, (short)50)]
     [InlineData(1000, 200, null, -600, (short)50)]

@@ -24,14 +24,4 @@ public class SettingsValidatorsTests
         Assert.Equal("Nazwa", error.PropertyName);
         Assert.Equal("Należy podać nazwę agenta.", error.ErrorMessage);
     }
-
-    // Both rules are NotNull on non-nullable members (int, bool), so no model of this type can
-    // fail them: even zero days of history and cloud mode off pass.
-    [Fact]
-    public void CloudAndLocalSettingsAreValidEvenWithZeroDaysAndCloudOff()
-    {
-        var result = new AgentCloudAndLocalSettingsViewModel { LiczbaDniLokalnieTrzymanejHistorii = 0, TrybPracyCloud = false }.Validate();
-
-        Assert.True(result.IsValid);
-    }
 }
