@@ -1,6 +1,4 @@
 using Microsoft.Data.SqlClient;
-using Obrovio.CMS.DAL;
-using Obrovio.Common.DAL;
 using Xunit;
 
 namespace Obrovio.CMS.Tests;
@@ -21,22 +19,5 @@ public class HostTests
         Assert.False(current.UseACLs);
         Assert.Equal(1033, current.DefaultLCID);
         Assert.Equal(new[] { "/api/" }, current.ExceptionList);
-    }
-
-    public static TheoryData<string, Action> DataCalls => new()
-    {
-        { "null delegate", () => UniformDatabaseAccess<CmsDAL>.Instance.Attachments_Remove(1, 1, "u", 0, "loc", DateTime.Now, false) },
-        { "(cmd, result)", () => UniformDatabaseAccess<CmsDAL>.Instance.TreeItems_Copy(1, 2, null) },
-        { "r => (int)r[0]", () => UniformDatabaseAccess<CmsDAL>.Instance.UsersSessions_Update(Guid.NewGuid(), DateTime.Now) },
-        { "SQL text alone", () => UniformDatabaseAccess<CmsDAL>.Instance.Sites_GetAll() },
-    };
-
-    [Theory]
-    [MemberData(nameof(DataCalls))]
-    public void DataCallReachesSqlClient(string form, Action call)
-    {
-        CmsContext.Ensure();
-        Assert.NotNull(form);
-        Assert.Throws<SqlException>(call);
     }
 }

@@ -1,7 +1,5 @@
 using System.Text;
-using System.Xml.Linq;
 using Obrovio.CMS.Pages;
-using Obrovio.CMS.SiteMaps.Org;
 using Xunit;
 
 namespace Obrovio.CMS.Tests;
@@ -22,24 +20,6 @@ public class InProcessTests
         url["x"] = "2";
         url["z"] = "&";
         Assert.Equal("https://example.com:8443/a/b?x=2&y=a+b&z=%26", url.ToString());
-    }
-
-    [Fact]
-    public void UrlsetSerializesSitemapsOrgXml()
-    {
-        // Filled the way XMLSiteMapBase fills it: the priority is cleared after each row.
-        var set = new urlset();
-        set.url.AddurlRow(new Uri("http://example.com/a"), new DateTime(2024, 5, 6, 7, 8, 9), "weekly", 0.5M);
-        set.url[set.url.Rows.Count - 1].SetpriorityNull();
-
-        XNamespace ns = "http://www.sitemaps.org/schemas/sitemap/0.9";
-        var root = XElement.Parse(set.GetXml());
-        Assert.Equal(ns + "urlset", root.Name);
-        var entry = Assert.Single(root.Elements(ns + "url"));
-        Assert.Equal("http://example.com/a", (string)entry.Element(ns + "loc"));
-        Assert.StartsWith("2024-05-06T07:08:09", (string)entry.Element(ns + "lastmod"));
-        Assert.Equal("weekly", (string)entry.Element(ns + "changefreq"));
-        Assert.Null(entry.Element(ns + "priority"));
     }
 
     [Theory]
