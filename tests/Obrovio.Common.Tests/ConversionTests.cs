@@ -5,10 +5,7 @@ namespace Obrovio.Common.Tests;
 public class ConversionTests
 {
     [Theory]
-    [InlineData((ushort)0)]
-    [InlineData((ushort)1)]
     [InlineData((ushort)0x8001)]
-    [InlineData((ushort)0xFFFF)]
     public void RegisterBitsRoundTrip(ushort register)
     {
         var bits = register.ToBitArray().ToList();

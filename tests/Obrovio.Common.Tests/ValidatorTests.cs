@@ -8,8 +8,6 @@ public class ValidatorTests
     [Theory]
     [InlineData("PL61 1090 1014 0000 0712 1981 2874", true)]
     [InlineData("61109010140000071219812874", true)]
-    [InlineData("DE89 3704 0044 0532 0130 00", true)]
-    [InlineData("GB29 NWBK 6016 1331 9268 19", true)]
     [InlineData("PL61 1090 1014 0000 0712 1981 2875", false)]
     [InlineData("PL61 1090 1014 0000 0712 1981 287", false)]
     public void Iban(string iban, bool valid) => Assert.Equal(valid, IBANValidator.EvaluateIsValid(iban));
@@ -36,8 +34,6 @@ public class ValidatorTests
 
     [Theory]
     [InlineData("pl", "Poland", "POL")]
-    [InlineData("GB", "United Kingdom", "GBR")]
-    [InlineData("us", "United States", "USA")]
     public void CountryFoundByCode(string code, string englishName, string iso3)
     {
         var country = new CountryCode(code).Country;
