@@ -15,6 +15,7 @@ namespace Obrovio.Common.Mail
         #region Constants
         private const string C_MessageValidationError = "Message validation error";
         #endregion
+        private SMSApi.Api.Client client;
 
         public EMailsManager EMailsManager { get; set; }
 
