@@ -290,7 +290,7 @@ public class DashboardController : EvvitorApiController
             }
             var result = _agent.Sterownik.Pompa_Set(state);
             _agent.Logger.Write(LogEventLevel.Information, $"Set pump state. Result: {result}");
-            // A failed write is reported as 400 with PompaControlError, not as a server error.
+            // A failed write is reported as 400 with Error_SetPump, not as a server error.
             if (!result) return CreateEnumErrorResponse(System.Net.HttpStatusCode.BadRequest, ApiError.Error_SetPump);
             return CreateResponse(System.Net.HttpStatusCode.OK);
         }
