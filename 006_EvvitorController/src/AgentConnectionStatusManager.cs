@@ -26,7 +26,7 @@ namespace Evvitor.Controller
             get
             {
                 // Readings count only while the controller is connected. A connection with no
-                // readings yet reports Starting.
+                // readings yet reports Offline.
                 if (IsConnectedToController && IsGettingReadings) {
                     return AgentControllerConnectionStatus.OK;
                 } else if(IsConnectedToController) {
@@ -47,7 +47,7 @@ namespace Evvitor.Controller
                 else
                 {
                     // Losing the controller also clears the readings flag, so the status drops
-                    // straight to NoConnection. ErrorStartDate is left as it was.
+                    // straight to Errors. ErrorStartDate is left as it was.
                     IsConnectedToController = false;
                     IsGettingReadings = false;
                 }
