@@ -272,7 +272,7 @@ public class AgentFixture : IDisposable
     /// <summary>The build configuration of these tests (bin/&lt;configuration&gt;/net10.0), which 007 is built in too.</summary>
     protected static string Configuration => new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name;
 
-    protected static int FreePort()
+    public static int FreePort()
     {
         using var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -307,25 +306,15 @@ public class CloudLinkAlarmTests : AlarmTestsBase, IClassFixture<CloudLinkAlarmT
         WaitForEvent(since, 2, "Brak komunikacji z Chmurą.");
         WaitForAlarm(9, null, on: true);
 
-        using var server = Process.Start(new ProcessStartInfo("dotnet", $"\"{cloud.CloudDll}\" {cloud.CloudPort} agent secret") { RedirectStandardOutput = true });
-        try
-        {
-            WaitForEvent(since, 14, "Nawiązano połączenie z serwerem.");
-            WaitForEvent(since, 14, "Uzyskano komunikację z Chmurą.");
-            WaitForAlarm(9, null, on: false);
-        }
-        finally
-        {
-            server.Kill();
-            server.WaitForExit();
-        }
+        using var server = new CloudStandIn("agent", "secret", cloud.CloudPort);
+        WaitForEvent(since, 14, "Nawiązano połączenie z serwerem.");
+        WaitForEvent(since, 14, "Uzyskano komunikację z Chmurą.");
+        WaitForAlarm(9, null, on: false);
     }
 
     public class CloudFixture : AgentFixture
     {
         public int CloudPort { get; private set; }
-
-        public string CloudDll => Path.Combine(RepositoryRoot, "stubs", "Cloud", "bin", Configuration, "net10.0", "Cloud.dll");
 
         protected override void Configure()
         {

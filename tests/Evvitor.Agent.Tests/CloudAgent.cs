@@ -3,8 +3,6 @@
 // agent service (AgentFixture) with CloudUrl, CloudClientId and CloudClientSecret pointing at one,
 // started before the agent, and short sync intervals.
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 
 namespace Evvitor.Agent.Tests;
@@ -19,9 +17,7 @@ public sealed class CloudStandIn : IDisposable
     {
         if (port == 0)
         {
-            using var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            port = AgentFixture.FreePort();
         }
 
         Port = port;
