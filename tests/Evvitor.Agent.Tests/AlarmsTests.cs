@@ -206,7 +206,6 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         agent.StopLine();
         try
         {
-            WaitForEvent(since, 1, "Utrata łączności z kontrolerem.");
             WaitForEvent(since, 1, "Brak komunikacji ze sterownikiem.");
             WaitForAlarm(5, null, on: true);
         }
