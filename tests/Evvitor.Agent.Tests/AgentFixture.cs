@@ -207,13 +207,21 @@ public class AgentFixture : IDisposable
         }
     }
 
-    /// <summary>The rows of a query on one of the agent's databases, read-only, as column name → value.</summary>
-    public List<Dictionary<string, object>> Query(string database, string sql)
+    /// <summary>
+    /// The rows of a query on one of the agent's databases, read-only, as column name → value; the
+    /// values are the parameters $p0, $p1, ... (null as NULL).
+    /// </summary>
+    public List<Dictionary<string, object>> Query(string database, string sql, params object[] values)
     {
         using var connection = new SqliteConnection($"Data Source={database};Mode=ReadOnly;Pooling=False");
         connection.Open();
         using var command = connection.CreateCommand();
         command.CommandText = sql;
+        for (var i = 0; i < values.Length; i++)
+        {
+            command.Parameters.AddWithValue($"$p{i}", values[i] ?? DBNull.Value);
+        }
+
         using var reader = command.ExecuteReader();
         var rows = new List<Dictionary<string, object>>();
         while (reader.Read())
@@ -223,6 +231,13 @@ public class AgentFixture : IDisposable
 
         return rows;
     }
+
+    /// <summary>The column N of a query's first row (as Query).</summary>
+    public long Count(string database, string sql, params object[] values) => (long)Query(database, sql, values)[0]["N"];
+
+    /// <summary>How many events with that description are stored after the event id since, of the kind rodzaj when given.</summary>
+    public long Events(string opis, long since = 0, int? rodzaj = null) => Count(AgentDbPath,
+        "SELECT COUNT(*) AS N FROM Zdarzenia WHERE Opis = $p0 AND Id > $p1 AND RodzajZdarzenia = IFNULL($p2, RodzajZdarzenia)", opis, since, rodzaj);
 
     public static void WaitFor(Func<bool> condition, TimeSpan timeout, string what)
     {

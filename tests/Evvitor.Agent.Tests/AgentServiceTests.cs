@@ -17,21 +17,17 @@ public class AgentServiceTests : IClassFixture<AgentFixture>
         this.agent = agent;
     }
 
-    private long Count(string database, string sql) => (long)agent.Query(database, sql)[0]["N"];
-
-    private long Events(string opis) => Count(agent.AgentDbPath, $"SELECT COUNT(*) AS N FROM Zdarzenia WHERE Opis = '{opis}'");
-
     [Fact]
     public void StartStoresTheStartupEventAndStopEndsTheServiceWhichStartsAgainOnTheSameData()
     {
-        AgentFixture.WaitFor(() => Events("Włączenie agenta.") > 0, TimeSpan.FromSeconds(10), "the startup event");
-        var startups = Events("Włączenie agenta.");
+        AgentFixture.WaitFor(() => agent.Events("Włączenie agenta.") > 0, TimeSpan.FromSeconds(10), "the startup event");
+        var startups = agent.Events("Włączenie agenta.");
 
         Assert.Equal(0, agent.Stop());
         Assert.DoesNotContain("fail:", agent.Output);
 
         agent.Start();
-        AgentFixture.WaitFor(() => Events("Włączenie agenta.") == startups + 1, TimeSpan.FromSeconds(10), "the second startup event");
+        AgentFixture.WaitFor(() => agent.Events("Włączenie agenta.") == startups + 1, TimeSpan.FromSeconds(10), "the second startup event");
     }
 
     [Fact]
@@ -40,15 +36,15 @@ public class AgentServiceTests : IClassFixture<AgentFixture>
         var settings = agent.Query(agent.AgentDbPath, "SELECT TrybPracyCloud, CzasTrwaniaAutokalibracjiWGodzinach, PrógOdpięciaKanałówMałżowych FROM UstawieniaAgenta");
         Assert.Equal(new object[] { 1L, 168L, 140L }, settings.Single().Values);
         Assert.Equal(3L, agent.Query(agent.AgentDbPath, "SELECT Version FROM DatabaseVersions WHERE Name = 'Evvitor'").Single()["Version"]);
-        Assert.Equal(1, Count(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM UstawieniaAlarmówInnych"));
-        Assert.Equal(10, Count(agent.AgentDbPath, "SELECT SUM(Stopien) AS N FROM UstawieniaAlarmówObumarcia"));
-        Assert.Equal(10, Count(agent.AgentDbPath, "SELECT SUM(Stopien) AS N FROM UstawieniaAlarmówZamknięcia"));
-        Assert.Equal(1, Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM sqlite_master WHERE name = 'OdczytySterownika'"));
+        Assert.Equal(1, agent.Count(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM UstawieniaAlarmówInnych"));
+        Assert.Equal(10, agent.Count(agent.AgentDbPath, "SELECT SUM(Stopien) AS N FROM UstawieniaAlarmówObumarcia"));
+        Assert.Equal(10, agent.Count(agent.AgentDbPath, "SELECT SUM(Stopien) AS N FROM UstawieniaAlarmówZamknięcia"));
+        Assert.Equal(1, agent.Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM sqlite_master WHERE name = 'OdczytySterownika'"));
 
         // The audit database is made with the first audit entry: an API call that throws.
         var error = await agent.Post("api/odczyty/get-latest-reading-for-channel");
         Assert.False(error.GetProperty("Succeeded").GetBoolean());
-        Assert.Equal(1, Count(agent.AuditDbPath, "SELECT COUNT(*) AS N FROM sqlite_master WHERE name = 'Audits'"));
+        Assert.Equal(1, agent.Count(agent.AuditDbPath, "SELECT COUNT(*) AS N FROM sqlite_master WHERE name = 'Audits'"));
     }
 
     [Fact]
@@ -103,21 +99,21 @@ public class AgentServiceTests : IClassFixture<AgentFixture>
     [Fact]
     public void AFailedReadGivesTheControllerLinkEvent()
     {
-        AgentFixture.WaitFor(() => Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika") > 0, TimeSpan.FromSeconds(10), "a reading");
-        var lost = Events("Utrata łączności z kontrolerem.");
+        AgentFixture.WaitFor(() => agent.Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika") > 0, TimeSpan.FromSeconds(10), "a reading");
+        var lost = agent.Events("Utrata łączności z kontrolerem.");
 
         agent.StopController();
         try
         {
-            AgentFixture.WaitFor(() => Events("Utrata łączności z kontrolerem.") == lost + 1, TimeSpan.FromSeconds(30), "the lost-link event");
+            AgentFixture.WaitFor(() => agent.Events("Utrata łączności z kontrolerem.") == lost + 1, TimeSpan.FromSeconds(30), "the lost-link event");
         }
         finally
         {
             agent.StartController();
         }
 
-        var readings = Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika");
-        AgentFixture.WaitFor(() => Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika") > readings, TimeSpan.FromSeconds(30), "readings after the controller is back");
+        var readings = agent.Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika");
+        AgentFixture.WaitFor(() => agent.Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika") > readings, TimeSpan.FromSeconds(30), "readings after the controller is back");
     }
 
     [Fact]
@@ -127,7 +123,7 @@ public class AgentServiceTests : IClassFixture<AgentFixture>
         agent.Controller[1] = 420;
         agent.Controller[18] = 42;
         const string sql = "SELECT COUNT(*) AS N FROM OdczytySterownika WHERE WartośćK1 = 420 AND ProcentK1 = 42";
-        AgentFixture.WaitFor(() => Count(agent.OdczytyDbPath, sql) >= 3, TimeSpan.FromSeconds(15), "readings of the new values");
+        AgentFixture.WaitFor(() => agent.Count(agent.OdczytyDbPath, sql) >= 3, TimeSpan.FromSeconds(15), "readings of the new values");
 
         Assert.StartsWith("Pong ", await agent.PostText("api/test/ping", "abc"));
         Assert.Equal("Stanowisko 1", (await agent.Post("api/dashboard/get-agent-name")).GetProperty("ResultObject").GetString());

@@ -26,11 +26,11 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         {
             agent.Controller[18] = 0;
             WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 1, START");
-            Assert.Equal(1, Events(since, 4, "Zamknięcie małży w kanale: M01"));
+            Assert.Equal(1, agent.Events("Zamknięcie małży w kanale: M01", since, 4));
             WaitForAlarm(1, 1, on: true);
             AgentFixture.WaitFor(() => !Bit(Lamp), Timeout, "the lamp on");
             Assert.True(Bit(Buzzer));
-            Assert.Equal(0, Events(since, 6, "Alarm - zamknięcie małży. Stopień: 2, START"));
+            Assert.Equal(0, agent.Events("Alarm - zamknięcie małży. Stopień: 2, START", since, 6));
 
             agent.Controller[19] = 0;
             WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 2, START");
@@ -120,7 +120,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
             agent.Controller[10] = 5;
             WaitForEvent(since, 16, "Temperatura w normie.");
             WaitForAlarm(3, null, on: false);
-            Assert.Equal(0, Events(since, 18, "Przepływ w normie."));
+            Assert.Equal(0, agent.Events("Przepływ w normie.", since, 18));
 
             agent.Controller[10] = 20;
             WaitForEvent(since, 18, "Przepływ w normie.");
@@ -230,7 +230,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         WaitForEvent(since, 13, "Wyłączenie kanału: M07");
 
         var page = (await agent.Post("api/zdarzenia/get-page", new { take = 2, skip = 0 })).GetProperty("ResultObject");
-        var count = (long)agent.Query(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Zdarzenia")[0]["N"];
+        var count = agent.Count(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Zdarzenia");
         Assert.Equal(count, page.GetProperty("Count").GetInt64());
         Assert.Equal(1, page.GetProperty("PageNumber").GetInt32());
         var rows = page.GetProperty("Rows").EnumerateArray().ToList();
@@ -363,18 +363,15 @@ public abstract class AlarmTestsBase
 
     protected bool Bit(int bit) => (agent.Controller[52] >> bit & 1) == 1;
 
-    protected long LastEventId() => (long)(agent.Query(agent.AgentDbPath, "SELECT IFNULL(MAX(Id), 0) AS N FROM Zdarzenia")[0]["N"]);
-
-    protected long Events(long since, int rodzaj, string opis) => (long)agent.Query(agent.AgentDbPath,
-        $"SELECT COUNT(*) AS N FROM Zdarzenia WHERE Id > {since} AND RodzajZdarzenia = {rodzaj} AND Opis = '{opis}'")[0]["N"];
+    protected long LastEventId() => agent.Count(agent.AgentDbPath, "SELECT IFNULL(MAX(Id), 0) AS N FROM Zdarzenia");
 
     protected void WaitForEvent(long since, int rodzaj, string opis) =>
-        AgentFixture.WaitFor(() => Events(since, rodzaj, opis) > 0, Timeout, $"the event {rodzaj} '{opis}'");
+        AgentFixture.WaitFor(() => agent.Events(opis, since, rodzaj) > 0, Timeout, $"the event {rodzaj} '{opis}'");
 
     /// <summary>Waits until the latest record of that alarm is on (no end) or ended.</summary>
     protected void WaitForAlarm(int rodzaj, int? stopien, bool on) => AgentFixture.WaitFor(() =>
     {
-        var rows = agent.Query(agent.AgentDbPath, $"SELECT StanAlarmu, DataZakończenia FROM Alarmy WHERE RodzajAlarmu = {rodzaj} AND IFNULL(StopienAlarmu, 0) = {stopien ?? 0} ORDER BY Id DESC LIMIT 1");
+        var rows = agent.Query(agent.AgentDbPath, "SELECT StanAlarmu, DataZakończenia FROM Alarmy WHERE RodzajAlarmu = $p0 AND IFNULL(StopienAlarmu, 0) = $p1 ORDER BY Id DESC LIMIT 1", rodzaj, stopien ?? 0);
         return rows.Count == 1 && (long)rows[0]["StanAlarmu"] == (on ? 1 : 0) && (rows[0]["DataZakończenia"] == null) == on;
     }, Timeout, $"alarm {rodzaj}/{stopien} {(on ? "on" : "ended")}");
 }

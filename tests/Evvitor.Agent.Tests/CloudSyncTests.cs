@@ -13,11 +13,7 @@ public class CloudSyncTests
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
-    private static long Count(AgentFixture agent, string database, string sql) => (long)agent.Query(database, sql)[0]["N"];
-
-    private static long Events(AgentFixture agent, string opis) => Count(agent, agent.AgentDbPath, $"SELECT COUNT(*) AS N FROM Zdarzenia WHERE Opis = '{opis}'");
-
-    private static long UnsentReadings(AgentFixture agent) => Count(agent, agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika WHERE IsSentToServer = 0");
+    private static long UnsentReadings(AgentFixture agent) => agent.Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika WHERE IsSentToServer = 0");
 
     private static int Pushes(CloudStandIn cloud) => cloud.Requests("api/odczyty/save") + cloud.Requests("api/zdarzenia/save") + cloud.Requests("api/agenci/ustawienia/save");
 
@@ -25,16 +21,16 @@ public class CloudSyncTests
     public void AWrongSecretLeavesTheAgentNotConnectedAndTheRightOneGetsATokenKeptUntilAboutToExpire()
     {
         using var agent = new CloudAgent(agentSecret: "other", tokenLifetimeSeconds: 36);
-        AgentFixture.WaitFor(() => Events(agent, "Brak połączenia z serwerem.") == 1, Timeout, "the not-connected event");
-        Assert.Equal(0, Events(agent, "Nawiązano połączenie z serwerem."));
+        AgentFixture.WaitFor(() => agent.Events("Brak połączenia z serwerem.") == 1, Timeout, "the not-connected event");
+        Assert.Equal(0, agent.Events("Nawiązano połączenie z serwerem."));
         Assert.Empty(agent.Cloud.State()["Odczyty"].AsArray());
 
         // The cloud now takes the agent's secret; a token lives 36 s and is kept until 30 s before.
         agent.RestartCloud("other");
-        AgentFixture.WaitFor(() => Events(agent, "Nawiązano połączenie z serwerem.") == 1, Timeout, "the connected event");
+        AgentFixture.WaitFor(() => agent.Events("Nawiązano połączenie z serwerem.") == 1, Timeout, "the connected event");
         AgentFixture.WaitFor(() => agent.Cloud.Requests("api/login/single-step-default-scope") >= 2, Timeout, "a second token");
         Assert.True(agent.Cloud.Requests("api/agenci") >= 3);
-        Assert.Equal(1, Events(agent, "Brak połączenia z serwerem."));
+        Assert.Equal(1, agent.Events("Brak połączenia z serwerem."));
     }
 
     [Fact]
@@ -57,9 +53,9 @@ public class CloudSyncTests
         state["UstawieniaAgentaMałże"][2]["DataModyfikacji"] = now;
         agent.Cloud.Replace(new JsonObject { ["Agent"] = state["Agent"].DeepClone(), ["UstawieniaAlarmów"] = state["UstawieniaAlarmów"].DeepClone(), ["UstawieniaAgentaMałże"] = state["UstawieniaAgentaMałże"].DeepClone() });
 
-        AgentFixture.WaitFor(() => Count(agent, agent.AgentDbPath, "SELECT PrógOdpięciaKanałówMałżowych AS N FROM UstawieniaAgenta") == 150
-            && Count(agent, agent.AgentDbPath, "SELECT LiczbaMałż AS N FROM UstawieniaAlarmówZamknięcia WHERE Stopien = 2") == 7
-            && Count(agent, agent.AgentDbPath, "SELECT Offset AS N FROM UstawieniaMałże WHERE NazwaKanału = 'M03'") == 33, Timeout, "the cloud's newer settings");
+        AgentFixture.WaitFor(() => agent.Count(agent.AgentDbPath, "SELECT PrógOdpięciaKanałówMałżowych AS N FROM UstawieniaAgenta") == 150
+            && agent.Count(agent.AgentDbPath, "SELECT LiczbaMałż AS N FROM UstawieniaAlarmówZamknięcia WHERE Stopien = 2") == 7
+            && agent.Count(agent.AgentDbPath, "SELECT Offset AS N FROM UstawieniaMałże WHERE NazwaKanału = 'M03'") == 33, Timeout, "the cloud's newer settings");
         name = await agent.Post("api/dashboard/get-agent-name");
         Assert.Equal("Agent 2", name.GetProperty("ResultObject").GetString());
     }
@@ -75,13 +71,13 @@ public class CloudSyncTests
         state["UstawieniaAlarmów"]["UstawieniaAlarmówInnych"]["OtwarciePokrywyCzyKontaktron"] = true;
         state["UstawieniaAlarmów"]["UstawieniaAlarmówInnych"]["DateModified"] = DateTime.Now.AddSeconds(2);
         agent.Cloud.Replace(new JsonObject { ["Agent"] = state["Agent"].DeepClone(), ["UstawieniaAlarmów"] = state["UstawieniaAlarmów"].DeepClone() });
-        AgentFixture.WaitFor(() => Count(agent, agent.AgentDbPath, "SELECT COUNT(*) AS N FROM UstawieniaAlarmówInnych WHERE OtwarciePokrywyCzyKontaktron") == 1, Timeout, "the lid settings");
+        AgentFixture.WaitFor(() => agent.Count(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM UstawieniaAlarmówInnych WHERE OtwarciePokrywyCzyKontaktron") == 1, Timeout, "the lid settings");
         agent.Controller[51] = 1;
 
         AgentFixture.WaitFor(() => agent.Cloud.State()["Alarmy"].AsArray().Count > 0, Timeout, "an alarm in the cloud");
-        AgentFixture.WaitFor(() => Count(agent, agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Alarmy WHERE IsSentToServer") > 0, Timeout, "an alarm marked sent");
-        AgentFixture.WaitFor(() => Count(agent, agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika WHERE IsSentToServer") >= 3, Timeout, "readings marked sent");
-        AgentFixture.WaitFor(() => Events(agent, "Włączenie agenta.") == 1 && Count(agent, agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Zdarzenia WHERE CzyWysłanoDoChmury AND Opis = 'Włączenie agenta.'") == 1, Timeout, "the startup event marked sent");
+        AgentFixture.WaitFor(() => agent.Count(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Alarmy WHERE IsSentToServer") > 0, Timeout, "an alarm marked sent");
+        AgentFixture.WaitFor(() => agent.Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika WHERE IsSentToServer") >= 3, Timeout, "readings marked sent");
+        AgentFixture.WaitFor(() => agent.Events("Włączenie agenta.") == 1 && agent.Count(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Zdarzenia WHERE CzyWysłanoDoChmury AND Opis = 'Włączenie agenta.'") == 1, Timeout, "the startup event marked sent");
         state = agent.Cloud.State();
         Assert.True(state["Odczyty"].AsArray().Count >= 3);
         Assert.Contains(state["Zdarzenia"].AsArray(), z => (string)z["Opis"] == "Włączenie agenta.");
@@ -119,10 +115,10 @@ public class CloudSyncTests
         Thread.Sleep(3000);
         Assert.True(CpuTicks() - ticks < 150, $"{CpuTicks() - ticks} clock ticks of CPU in 3 s");
 
-        var last = Count(agent, agent.OdczytyDbPath, "SELECT MAX(Id) AS N FROM OdczytySterownika");
+        var last = agent.Count(agent.OdczytyDbPath, "SELECT MAX(Id) AS N FROM OdczytySterownika");
         silent.Stop();
         agent.RestartCloud();
-        AgentFixture.WaitFor(() => Count(agent, agent.OdczytyDbPath, $"SELECT COUNT(*) AS N FROM OdczytySterownika WHERE IsSentToServer = 0 AND Id <= {last}") == 0, Timeout,
+        AgentFixture.WaitFor(() => agent.Count(agent.OdczytyDbPath, "SELECT COUNT(*) AS N FROM OdczytySterownika WHERE IsSentToServer = 0 AND Id <= $p0", last) == 0, Timeout,
             "the readings held back marked sent");
         Assert.True(agent.Cloud.State()["Odczyty"].AsArray().Count > 6);
     }

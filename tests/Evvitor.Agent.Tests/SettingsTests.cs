@@ -31,8 +31,6 @@ public class SettingsTests : IClassFixture<AgentFixture>
 
     private Dictionary<string, object> Row(string sql) => agent.Query(agent.AgentDbPath, sql).Single();
 
-    private long Events(string opis) => (long)agent.Query(agent.AgentDbPath, $"SELECT COUNT(*) AS N FROM Zdarzenia WHERE Opis = '{opis}'")[0]["N"];
-
     private async Task<JsonObject> Edit(string path) => JsonNode.Parse(Result(await agent.Post(path)).GetRawText())!.AsObject();
 
     [Fact]
@@ -202,13 +200,13 @@ public class SettingsTests : IClassFixture<AgentFixture>
         level["LiczbaMalzy"] = 1;
         level[kind == "close" ? "CzasUtrzymaniaZamknietych" : "CzasOdpiecia"] = 0;
         await SaveLevel(kind, level);
-        var starts = Events(start);
+        var starts = agent.Events(start);
         try
         {
             agent.Controller[18] = (ushort)percent;
             Thread.Sleep(2000);
             agent.Controller[19] = (ushort)percent;
-            AgentFixture.WaitFor(() => Events(start) > starts, TimeSpan.FromSeconds(10), "the alarm");
+            AgentFixture.WaitFor(() => agent.Events(start) > starts, TimeSpan.FromSeconds(10), "the alarm");
             Assert.Equal(Lamp | Buzzer, Outputs & (Lamp | Buzzer));
 
             level["CzySygnalizacjaLampa"] = true;
