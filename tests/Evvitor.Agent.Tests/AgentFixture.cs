@@ -12,9 +12,11 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Xml.Linq;
 using Microsoft.Data.Sqlite;
 using Stubs.Controller;
+using Xunit;
 
 // Each test class runs its own agent and stand-ins; one at a time, so a slow machine doesn't make
 // the controller's 1 s answers time out.
@@ -205,6 +207,22 @@ public class AgentFixture : IDisposable
         {
             return "";
         }
+    }
+
+    /// <summary>POSTs a body with the local password, asserts that it succeeded and returns its ResultObject.</summary>
+    public async Task<JsonElement> Save(string path, object body)
+    {
+        var answer = await Post(path, body, withPassword: true);
+        Assert.True(answer.GetProperty("Succeeded").GetBoolean(), answer.ToString());
+        return answer.GetProperty("ResultObject");
+    }
+
+    /// <summary>Reads settings (getPath), changes them and saves them (savePath, as Save); returns the save's ResultObject.</summary>
+    public async Task<JsonElement> Edit(string getPath, string savePath, Action<JsonObject> change)
+    {
+        var settings = JsonNode.Parse((await Post(getPath)).GetProperty("ResultObject").GetRawText())!.AsObject();
+        change(settings);
+        return await Save(savePath, settings);
     }
 
     /// <summary>

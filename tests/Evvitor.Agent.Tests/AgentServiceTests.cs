@@ -1,5 +1,4 @@
 using System.Text.Json;
-using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Evvitor.Agent.Tests;
@@ -69,16 +68,16 @@ public class AgentServiceTests : IClassFixture<AgentFixture>
     [Fact]
     public async Task ReadingsAreStoredPeriodicallyWithTemperatureAndFlow()
     {
-        var settings = (await agent.Post("api/configuration/channels-get")).GetProperty("ResultObject");
-        var changed = JsonNode.Parse(settings.GetRawText())!.AsObject();
-        changed["TermometrNumerKanalu"] = 9;
-        changed["PrzeplywomierzNumerKanalu"] = 10;
-        changed["TemperaturaPunktNiskiWartoscSurowa"] = 0;
-        changed["TemperaturaPunktNiskiStopnieCelsjusza"] = 0;
-        changed["TemperaturaPunktWysokiWartoscSurowa"] = 1000;
-        changed["TemperaturaPunktWysokiStopnieCelsjusza"] = 100;
-        changed["PrzepływomierzLitryNaImpuls"] = 0.5;
-        Assert.True((await agent.Post("api/configuration/channels-save", changed, withPassword: true)).GetProperty("Succeeded").GetBoolean());
+        await agent.Edit("api/configuration/channels-get", "api/configuration/channels-save", changed =>
+        {
+            changed["TermometrNumerKanalu"] = 9;
+            changed["PrzeplywomierzNumerKanalu"] = 10;
+            changed["TemperaturaPunktNiskiWartoscSurowa"] = 0;
+            changed["TemperaturaPunktNiskiStopnieCelsjusza"] = 0;
+            changed["TemperaturaPunktWysokiWartoscSurowa"] = 1000;
+            changed["TemperaturaPunktWysokiStopnieCelsjusza"] = 100;
+            changed["PrzepływomierzLitryNaImpuls"] = 0.5;
+        });
         for (var k = 1; k <= 8; k++)
         {
             agent.Controller[k] = (ushort)(300 + 10 * k);

@@ -20,8 +20,8 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
     {
         var since = LastEventId();
         await Channels(c => { for (var k = 1; k <= 8; k++) c[$"M0{k}"] = true; });
-        await Save("api/alarms-configuration/close-settings-save", Closing(1, liczbaMalzy: 1, lampa: true, dzwiek: false));
-        await Save("api/alarms-configuration/close-settings-save", Closing(2, liczbaMalzy: 2, lampa: false, dzwiek: true));
+        await agent.Save("api/alarms-configuration/close-settings-save", Closing(1, liczbaMalzy: 1, lampa: true, dzwiek: false));
+        await agent.Save("api/alarms-configuration/close-settings-save", Closing(2, liczbaMalzy: 2, lampa: false, dzwiek: true));
         try
         {
             agent.Controller[18] = 0;
@@ -51,8 +51,8 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         {
             agent.Controller[18] = 50;
             agent.Controller[19] = 55;
-            await Save("api/alarms-configuration/close-settings-save", Closing(1, 1, false, false, on: false));
-            await Save("api/alarms-configuration/close-settings-save", Closing(2, 2, false, false, on: false));
+            await agent.Save("api/alarms-configuration/close-settings-save", Closing(1, 1, false, false, on: false));
+            await agent.Save("api/alarms-configuration/close-settings-save", Closing(2, 2, false, false, on: false));
         }
     }
 
@@ -61,7 +61,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
     {
         var since = LastEventId();
         await Channels(c => { for (var k = 1; k <= 8; k++) c[$"M0{k}"] = true; });
-        await Save("api/alarms-configuration/death-settings-save", Death(3, lampa: true, dzwiek: true));
+        await agent.Save("api/alarms-configuration/death-settings-save", Death(3, lampa: true, dzwiek: true));
         try
         {
             agent.Controller[20] = 120;
@@ -82,7 +82,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         {
             agent.Controller[20] = 60;
             agent.Controller[21] = 65;
-            await Save("api/alarms-configuration/death-settings-save", Death(3, false, false, on: false));
+            await agent.Save("api/alarms-configuration/death-settings-save", Death(3, false, false, on: false));
         }
     }
 
@@ -339,27 +339,11 @@ public abstract class AlarmTestsBase
         this.agent = agent;
     }
 
-    protected async Task Save(string path, object body)
-    {
-        var answer = await agent.Post(path, body, withPassword: true);
-        Assert.True(answer.GetProperty("Succeeded").GetBoolean(), answer.ToString());
-    }
-
     /// <summary>Saves the channel settings as read, with the given changes.</summary>
-    protected async Task Channels(Action<JsonObject> change)
-    {
-        var settings = JsonNode.Parse((await agent.Post("api/configuration/channels-get")).GetProperty("ResultObject").GetRawText())!.AsObject();
-        change(settings);
-        await Save("api/configuration/channels-save", settings);
-    }
+    protected Task Channels(Action<JsonObject> change) => agent.Edit("api/configuration/channels-get", "api/configuration/channels-save", change);
 
     /// <summary>Saves the other alarms' settings as read, with the given changes.</summary>
-    protected async Task OtherSettings(Action<JsonObject> change)
-    {
-        var settings = JsonNode.Parse((await agent.Post("api/alarms-configuration/other-settings-get")).GetProperty("ResultObject").GetRawText())!.AsObject();
-        change(settings);
-        await Save("api/alarms-configuration/other-settings-save", settings);
-    }
+    protected Task OtherSettings(Action<JsonObject> change) => agent.Edit("api/alarms-configuration/other-settings-get", "api/alarms-configuration/other-settings-save", change);
 
     protected bool Bit(int bit) => (agent.Controller[52] >> bit & 1) == 1;
 

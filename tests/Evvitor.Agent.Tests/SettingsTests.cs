@@ -31,8 +31,6 @@ public class SettingsTests : IClassFixture<AgentFixture>
 
     private Dictionary<string, object> Row(string sql) => agent.Query(agent.AgentDbPath, sql).Single();
 
-    private async Task<JsonObject> Edit(string path) => JsonNode.Parse(Result(await agent.Post(path)).GetRawText())!.AsObject();
-
     [Fact]
     public async Task ServiceModeTurnsLampAndBuzzerOffAndIsReported()
     {
@@ -78,11 +76,12 @@ public class SettingsTests : IClassFixture<AgentFixture>
     [Fact]
     public async Task ChannelsSaveStoresTheChannelsAndWritesTheNewSensorChannelTypes()
     {
-        var channels = await Edit("api/configuration/channels-get");
-        channels["M03"] = true;
-        channels["TermometrNumerKanalu"] = 11;
-        channels["PrzeplywomierzNumerKanalu"] = 12;
-        Assert.True(Result(await agent.Post("api/configuration/channels-save", channels, withPassword: true)).GetBoolean());
+        Assert.True((await agent.Edit("api/configuration/channels-get", "api/configuration/channels-save", channels =>
+        {
+            channels["M03"] = true;
+            channels["TermometrNumerKanalu"] = 11;
+            channels["PrzeplywomierzNumerKanalu"] = 12;
+        })).GetBoolean());
 
         var saved = Result(await agent.Post("api/configuration/channels-get"));
         Assert.True(saved.GetProperty("M03").GetBoolean());
@@ -123,11 +122,12 @@ public class SettingsTests : IClassFixture<AgentFixture>
     [Fact]
     public async Task CloudAndLocalSettingsAreSavedAndReturned()
     {
-        var settings = await Edit("api/configuration/cloud-and-local-settings-get");
-        settings["LiczbaDniLokalnieTrzymanejHistorii"] = 45;
-        settings["CzasTrwaniaAutokalibracjiWGodzinach"] = 170;
-        settings["TrybPracyCloud"] = false;
-        Assert.True(Result(await agent.Post("api/configuration/cloud-and-local-settings-save", settings, withPassword: true)).GetBoolean());
+        Assert.True((await agent.Edit("api/configuration/cloud-and-local-settings-get", "api/configuration/cloud-and-local-settings-save", settings =>
+        {
+            settings["LiczbaDniLokalnieTrzymanejHistorii"] = 45;
+            settings["CzasTrwaniaAutokalibracjiWGodzinach"] = 170;
+            settings["TrybPracyCloud"] = false;
+        })).GetBoolean());
 
         var saved = Result(await agent.Post("api/configuration/cloud-and-local-settings-get"));
         Assert.Equal((45, 170, false), (saved.GetProperty("LiczbaDniLokalnieTrzymanejHistorii").GetInt32(), saved.GetProperty("CzasTrwaniaAutokalibracjiWGodzinach").GetInt32(), saved.GetProperty("TrybPracyCloud").GetBoolean()));
@@ -176,9 +176,7 @@ public class SettingsTests : IClassFixture<AgentFixture>
         await SaveLevel("death", death);
         Assert.Equal((7, 110), ((int)(await Level("death", 3))["CzasOdpiecia"], (int)(await Level("death", 3))["ProgOtwarcia"]));
 
-        var other = await Edit("api/alarms-configuration/other-settings-get");
-        other["KomunikacjaSBMOpóźnienieAlarmu"] = 6;
-        Assert.True(Result(await agent.Post("api/alarms-configuration/other-settings-save", other, withPassword: true)).GetBoolean());
+        Assert.True((await agent.Edit("api/alarms-configuration/other-settings-get", "api/alarms-configuration/other-settings-save", other => other["KomunikacjaSBMOpóźnienieAlarmu"] = 6)).GetBoolean());
         Assert.Equal(6, Result(await agent.Post("api/alarms-configuration/other-settings-get")).GetProperty("KomunikacjaSBMOpóźnienieAlarmu").GetInt32());
     }
 
@@ -189,10 +187,11 @@ public class SettingsTests : IClassFixture<AgentFixture>
     [InlineData("death", "Alarm obumarcia małży. Stopień: 1, START", 120)]
     public async Task LampAndBuzzerFollowTheSavedSettingsOfARunningAlarm(string kind, string start, int percent)
     {
-        var channels = await Edit("api/configuration/channels-get");
-        channels["M01"] = true;
-        channels["M02"] = true;
-        Result(await agent.Post("api/configuration/channels-save", channels, withPassword: true));
+        await agent.Edit("api/configuration/channels-get", "api/configuration/channels-save", channels =>
+        {
+            channels["M01"] = true;
+            channels["M02"] = true;
+        });
         var level = await Level(kind, 1);
         level["CzyWlaczony"] = true;
         level["CzySygnalizacjaLampa"] = false;
