@@ -12,9 +12,11 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Xml.Linq;
 using Microsoft.Data.Sqlite;
 using Stubs.Controller;
+using Xunit;
 
 // Each test class runs its own agent and stand-ins; one at a time, so a slow machine doesn't make
 // the controller's 1 s answers time out.
@@ -207,13 +209,37 @@ public class AgentFixture : IDisposable
         }
     }
 
-    /// <summary>The rows of a query on one of the agent's databases, read-only, as column name → value.</summary>
-    public List<Dictionary<string, object>> Query(string database, string sql)
+    /// <summary>POSTs a body with the local password, asserts that it succeeded and returns its ResultObject.</summary>
+    public async Task<JsonElement> Save(string path, object body)
+    {
+        var answer = await Post(path, body, withPassword: true);
+        Assert.True(answer.GetProperty("Succeeded").GetBoolean(), answer.ToString());
+        return answer.GetProperty("ResultObject");
+    }
+
+    /// <summary>Reads settings (getPath), changes them and saves them (savePath, as Save); returns the save's ResultObject.</summary>
+    public async Task<JsonElement> Edit(string getPath, string savePath, Action<JsonObject> change)
+    {
+        var settings = JsonNode.Parse((await Post(getPath)).GetProperty("ResultObject").GetRawText())!.AsObject();
+        change(settings);
+        return await Save(savePath, settings);
+    }
+
+    /// <summary>
+    /// The rows of a query on one of the agent's databases, read-only, as column name → value; the
+    /// values are the parameters $p0, $p1, ... (null as NULL).
+    /// </summary>
+    public List<Dictionary<string, object>> Query(string database, string sql, params object[] values)
     {
         using var connection = new SqliteConnection($"Data Source={database};Mode=ReadOnly;Pooling=False");
         connection.Open();
         using var command = connection.CreateCommand();
         command.CommandText = sql;
+        for (var i = 0; i < values.Length; i++)
+        {
+            command.Parameters.AddWithValue($"$p{i}", values[i] ?? DBNull.Value);
+        }
+
         using var reader = command.ExecuteReader();
         var rows = new List<Dictionary<string, object>>();
         while (reader.Read())
@@ -223,6 +249,13 @@ public class AgentFixture : IDisposable
 
         return rows;
     }
+
+    /// <summary>The column N of a query's first row (as Query).</summary>
+    public long Count(string database, string sql, params object[] values) => (long)Query(database, sql, values)[0]["N"];
+
+    /// <summary>How many events with that description are stored after the event id since, of the kind rodzaj when given.</summary>
+    public long Events(string opis, long since = 0, int? rodzaj = null) => Count(AgentDbPath,
+        "SELECT COUNT(*) AS N FROM Zdarzenia WHERE Opis = $p0 AND Id > $p1 AND RodzajZdarzenia = IFNULL($p2, RodzajZdarzenia)", opis, since, rodzaj);
 
     public static void WaitFor(Func<bool> condition, TimeSpan timeout, string what)
     {
@@ -272,7 +305,7 @@ public class AgentFixture : IDisposable
     /// <summary>The build configuration of these tests (bin/&lt;configuration&gt;/net10.0), which 007 is built in too.</summary>
     protected static string Configuration => new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name;
 
-    protected static int FreePort()
+    public static int FreePort()
     {
         using var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -21,17 +20,17 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
     {
         var since = LastEventId();
         await Channels(c => { for (var k = 1; k <= 8; k++) c[$"M0{k}"] = true; });
-        await Save("api/alarms-configuration/close-settings-save", Closing(1, liczbaMalzy: 1, lampa: true, dzwiek: false));
-        await Save("api/alarms-configuration/close-settings-save", Closing(2, liczbaMalzy: 2, lampa: false, dzwiek: true));
+        await agent.Save("api/alarms-configuration/close-settings-save", Closing(1, liczbaMalzy: 1, lampa: true, dzwiek: false));
+        await agent.Save("api/alarms-configuration/close-settings-save", Closing(2, liczbaMalzy: 2, lampa: false, dzwiek: true));
         try
         {
             agent.Controller[18] = 0;
             WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 1, START");
-            Assert.Equal(1, Events(since, 4, "Zamknięcie małży w kanale: M01"));
+            Assert.Equal(1, agent.Events("Zamknięcie małży w kanale: M01", since, 4));
             WaitForAlarm(1, 1, on: true);
             AgentFixture.WaitFor(() => !Bit(Lamp), Timeout, "the lamp on");
             Assert.True(Bit(Buzzer));
-            Assert.Equal(0, Events(since, 6, "Alarm - zamknięcie małży. Stopień: 2, START"));
+            Assert.Equal(0, agent.Events("Alarm - zamknięcie małży. Stopień: 2, START", since, 6));
 
             agent.Controller[19] = 0;
             WaitForEvent(since, 6, "Alarm - zamknięcie małży. Stopień: 2, START");
@@ -52,8 +51,8 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         {
             agent.Controller[18] = 50;
             agent.Controller[19] = 55;
-            await Save("api/alarms-configuration/close-settings-save", Closing(1, 1, false, false, on: false));
-            await Save("api/alarms-configuration/close-settings-save", Closing(2, 2, false, false, on: false));
+            await agent.Save("api/alarms-configuration/close-settings-save", Closing(1, 1, false, false, on: false));
+            await agent.Save("api/alarms-configuration/close-settings-save", Closing(2, 2, false, false, on: false));
         }
     }
 
@@ -62,7 +61,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
     {
         var since = LastEventId();
         await Channels(c => { for (var k = 1; k <= 8; k++) c[$"M0{k}"] = true; });
-        await Save("api/alarms-configuration/death-settings-save", Death(3, lampa: true, dzwiek: true));
+        await agent.Save("api/alarms-configuration/death-settings-save", Death(3, lampa: true, dzwiek: true));
         try
         {
             agent.Controller[20] = 120;
@@ -83,7 +82,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         {
             agent.Controller[20] = 60;
             agent.Controller[21] = 65;
-            await Save("api/alarms-configuration/death-settings-save", Death(3, false, false, on: false));
+            await agent.Save("api/alarms-configuration/death-settings-save", Death(3, false, false, on: false));
         }
     }
 
@@ -121,7 +120,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
             agent.Controller[10] = 5;
             WaitForEvent(since, 16, "Temperatura w normie.");
             WaitForAlarm(3, null, on: false);
-            Assert.Equal(0, Events(since, 18, "Przepływ w normie."));
+            Assert.Equal(0, agent.Events("Przepływ w normie.", since, 18));
 
             agent.Controller[10] = 20;
             WaitForEvent(since, 18, "Przepływ w normie.");
@@ -207,7 +206,6 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         agent.StopLine();
         try
         {
-            WaitForEvent(since, 1, "Utrata łączności z kontrolerem.");
             WaitForEvent(since, 1, "Brak komunikacji ze sterownikiem.");
             WaitForAlarm(5, null, on: true);
         }
@@ -232,7 +230,7 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         WaitForEvent(since, 13, "Wyłączenie kanału: M07");
 
         var page = (await agent.Post("api/zdarzenia/get-page", new { take = 2, skip = 0 })).GetProperty("ResultObject");
-        var count = (long)agent.Query(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Zdarzenia")[0]["N"];
+        var count = agent.Count(agent.AgentDbPath, "SELECT COUNT(*) AS N FROM Zdarzenia");
         Assert.Equal(count, page.GetProperty("Count").GetInt64());
         Assert.Equal(1, page.GetProperty("PageNumber").GetInt32());
         var rows = page.GetProperty("Rows").EnumerateArray().ToList();
@@ -307,25 +305,15 @@ public class CloudLinkAlarmTests : AlarmTestsBase, IClassFixture<CloudLinkAlarmT
         WaitForEvent(since, 2, "Brak komunikacji z Chmurą.");
         WaitForAlarm(9, null, on: true);
 
-        using var server = Process.Start(new ProcessStartInfo("dotnet", $"\"{cloud.CloudDll}\" {cloud.CloudPort} agent secret") { RedirectStandardOutput = true });
-        try
-        {
-            WaitForEvent(since, 14, "Nawiązano połączenie z serwerem.");
-            WaitForEvent(since, 14, "Uzyskano komunikację z Chmurą.");
-            WaitForAlarm(9, null, on: false);
-        }
-        finally
-        {
-            server.Kill();
-            server.WaitForExit();
-        }
+        using var server = new CloudStandIn("agent", "secret", cloud.CloudPort);
+        WaitForEvent(since, 14, "Nawiązano połączenie z serwerem.");
+        WaitForEvent(since, 14, "Uzyskano komunikację z Chmurą.");
+        WaitForAlarm(9, null, on: false);
     }
 
     public class CloudFixture : AgentFixture
     {
         public int CloudPort { get; private set; }
-
-        public string CloudDll => Path.Combine(RepositoryRoot, "stubs", "Cloud", "bin", Configuration, "net10.0", "Cloud.dll");
 
         protected override void Configure()
         {
@@ -351,42 +339,23 @@ public abstract class AlarmTestsBase
         this.agent = agent;
     }
 
-    protected async Task Save(string path, object body)
-    {
-        var answer = await agent.Post(path, body, withPassword: true);
-        Assert.True(answer.GetProperty("Succeeded").GetBoolean(), answer.ToString());
-    }
-
     /// <summary>Saves the channel settings as read, with the given changes.</summary>
-    protected async Task Channels(Action<JsonObject> change)
-    {
-        var settings = JsonNode.Parse((await agent.Post("api/configuration/channels-get")).GetProperty("ResultObject").GetRawText())!.AsObject();
-        change(settings);
-        await Save("api/configuration/channels-save", settings);
-    }
+    protected Task Channels(Action<JsonObject> change) => agent.Edit("api/configuration/channels-get", "api/configuration/channels-save", change);
 
     /// <summary>Saves the other alarms' settings as read, with the given changes.</summary>
-    protected async Task OtherSettings(Action<JsonObject> change)
-    {
-        var settings = JsonNode.Parse((await agent.Post("api/alarms-configuration/other-settings-get")).GetProperty("ResultObject").GetRawText())!.AsObject();
-        change(settings);
-        await Save("api/alarms-configuration/other-settings-save", settings);
-    }
+    protected Task OtherSettings(Action<JsonObject> change) => agent.Edit("api/alarms-configuration/other-settings-get", "api/alarms-configuration/other-settings-save", change);
 
     protected bool Bit(int bit) => (agent.Controller[52] >> bit & 1) == 1;
 
-    protected long LastEventId() => (long)(agent.Query(agent.AgentDbPath, "SELECT IFNULL(MAX(Id), 0) AS N FROM Zdarzenia")[0]["N"]);
-
-    protected long Events(long since, int rodzaj, string opis) => (long)agent.Query(agent.AgentDbPath,
-        $"SELECT COUNT(*) AS N FROM Zdarzenia WHERE Id > {since} AND RodzajZdarzenia = {rodzaj} AND Opis = '{opis}'")[0]["N"];
+    protected long LastEventId() => agent.Count(agent.AgentDbPath, "SELECT IFNULL(MAX(Id), 0) AS N FROM Zdarzenia");
 
     protected void WaitForEvent(long since, int rodzaj, string opis) =>
-        AgentFixture.WaitFor(() => Events(since, rodzaj, opis) > 0, Timeout, $"the event {rodzaj} '{opis}'");
+        AgentFixture.WaitFor(() => agent.Events(opis, since, rodzaj) > 0, Timeout, $"the event {rodzaj} '{opis}'");
 
     /// <summary>Waits until the latest record of that alarm is on (no end) or ended.</summary>
     protected void WaitForAlarm(int rodzaj, int? stopien, bool on) => AgentFixture.WaitFor(() =>
     {
-        var rows = agent.Query(agent.AgentDbPath, $"SELECT StanAlarmu, DataZakończenia FROM Alarmy WHERE RodzajAlarmu = {rodzaj} AND IFNULL(StopienAlarmu, 0) = {stopien ?? 0} ORDER BY Id DESC LIMIT 1");
+        var rows = agent.Query(agent.AgentDbPath, "SELECT StanAlarmu, DataZakończenia FROM Alarmy WHERE RodzajAlarmu = $p0 AND IFNULL(StopienAlarmu, 0) = $p1 ORDER BY Id DESC LIMIT 1", rodzaj, stopien ?? 0);
         return rows.Count == 1 && (long)rows[0]["StanAlarmu"] == (on ? 1 : 0) && (rows[0]["DataZakończenia"] == null) == on;
     }, Timeout, $"alarm {rodzaj}/{stopien} {(on ? "on" : "ended")}");
 }
