@@ -217,6 +217,11 @@ public class AgentFixture : IDisposable
         return answer.GetProperty("ResultObject");
     }
 
+    /// <summary>The value of the dashboard's tile for the channel of that name ("M01".."M08").</summary>
+    public async Task<JsonElement> ChannelTile(string name) => (await Post("api/dashboard/get")).GetProperty("ResultObject").EnumerateArray()
+        .Select(i => i.TryGetProperty("Value", out var value) ? value : i)
+        .Single(v => v.ValueKind == JsonValueKind.Object && v.TryGetProperty("Name", out var tileName) && tileName.GetString() == name);
+
     /// <summary>Reads settings (getPath), changes them and saves them (savePath, as Save); returns the save's ResultObject.</summary>
     public async Task<JsonElement> Edit(string getPath, string savePath, Action<JsonObject> change)
     {

@@ -127,10 +127,7 @@ public class AgentServiceTests : IClassFixture<AgentFixture>
         Assert.StartsWith("Pong ", await agent.PostText("api/test/ping", "abc"));
         Assert.Equal("Stanowisko 1", (await agent.Post("api/dashboard/get-agent-name")).GetProperty("ResultObject").GetString());
 
-        var dashboard = (await agent.Post("api/dashboard/get")).GetProperty("ResultObject");
-        var m01 = dashboard.EnumerateArray().Select(i => i.TryGetProperty("Value", out var value) ? value : i)
-            .Single(v => v.ValueKind == JsonValueKind.Object && v.TryGetProperty("Name", out var name) && name.GetString() == "M01");
-        Assert.Equal(42, m01.GetProperty("Percent").GetInt32());
+        Assert.Equal(42, (await agent.ChannelTile("M01")).GetProperty("Percent").GetInt32());
 
         var latest = (await agent.Post("api/odczyty/get-latest-reading-for-channel", new { NumerKanalu = 1 })).GetProperty("ResultObject");
         Assert.Equal((42, 420), (latest.GetProperty("Procent").GetInt32(), latest.GetProperty("Wartosc").GetInt32()));

@@ -100,6 +100,9 @@ public class SettingsTests : IClassFixture<AgentFixture>
         var start = DateTime.Parse(running.GetProperty("DataRozpoczeciaAutokalibracji").GetString());
         Assert.InRange(start, DateTime.Now.AddMinutes(-1), DateTime.Now);
         Assert.Equal(start.AddHours(hours), DateTime.Parse(running.GetProperty("DataZakonczeniaAutokalibracji").GetString()));
+        var tile = await agent.ChannelTile("M02");
+        Assert.True(tile.GetProperty("CzyTrwaAutokalibracja").GetBoolean());
+        Assert.Equal(running.GetProperty("DataZakonczeniaAutokalibracji").GetString(), tile.GetProperty("DataZakonczeniaAutokalibracji").GetString());
 
         Result(await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 2, CzyTrwaAutokalibracja = false }));
         var row = Row("SELECT CzyTrwaAutokalibracja, DataRozpoczęciaAutokalibracji FROM UstawieniaMałże WHERE NazwaKanału = 'M02'");

@@ -237,9 +237,11 @@ public class DashboardController : EvvitorApiController
 
             // Channels are looked up by IndexKanalu from 1 to the channel count. A missing channel
             // gives a null percent and therefore the off status.
+            UstawieniaMałże[] ustawieniaMałże = _agent.AgentDAL.UstawieniaMałże_Get();
             for (int i = 1; i <= malže.Count(); i++)
             {
                 var malza = malže.FirstOrDefault((o) => { return o.IndexKanalu == i; });
+                var autokalibracja = ustawieniaMałże.FirstOrDefault(u => u.NazwaKanału == $"M0{i}")?.ToEvvitorAPIViewModel();
 
                 result.Add(new DashboardItemKanał()
                 {
@@ -248,7 +250,9 @@ public class DashboardController : EvvitorApiController
                     {
                         Name = $"M0{i}",
                         Percent = malza?.WartośćProcentowa,
-                        Status = GetState(malza?.WartośćProcentowa, IsChannelOn(i, ustawieniaAgenta), ustawieniaAlarmówObumarciaNajniższyPróg)
+                        Status = GetState(malza?.WartośćProcentowa, IsChannelOn(i, ustawieniaAgenta), ustawieniaAlarmówObumarciaNajniższyPróg),
+                        CzyTrwaAutokalibracja = autokalibracja?.CzyTrwaAutokalibracja ?? false,
+                        DataZakonczeniaAutokalibracji = autokalibracja?.DataZakonczeniaAutokalibracji
                     }
                 });
             }
