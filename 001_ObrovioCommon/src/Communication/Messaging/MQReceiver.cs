@@ -98,8 +98,18 @@ namespace Obrovio.Common.Communication.Messaging
             }
             finally
             {
-                // A throw here escapes the handler, since this call sits outside the try.
-                BeginPeek();
+                // Re-arming is wrapped so a failure here resets the cursor instead of escaping the
+                // handler.
+                try
+                {
+                    BeginPeek();
+                }
+                catch(MessageQueueException)
+                {
+                    DelayedRecreateCursor();
+                }
+                catch(Exception)
+                {}
             }
         }
 
