@@ -48,7 +48,19 @@ namespace Obrovio.Common.Communication.WebCalls
                 String.Compare(h.Key, C_Accept, StringComparison.InvariantCultureIgnoreCase) != 0 && 
                 String.Compare(h.Key, C_ContentLength, StringComparison.InvariantCultureIgnoreCase) != 0))
             {
-                webRequest.Headers[header.Key] = header.Value;
+                if (!SetRestrictedHeader(header.Key, header.Value))
+                    webRequest.Headers[header.Key] = header.Value;
+            }
+        }
+
+        private bool SetRestrictedHeader(string name, string value)
+        {
+            switch (name.ToLowerInvariant())
+            {
+                case "user-agent": webRequest.UserAgent = value; return true;
+                case "host": webRequest.Host = value; return true;
+                case "referer": webRequest.Referer = value; return true;
+                default: return false;
             }
         }
 
