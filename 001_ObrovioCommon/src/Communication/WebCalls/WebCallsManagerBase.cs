@@ -206,6 +206,7 @@ namespace Obrovio.Common.Communication.WebCalls
         }
         protected void ExecuteWebCalls()
         {
+            bool ownsQueuing = false;
             try
             {
                 //Redundância da condição para melhorar o desempenho (não aceder ao locker)
@@ -222,6 +223,7 @@ namespace Obrovio.Common.Communication.WebCalls
                         return;
                     }
                     isQueuing = true;
+                    ownsQueuing = true;
                 }
                 // This takes a snapshot, so queues added or removed by LoadQueues during the pass
                 // do not change the set walked here.
@@ -255,7 +257,8 @@ namespace Obrovio.Common.Communication.WebCalls
             }
             finally
             {
-                isQueuing = false;
+                if (ownsQueuing)
+                    isQueuing = false;
             }
         }
         private void ExecuteWebCallThread(object objQueue)
