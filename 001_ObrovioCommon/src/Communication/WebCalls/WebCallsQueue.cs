@@ -306,7 +306,7 @@ namespace Obrovio.Common.Communication.WebCalls
                         }
                         else if (wex.Status == WebExceptionStatus.ProtocolError)
                         {
-                            var resp = wex.Response as HttpWebResponse;
+                            using (var resp = wex.Response as HttpWebResponse)
                             if (resp != null)
                             {
                                 var tmpResponse = new WebResponseInfo
