@@ -45,6 +45,7 @@ namespace Obrovio.Common.Communication.WebCalls
                 MaxRetries = this.MaxRetries,
                 RequireSequence = this.RequireSequence,
                 Method = this.Method,
+                RequestBody = this.RequestBody,
                 OnRequestHandlerType = this.OnRequestHandlerType,
                 OnResponseHandlerType = this.OnResponseHandlerType,
                 IsEnqueuedFromDatabase = this.IsEnqueuedFromDatabase,
