@@ -100,8 +100,8 @@ namespace Obrovio.Common.DAL
 
         public override string ToString()
         {
-            // Throws when the object was built without XML, because Ids is then null.
-            string ids = String.Join(";", Ids);
+            // When the object was built without XML, Ids is null and is shown as empty.
+            string ids = String.Join(";", Ids ?? Enumerable.Empty<string>());
             string result = $"{ResultMeaning.ToString()}, Result code: {ResultCode} ({SessionId}), Ids: {ids}";
             if (HasError)
             {
