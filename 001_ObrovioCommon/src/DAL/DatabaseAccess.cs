@@ -43,6 +43,7 @@ namespace Obrovio.Common.DAL
 			set
 			{
 				this.selectedConnectionStringName = value;
+				this.selectedConnectionString = null;
 			}
 		}
 
@@ -474,10 +475,10 @@ namespace Obrovio.Common.DAL
 						do
 						{
 							// Load reads one result set and moves to the next, closing the reader
-							// after the last; the loop keeps merging result sets with rows into
+							// after the last; the loop keeps merging every result set into
 							// one table, matching columns by name.
 							dt.Load(dr);
-						} while (!dr.IsClosed && dr.HasRows);
+						} while (!dr.IsClosed);
 					}
 
 					return dt;
@@ -630,7 +631,7 @@ namespace Obrovio.Common.DAL
 		{
 			// Null when no XML came back; otherwise Success is true only when the RETURN code
 			// equals Result_Ok (1).
-			if (sqlParameter != null && sqlParameter.Value != null)
+			if (sqlParameter != null && sqlParameter.Value != null && sqlParameter.Value != DBNull.Value)
 			{
 				var dalResult = new DalResult(spReturn.ReturnValue == Result_Ok, spReturn.ReturnValue, spReturn.DirectReturn, XElement.Parse(sqlParameter.Value.ToString()));
 				return dalResult;
