@@ -30,7 +30,7 @@ namespace Obrovio.Common.DAL.Paging
 				{
 					if (propertyInfo.GetCustomAttributes(true).FirstOrDefault(ca => ca.GetType() == typeof(ColumnAttribute)) is ColumnAttribute columnAttribute)
 					{
-						return columnAttribute.Name;
+						return columnAttribute.Name ?? this.field;
 					}
 				}
 				else
@@ -44,6 +44,7 @@ namespace Obrovio.Common.DAL.Paging
 		{
 			// Only framework primitives are classified by name; any other System type, such as
 			// DateTime or Guid, falls through to "string".
+			type = Nullable.GetUnderlyingType(type) ?? type;
 			if (type.Namespace == "System")
 			{
 				switch (type.Name)
