@@ -137,12 +137,12 @@ namespace Obrovio.Common.DAL.Paging
             writer.WriteStartObject();
 
             writer.WritePropertyName("field");
-            // WriteRawValue writes the text unquoted and unescaped, so field, operator, logic and
-            // string values are emitted as bare text.
-            writer.WriteRawValue(filterDescription.field.ToString());
+            // WriteValue quotes and escapes the text, so field, operator, logic and string values
+            // are emitted as JSON strings.
+            writer.WriteValue(filterDescription.field);
 
             writer.WritePropertyName("operator");
-            writer.WriteRawValue(filterDescription.@operator.ToString().ToLowerInvariant());
+            writer.WriteValue(filterDescription.@operator.ToString().ToLowerInvariant());
 
             writer.WritePropertyName("value");
             if (filterDescription.value == null)
@@ -158,7 +158,7 @@ namespace Obrovio.Common.DAL.Paging
             }
             else if (filterDescription.value is string)
             {
-                writer.WriteRawValue(filterDescription.value.ToString());
+                writer.WriteValue((string)filterDescription.value);
             }
             else if (filterDescription.value.IsNummeric())
             {
@@ -220,7 +220,7 @@ namespace Obrovio.Common.DAL.Paging
         {
             writer.WriteStartObject();
             writer.WritePropertyName("logic");
-            writer.WriteRawValue(value.logic.ToString().ToLowerInvariant());
+            writer.WriteValue(value.logic.ToString().ToLowerInvariant());
             writer.WritePropertyName("filters");
             // The serializer is passed as null; WriteJson does not use it, so the recursion works
             // without one.
