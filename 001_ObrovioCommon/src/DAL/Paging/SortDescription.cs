@@ -40,7 +40,7 @@ namespace Obrovio.Common.DAL.Paging
                     // Only an exact ColumnAttribute counts; a subclass of it is ignored. With no
                     // such attribute the property name itself is used.
                     ColumnAttribute column = field.GetCustomAttributes(true).FirstOrDefault(ca => ca.GetType() == typeof(ColumnAttribute)) as ColumnAttribute;
-                    if (column != null)
+                    if (column != null && !String.IsNullOrEmpty(column.Name))
                         return column.Name;
                 }
                 else
