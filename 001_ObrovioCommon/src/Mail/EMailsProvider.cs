@@ -90,9 +90,9 @@ namespace Obrovio.Common.Mail
             if(mail.Html)
             {
                 str = mail.MailBody;
-                // This loop runs outside the try block and has no null check, so an exception here
-                // escapes to the caller instead of being logged.
-                foreach(MailAttachment attachment in mail.Attachements)
+                // This loop runs outside the try block, so an exception here escapes to the caller
+                // instead of being logged. A null attachment list is treated as empty.
+                foreach(MailAttachment attachment in mail.Attachements ?? Enumerable.Empty<MailAttachment>())
                 {
                     if(attachment.IsInternalContent)
                     {
