@@ -63,8 +63,8 @@ namespace Obrovio.Common.Mail
 
             // For generic reference types only the first type argument is expanded, so for a
             // dictionary only the key type is listed.
-            if(t.IsGenericType && !t.IsValueType) GetCodeSnippets(keys, t.GetGenericArguments()[0]);
-            else if(t.IsArray) GetCodeSnippets(keys, t.GetElementType());
+            if(t.IsGenericType && !t.IsValueType) { if(!CollectionContainsClass(keys, t.GetGenericArguments()[0])) GetCodeSnippets(keys, t.GetGenericArguments()[0]); }
+            else if(t.IsArray) { if(!CollectionContainsClass(keys, t.GetElementType())) GetCodeSnippets(keys, t.GetElementType()); }
 
             // System types are not expanded, which keeps framework members out of the list.
             if(t.IsClass && !t.FullName.StartsWith("System") && !CollectionContainsClass(keys, t))
