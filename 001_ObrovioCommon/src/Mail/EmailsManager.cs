@@ -1078,21 +1078,27 @@ namespace Obrovio.Common.Mail
 
         /// <summary>
         /// Fills templates for newly submitted messages and moves them to the send queue. When the
-        /// provider returns no container, the message is put back after a 100 ms pause. It is still
-        /// saved as AddedToQueue in that case.
+        /// provider returns no container, the message is put back after a 100 ms pause, once the
+        /// loop ends, and is retried on the next tick. It is still saved as AddedToQueue in that case.
         /// </summary>
         private void PrepareMails()
         {
             MessageContainer mc;
+            Queue<MessageContainer> repeat = new Queue<MessageContainer>();
             while (mailsToPrepare.TryDequeue(out mc))
             {
                 PrepareMessage(mc.Message);
                 if (!EnqueueMessage(mc.Message))
                 {
                     Thread.Sleep(100);
-                    mailsToPrepare.Enqueue(mc);
+                    repeat.Enqueue(mc);
                 }
                 SaveMessage(mc.Message, MessageStatus.AddedToQueue, "added to queue");
+            }
+
+            while (repeat.Count > 0)
+            {
+                mailsToPrepare.Enqueue(repeat.Dequeue());
             }
         }
 
@@ -2131,7 +2137,7 @@ namespace Obrovio.Common.Mail
 
         public void DeleteServiceEMail(int eMailId, int userId, string login, int clientIp, bool permanent)
         {
-            eMailsDAL.DeleteServiceEMail(eMailId, userId, login, clientIp, true);
+            eMailsDAL.DeleteServiceEMail(eMailId, userId, login, clientIp, permanent);
         }
         #region IAuditable Members
 
