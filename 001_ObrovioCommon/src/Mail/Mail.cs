@@ -143,8 +143,8 @@ namespace Obrovio.Common.Mail
         public bool HasCustomServer
         {
             get { return hasCustomServer; }
-            // The setter always clears the flag, whatever value is given.
-            set { hasCustomServer = false; }
+            // The setter stores the given value.
+            set { hasCustomServer = value; }
         }
 
         public string ReplyToName
