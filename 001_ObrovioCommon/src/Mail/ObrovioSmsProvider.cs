@@ -77,25 +77,26 @@ namespace Obrovio.Common.Mail
                         Sender = smsMessage == null ? null : smsMessage.Sender ?? ConfigurationMail.ObrovioSmsSender
                     };
 
+                    bool valid = true;
                     // Every validation failure goes to the message history and to the audit
                     // entries returned with the status.
                     if (message.IsMaxLengthExceeded())
                     {
                         EMailsManager.AddHistory(mc.Message, MessageStatus.Sending, C_MaxLengthExceeded, false);
                         auditEntries.Add(LogValidationFailure(C_MaxLengthExceeded, mc.Message.MailId));
-                        result = false;
+                        result = valid = false;
                     }
 
                     if (message.IsRecipientNumberIncorrect())
                     {
                         EMailsManager.AddHistory(mc.Message, MessageStatus.Sending, C_RecipientNumberIncorrect, false);
                         auditEntries.Add(LogValidationFailure(C_RecipientNumberIncorrect, mc.Message.MailId));
-                        result = false;
+                        result = valid = false;
                     }
 
-                    // Once a recipient fails validation, result stays false and no later recipient
-                    // is queued.
-                    if (result)
+                    // A recipient that fails validation is not queued; result stays false for the
+                    // returned status.
+                    if (valid)
                     {
                         mq.Send(message, "SMS_OUT", string.Empty);
                     }
