@@ -30,8 +30,8 @@ namespace Obrovio.Common.Communication.Messaging
 		[JsonInclude] public Guid? LocalGuid;
 		[JsonInclude] public string OptionalTag;
 
-		const string C_StandardCharacters = @"@£$¥èéùìòÇØøÅå_^{}\[~]|ÆæßÉ!""#¤%&'()*+,-./0-9:;<=>?"+
-		                                    @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyzÄÖÑÜ§¿a-zäöñüà" + "\n";
+		const string C_StandardCharacters = @"@£$¥èéùìòÇØøÅå_^{}\[~]|ÆæßÉ!""#¤%&'()*+,-./0123456789:;<=>?"+
+		                                    @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyzÄÖÑÜ§¿a-zäöñüà" + " " + "\n";
 
 		const string C_CharactersCountedAsTwo = "^{}[]~\\|€\n";
 
