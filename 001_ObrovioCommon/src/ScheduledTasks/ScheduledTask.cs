@@ -597,6 +597,7 @@ namespace Obrovio.Common.ScheduledTasks
         private bool IsMatch(string[] collection, string name)
         {
             if (string.IsNullOrEmpty(name)) return true;
+            if (collection == null) return false;
             var matched = collection.Any(a =>
              {
                  if (a == "*") return true;
