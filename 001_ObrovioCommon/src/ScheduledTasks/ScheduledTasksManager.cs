@@ -453,7 +453,7 @@ namespace Obrovio.Common.ScheduledTasks
                 ScheduledTask schTask = tasksOnSchedule[iTask];
                 // Check(null) is only reached for enabled Schedule tasks, whose TaskSchedule was
                 // attached on load; a ScheduleId with no matching schedule leaves it null.
-                if (schTask.TaskSchedule.Check(null))
+                if (schTask.TaskSchedule != null && schTask.TaskSchedule.Check(null))
                 {
                     MainLoop_StartIfNotAlreadyRunning(schTask);
                 }
@@ -485,7 +485,7 @@ namespace Obrovio.Common.ScheduledTasks
                     {
                         // Secondly schedules bypass the per-minute guard, otherwise they could
                         // fire at most once a minute.
-                        if (schTask.TaskSchedule.ScheduleType == ScheduleTypeEnum.secondly)
+                        if (schTask.TaskSchedule != null && schTask.TaskSchedule.ScheduleType == ScheduleTypeEnum.secondly)
                         {
                             // skip this case because the tasks should be repeated every ms (at best)
                         }
@@ -498,7 +498,7 @@ namespace Obrovio.Common.ScheduledTasks
                             // jitter, e.g. last run 10:00:00.400, repeat 5 min, now 10:04:59.500
                             // gives 5:00.1 and is allowed.
                             allowed = (DateTimeEx.TrimSeconds(DateTime.Now) != DateTimeEx.TrimSeconds(lastExecutionTime))
-                                && (!schTask.TaskSchedule.RepeatTimeSpan.HasValue
+                                && (schTask.TaskSchedule == null || !schTask.TaskSchedule.RepeatTimeSpan.HasValue
                                     || schTask.TaskSchedule.RepeatTimeSpan.HasValue
                                     && (DateTime.Now.AddSeconds(1).Subtract(lastExecutionTime) >= schTask.TaskSchedule.RepeatTimeSpan.Value));
                         }
@@ -534,8 +534,12 @@ namespace Obrovio.Common.ScheduledTasks
                     {
                         this.LogInfo("MainLoop_StartIfNotAlreadyRunning", "Starting canceled by TaskStarting Event: " + schTask.Name, 100);
                         Debugger.Debug("Starting canceled by TaskStarting Event: " + schTask.Name);
-                        // When a listener cancels, the slot added to runningTasks above is not
-                        // removed here and RunTask is never queued.
+                        // When a listener cancels, the slot added to runningTasks above is
+                        // removed again and RunTask is never queued.
+                        lock (runningTasksObjLock)
+                        {
+                            runningTasks.Remove(threadSlot);
+                        }
                         return false;
                     }
                 }
