@@ -66,7 +66,7 @@ namespace Obrovio.Common.Schedules.Model
                         nextDate = nextDate.Add(GetTimeSpanFunc.Invoke(RepeatPeriod.Value));
                         result = date >= nextDate && date <= nextDate.Add(DelayTolerance);
                     } while (!result && nextDate < date && (deactivationDate == null || nextDate < deactivationDate));
-                    nextRunDate = nextDate;
+                    nextRunDate = result ? nextDate.Add(GetTimeSpanFunc.Invoke(RepeatPeriod.Value)) : nextDate;
                     return result;
                 }
             }
