@@ -591,7 +591,10 @@ namespace Obrovio.Common.Schedules.Model
         /// </summary>
         public Schedule Clone()
         {
-            return new Schedule(ScheduleId, ScheduleType, StartDate, ExpiryDate, IsEnabled, RepeatPeriod, RepeatOnMonday, RepeatOnTuesday, RepeatOnWednesday, RepeatOnThursday, RepeatOnFriday, RepeatOnSaturday, RepeatOnSunday, RepeatDay, TimeToDeactivate, DateCreated, DateModified, RowVersion);
+            var clone = new Schedule(ScheduleId, ScheduleType, StartDate, ExpiryDate, IsEnabled, RepeatPeriod, RepeatOnMonday, RepeatOnTuesday, RepeatOnWednesday, RepeatOnThursday, RepeatOnFriday, RepeatOnSaturday, RepeatOnSunday, RepeatDay, TimeToDeactivate, DateCreated, DateModified, RowVersion);
+            clone.__isNew = __isNew;
+            clone.__isModified = __isModified;
+            return clone;
         }
 
         object ICloneable.Clone()
