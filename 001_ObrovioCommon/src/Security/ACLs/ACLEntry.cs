@@ -163,6 +163,36 @@ namespace Obrovio.Common.Security.ACLs
                     this.CanAccess = new ACLSecurityState(out_state);
 
             }
+            if (!String.IsNullOrEmpty(reader[XmlAttributeCanWrite]))
+            {
+                byte out_state;
+                if (Byte.TryParse(reader[XmlAttributeCanWrite], out out_state))
+                    this.CanWrite = new ACLSecurityState(out_state);
+            }
+            if (!String.IsNullOrEmpty(reader[XmlAttributeCanDelete]))
+            {
+                byte out_state;
+                if (Byte.TryParse(reader[XmlAttributeCanDelete], out out_state))
+                    this.CanDelete = new ACLSecurityState(out_state);
+            }
+            if (!String.IsNullOrEmpty(reader[XmlAttributeCanChangePermissions]))
+            {
+                byte out_state;
+                if (Byte.TryParse(reader[XmlAttributeCanChangePermissions], out out_state))
+                    this.CanChangePermissions = new ACLSecurityState(out_state);
+            }
+            if (!String.IsNullOrEmpty(reader[XmlAttributeCanCreateSubObjects]))
+            {
+                byte out_state;
+                if (Byte.TryParse(reader[XmlAttributeCanCreateSubObjects], out out_state))
+                    this.CanCreateSubObjectes = new ACLSecurityState(out_state);
+            }
+            if (!String.IsNullOrEmpty(reader[XmlAttributeCanChangeSettings]))
+            {
+                byte out_state;
+                if (Byte.TryParse(reader[XmlAttributeCanChangeSettings], out out_state))
+                    this.CanChangeSettings = new ACLSecurityState(out_state);
+            }
 			// The CanAccess setter marks the entry modified, so the flag is cleared here and a
 			// freshly loaded entry counts as unchanged.
 			isModified = false;
