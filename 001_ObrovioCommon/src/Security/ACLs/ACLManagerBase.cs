@@ -23,6 +23,7 @@ namespace Obrovio.Common.Security.ACLs
 			// is normally set.
 			thLoad = new Thread(BackgroundJob);
 			thLoad.Name			= "ACLManager";
+			thLoad.IsBackground	= true;
 			thLoad.Start();
 		}
 
