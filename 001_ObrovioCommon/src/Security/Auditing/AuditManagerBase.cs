@@ -370,10 +370,10 @@ namespace Obrovio.Common.Security.Auditing
         /// </summary>
         public void ClearLog(DateTime date)
         {
-            // The log is cleared only when the date is more than 7 days from now in either
-            // direction; for example, a date 3 days ago does nothing. The resulting Success entry
+            // The log is cleared only when the date is more than 7 days in the past; for example,
+            // a date 3 days ago does nothing. The resulting Success entry
             // is added to this instance's queue.
-            if (Math.Abs(DateTime.Now.Subtract(date).TotalDays) > 7)
+            if (DateTime.Now.Subtract(date).TotalDays > 7)
             {
                 dal.ClearLog(date);
                 LogEntry(ApplicationContext.Current.AuditManager.Create
