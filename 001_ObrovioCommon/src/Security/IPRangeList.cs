@@ -100,6 +100,7 @@ namespace Obrovio.Common.Security {
 						if(bRange[i] != bToTest[i])
 							return false;
 					}
+					return bToTest.Length == bRange.Length;
 				}
 				return IPRangeFrom.Equals(ipToTest);
 			}
