@@ -605,7 +605,7 @@ namespace Obrovio.Common.Security
                 prmUserId
             );
 
-            if (prmUserId.Value != null)
+            if (prmUserId.Value != null && !(prmUserId.Value is DBNull))
                 return SqlParameterEx.GetValue<int>(prmUserId);
 
             return null;
@@ -767,7 +767,7 @@ namespace Obrovio.Common.Security
                 prmUserId
             );
 
-            if (prmToken1.Value != null)
+            if (prmToken1.Value != null && !(prmToken1.Value is DBNull))
                 result = new UserRequestResult(SqlParameterEx.GetValue<int>(prmUserId), login, email, ip,
                     SqlParameterEx.GetValue<Guid>(prmToken1), SqlParameterEx.GetValue<Guid>(prmToken2), SqlParameterEx.GetValue<Guid>(prmToken3),
                     SqlParameterEx.GetValue<DateTime>(prmValidTo));
@@ -1467,7 +1467,7 @@ namespace Obrovio.Common.Security
                 new SqlParameter("@UEA_EnableUpdateUser", objUsersExternalAuthenticationClients.EnableUpdateUser),
                 new SqlParameter("@UEA_EnableValidateUser", objUsersExternalAuthenticationClients.EnableValidateUser),
                 new SqlParameter("@UEA_RequireClientSecretForAuthCode", objUsersExternalAuthenticationClients.RequireClientSecretForAuthCode),
-                new SqlParameter("@USR_UserId", objUsersExternalAuthenticationClients.UserId),
+                new SqlParameter("@USR_UserId", objUsersExternalAuthenticationClients.UserId != null ? objUsersExternalAuthenticationClients.UserId : (object)DBNull.Value),
                 new SqlParameter("@UEA_EnableGetUserById", objUsersExternalAuthenticationClients.EnableGetUserById),
                 new SqlParameter("@UEA_EnableGetUserByUsername", objUsersExternalAuthenticationClients.EnableGetUserByUsername)
                 );
