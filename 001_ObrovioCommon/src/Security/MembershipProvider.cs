@@ -937,7 +937,6 @@ namespace Obrovio.Common.Security
         public virtual MembershipUser[] GetAllUsers(int pageIndex, int pageSize, out int totalRecords)
         {
             MembershipUser[] users = GetAllUsers(pageIndex, pageSize, null, null, out totalRecords).Where(mu => mu.ApplicationId == ApplicationID).ToArray();
-            totalRecords = users.Length;
             return users;
         }
 
