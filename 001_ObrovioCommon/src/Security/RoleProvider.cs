@@ -125,7 +125,12 @@ namespace Obrovio.Common.Security
         }
         public virtual bool DeleteRole(string roleName, bool throwOnPopulatedRole)
         {
-            return UniformDatabaseAccess<RoleDALBase>.Instance.DeleteRole(ApplicationID, roleName, throwOnPopulatedRole);
+            bool deleted = UniformDatabaseAccess<RoleDALBase>.Instance.DeleteRole(ApplicationID, roleName, throwOnPopulatedRole);
+
+            if (deleted)
+                CachedExpireRole(roleName);
+
+            return deleted;
         }
         public virtual bool DeleteRole(int roleId, bool throwOnPopulatedRole)
         {
