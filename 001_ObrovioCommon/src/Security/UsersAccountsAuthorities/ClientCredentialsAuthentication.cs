@@ -105,13 +105,15 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
                     lastTryTime = DateTime.Now;
                     // On failure, the out parameter is set to null, which also discards any
                     // previously cached token.
-                    ValidateUsingClientCredentials(out clientCredentialsToken);
+                    ValidateUsingClientCredentials(out var newToken);
+                    clientCredentialsToken = newToken;
                 }
             }
 
-            if (clientCredentialsToken != null)
+            var token = clientCredentialsToken;
+            if (token != null)
             {
-                accessToken = clientCredentialsToken.access_token;
+                accessToken = token.access_token;
                 return true;
             }
             else
