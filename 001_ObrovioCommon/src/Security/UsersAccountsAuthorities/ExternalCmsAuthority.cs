@@ -31,9 +31,11 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
 
         /// <summary>
         /// Keyed by username. Entries are added by ValidateUser and AddLoginData and are dropped
-        /// only when credentials change. This is a plain Dictionary with no locking.
+        /// only when credentials change. Every access is guarded by tokensLock.
         /// </summary>
         private readonly Dictionary<string, ClientToken> tokensDictionary = new Dictionary<string,ClientToken>();
+
+        private readonly object tokensLock = new object();
 
         public ExternalCmsAuthority(UsersAccountAuthorities usersAccountsAuthority) : base(usersAccountsAuthority)
         {
@@ -82,7 +84,10 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
             token.TokenExpirationTime = tokenCalculationTime.AddSeconds(token.expires_in ?? 0);
             tokenExpirationTime = token.TokenExpirationTime;
             // Overwrites any earlier token for the same username.
-            tokensDictionary[username] = token;
+            lock (tokensLock)
+            {
+                tokensDictionary[username] = token;
+            }
             return AuthenticationResult.ok;
         }
 
@@ -196,7 +201,11 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
         /// </summary>
         private AuthenticationHeaderValue GetToken(string username)
         {
-            tokensDictionary.TryGetValue(username, out var token);
+            ClientToken token;
+            lock (tokensLock)
+            {
+                tokensDictionary.TryGetValue(username, out token);
+            }
 
             if (token != null && token.TokenExpirationTime > DateTime.Now.AddSeconds(30))
             {
@@ -317,13 +326,16 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
         {
             if (loginData is OAuthToken oauthToken)
             {
-                tokensDictionary[oauthToken.UserName] = new ClientToken
+                lock (tokensLock)
                 {
-                    access_token = oauthToken.ToBase64String(),
-                    TokenExpirationTime = oauthToken.ExpirationDate,
-                    expires_in = (int)(oauthToken.ExpirationDate - DateTime.Now).TotalSeconds,
-                    token_type = "bearer"
-                };
+                    tokensDictionary[oauthToken.UserName] = new ClientToken
+                    {
+                        access_token = oauthToken.ToBase64String(),
+                        TokenExpirationTime = oauthToken.ExpirationDate,
+                        expires_in = (int)(oauthToken.ExpirationDate - DateTime.Now).TotalSeconds,
+                        token_type = "bearer"
+                    };
+                }
             }
         }
 
@@ -353,7 +365,10 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
             {
                 ClientCredentialsAuthentication = new ClientCredentialsAuthentication(usersAccountsAuthority.ClientId, usersAccountsAuthority.ClientSecret, GetEndpointUrl());
                 // Cached tokens were issued under the old credentials, so they are all discarded.
-                tokensDictionary.Clear();
+                lock (tokensLock)
+                {
+                    tokensDictionary.Clear();
+                }
             }
         }
 
