@@ -89,7 +89,7 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
                     catch (Exception ex)
                     {
                         Singleton<CommonAuditManager>.Instance.LogException(ex, this);
-                        string desc = $"Error while validating user. Authority='{authorityImplementation.UsersAccountsAuthority.Name}', localResult='{localResult}'.";
+                        string desc = $"Error while validating user. Authority='{authorityImplementation?.UsersAccountsAuthority.Name}', localResult='{localResult}'.";
                         Singleton<CommonAuditManager>.Instance.LogEntry(Singleton<CommonAuditManager>.Instance.Create(this, "ValidateUser", desc, AuditType.Exception, null, username));
                     }
                 }
@@ -129,7 +129,7 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
                     Singleton<CommonAuditManager>.Instance.LogException(ex, this);
 
                     string exceptionTypeName = ex.InnerException != null ? ex.InnerException.GetType().Name : ex.GetType().Name;
-                    string desc = $"{exceptionTypeName} occurred while calling external authority to change password. Authority name='{authorityImplementation.UsersAccountsAuthority.Name}', endpoint= '{authorityImplementation.UsersAccountsAuthority.Endpoint}'.";
+                    string desc = $"{exceptionTypeName} occurred while calling external authority to change password. Authority name='{authorityImplementation?.UsersAccountsAuthority.Name}', endpoint= '{authorityImplementation?.UsersAccountsAuthority.Endpoint}'.";
                     Singleton<CommonAuditManager>.Instance.LogEntry(Singleton<CommonAuditManager>.Instance.Create(this, "ChangePassword", desc, AuditType.Exception, null, username));
 
                     return PasswordChangeResult.ExceptionOccurred;
