@@ -220,7 +220,7 @@ namespace Obrovio.Common.Settings
             {
                 if (this.SettingType == SettingType.Int)
                 {
-                    if ((this.iValue.HasValue && this.iValue.Value != value.Value) || this.iValue.HasValue == false)
+                    if ((this.iValue.HasValue && this.iValue != value) || this.iValue.HasValue == false)
                     {
                         Boolean cancel = false;
                         this.OnSettingChanging?.Invoke(this, this.iValue, value, ref cancel);
@@ -246,7 +246,7 @@ namespace Obrovio.Common.Settings
             {
                 if (this.SettingType == SettingType.Double)
                 {
-                    if ((this.dValue.HasValue && this.dValue.Value != value.Value) || this.dValue.HasValue == false)
+                    if ((this.dValue.HasValue && this.dValue != value) || this.dValue.HasValue == false)
                     {
                         Boolean cancel = false;
                         this.OnSettingChanging?.Invoke(this, this.dValue, value, ref cancel);
@@ -272,7 +272,7 @@ namespace Obrovio.Common.Settings
             {
                 if (this.SettingType == SettingType.DateTime)
                 {
-                    if ((this.dtValue.HasValue && this.dtValue.Value != value.Value) || this.dtValue.HasValue == false)
+                    if ((this.dtValue.HasValue && this.dtValue != value) || this.dtValue.HasValue == false)
                     {
                         Boolean cancel = false;
                         this.OnSettingChanging?.Invoke(this, this.dtValue, value, ref cancel);
@@ -298,7 +298,7 @@ namespace Obrovio.Common.Settings
             {
                 if (this.SettingType == SettingType.Boolean)
                 {
-                    if ((this.bValue.HasValue && this.bValue.Value != value.Value) || this.bValue.HasValue == false)
+                    if ((this.bValue.HasValue && this.bValue != value) || this.bValue.HasValue == false)
                     {
                         Boolean cancel = false;
                         this.OnSettingChanging?.Invoke(this, this.bValue, value, ref cancel);
