@@ -113,13 +113,14 @@ namespace Obrovio.Common.Settings
         {
             Setting scopedSetting = null;
             // A setting enters the by-name map when it is global or targets this machine or this
-            // application. Dictionary.Add throws on a duplicate name, so two such rows with the
-            // same name cannot both load.
+            // application. A machine or application row takes the name over from a global row,
+            // and a global row does not replace an override already loaded.
             if (setting.SettingScope == ScopeType.Global ||
                 (setting.SettingScope == ScopeType.Machine && setting.ScopeName == Environment.MachineName) ||
                 (setting.SettingScope == ScopeType.Application && setting.ScopeName == ApplicationName))
             {
-                settings.Add(setting.Name, setting);
+                if (setting.SettingScope != ScopeType.Global || !settings.ContainsKey(setting.Name))
+                    settings[setting.Name] = setting;
             }
             else if (setting.SettingScope == ScopeType.Custom &&
                      string.IsNullOrEmpty(setting.ScopeName) && !settings.ContainsKey(setting.Name))
@@ -196,8 +197,8 @@ namespace Obrovio.Common.Settings
                     dtLastRead = DateTime.Now;
                     readCount++;
                 }
-                // This takes the lock on the by-name map, the same object Remove(name) locks. The
-                // NewSetting overloads lock on this instead.
+                // This takes the lock on the by-name map, the same object Remove, NewScope, the
+                // NewSetting overloads and the indexers lock.
                 lock (settings)
                 {
                     Setting setting;
@@ -208,7 +209,8 @@ namespace Obrovio.Common.Settings
                         // scope-map step below does not raise a second event.
                         flag = false;
                         // 检查全局、自定义、机器或应用作用域是否匹配，并更新或添加设置
-                        if (setting.SettingScope == ScopeType.Global || setting.SettingScope == ScopeType.Custom ||
+                        if (setting.SettingScope == ScopeType.Global ||
+                            (setting.SettingScope == ScopeType.Custom && string.IsNullOrEmpty(setting.ScopeName)) ||
                             (setting.SettingScope == ScopeType.Machine && setting.ScopeName == Environment.MachineName) ||
                             (setting.SettingScope == ScopeType.Application && setting.ScopeName == ApplicationName))
                         {
@@ -228,8 +230,8 @@ namespace Obrovio.Common.Settings
                             }
                             else
                             {
-                                // Unlike loading, custom rows with any scope name go into the
-                                // by-name map here.
+                                // As in loading, only custom rows with an empty scope name go
+                                // into the by-name map here.
                                 settings.Add(setting.Name, setting);
                                 if (OnSettingCreated != null)
                                     OnSettingCreated(setting);
@@ -401,8 +403,8 @@ namespace Obrovio.Common.Settings
         /// Returns null for an unknown name instead of throwing. The scoped indexer does the same
         /// with the "name@scope" key.
         /// </summary>
-        public Setting this[string name] { get { EnsureUpdateLoopIsRunning(); if (settings.TryGetValue(name, out var s)) return s; return null; } }
-        public Setting this[string name, string scopeName] { get { EnsureUpdateLoopIsRunning(); if (settingsByScope.TryGetValue(name + NameScopeSeparator + scopeName, out var s)) return s; return null; } }
+        public Setting this[string name] { get { EnsureUpdateLoopIsRunning(); lock (settings) { if (settings.TryGetValue(name, out var s)) return s; } return null; } }
+        public Setting this[string name, string scopeName] { get { EnsureUpdateLoopIsRunning(); lock (settings) { if (settingsByScope.TryGetValue(name + NameScopeSeparator + scopeName, out var s)) return s; } return null; } }
 
         /// <summary>
         /// Sets the value without leaving it marked modified, so the update loop does not write it
@@ -443,7 +445,7 @@ namespace Obrovio.Common.Settings
 
         public bool NewSetting(string name, string scopeName, ScopeType scopeType, int value)
         {
-            lock (this)
+            lock (settings)
             {
                 // The order is: cache, then event, then database insert. The created-event handler
                 // attaches the change audit before any later change can happen.
@@ -477,7 +479,7 @@ namespace Obrovio.Common.Settings
 
         public bool NewSetting(string name, string scopeName, ScopeType scopeType, double value)
         {
-            lock (this)
+            lock (settings)
             {
                 if (!Exists(name, scopeName))
                 {
@@ -505,7 +507,7 @@ namespace Obrovio.Common.Settings
 
         public bool NewSetting(string name, string scopeName, ScopeType scopeType, DateTime value)
         {
-            lock (this)
+            lock (settings)
             {
                 if (!Exists(name, scopeName))
                 {
@@ -533,7 +535,7 @@ namespace Obrovio.Common.Settings
 
         public bool NewSetting(string name, string scopeName, ScopeType scopeType, string value)
         {
-            lock (this)
+            lock (settings)
             {
                 if (!Exists(name, scopeName))
                 {
@@ -561,7 +563,7 @@ namespace Obrovio.Common.Settings
 
         public bool NewSetting(string name, string scopeName, ScopeType scopeType, bool value)
         {
-            lock (this)
+            lock (settings)
             {
                 if (!Exists(name, scopeName))
                 {
@@ -586,13 +588,16 @@ namespace Obrovio.Common.Settings
         {
             // Returns false if the scope already exists or no empty-scope template "name@" exists.
             // The new scope copies the template's value.
-            if (!settingsByScope.ContainsKey(name + NameScopeSeparator + scopeName))
+            lock (settings)
             {
-                if (settingsByScope.TryGetValue(name + NameScopeSeparator, out Setting setting))
+                if (!settingsByScope.ContainsKey(name + NameScopeSeparator + scopeName))
                 {
-                    Setting newSetting = new Setting(setting, scopeName);
-                    AddSettingToDictionaries(newSetting);
-                    return true;
+                    if (settingsByScope.TryGetValue(name + NameScopeSeparator, out Setting setting))
+                    {
+                        Setting newSetting = new Setting(setting, scopeName);
+                        AddSettingToDictionaries(newSetting);
+                        return true;
+                    }
                 }
             }
             return false;
@@ -610,7 +615,7 @@ namespace Obrovio.Common.Settings
                     flag = settings.Remove(name);
                 }
 
-                lock (settingsByScope)
+                lock (settings)
                 {
                     // The separator is part of the prefix, so "A" removes "A@x" but not "AB@x".
                     // Every scope of the name is removed.
@@ -639,7 +644,7 @@ namespace Obrovio.Common.Settings
             {
                 bool flag;
                 Setting setting;
-                lock (settingsByScope)
+                lock (settings)
                 {
                     settingsByScope.TryGetValue(name + NameScopeSeparator + scopeName, out setting);
                     flag = settingsByScope.Remove(name + NameScopeSeparator + scopeName);
