@@ -313,7 +313,7 @@ namespace Obrovio.Common.Tasks.DAL
             // Passed as a stored procedure name (second argument true), so the query text is not
             // built here.
             var results = GetDataTable("[cms].[Tasks_Get_WithFilterAndPaging]", true,
-                new SqlParameter("@ParentTaskId", parentTaskId),
+                new SqlParameter("@ParentTaskId", parentTaskId ?? (object)DBNull.Value),
                 new SqlParameter(PageIndex, pageNumber),
                 new SqlParameter(PageSize, pageSize),
                 new SqlParameter("@SortColumn", (!string.IsNullOrEmpty(sortColumn)) ? ("TAS_" + sortColumn) : (object)DBNull.Value),
