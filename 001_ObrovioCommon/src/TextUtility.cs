@@ -155,6 +155,9 @@ namespace Obrovio.Common
                 // empty the \r values
                 text = text.Replace("\r", "").Replace("\t", " ");
 
+                if (isHtml)
+                    text = RemoveHTML(text);
+
                 // A null separators array throws here; only an empty array falls back to splitting
                 // on spaces.
                 if (separators.Length == 0)
