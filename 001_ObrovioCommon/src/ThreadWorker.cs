@@ -97,6 +97,13 @@ namespace Obrovio.Common
             // ended throws on Start.
             if (thread == null || ((thread != null) && (!IsRunningState())))
             {
+                if (thread == null)
+                {
+                    thread = new Thread(ThreadRunner);
+                    thread.Priority = threadPriority;
+                    thread.IsBackground = isBackground;
+                }
+
                 try
                 {
                     thread.Start();
@@ -130,8 +137,9 @@ namespace Obrovio.Common
         {
             if (this.ThreadStart != null) ThreadStart(this, EventArgs.Empty);
 
-            // Loops until the field is cleared or the sleep is interrupted.
-            while (thread != null)
+            // Loops until the field is cleared or replaced, or the sleep is interrupted, so a
+            // runner left over from Abort does not run beside the one a later Start makes.
+            while (thread == Thread.CurrentThread)
             {
                 if (dtNextRun <= DateTime.Now)
                 {
@@ -144,7 +152,15 @@ namespace Obrovio.Common
 
                     // An exception from the delegate leaves the loop and ends the thread without
                     // raising ThreadEnd; EnsureThreadIsRunning can then replace it.
-                    threadStart();
+                    try
+                    {
+                        threadStart();
+                    }
+                    catch (Exception ex)
+                    {
+                        Singleton<CommonAuditManager>.Instance.LogException(ex, this);
+                        return;
+                    }
 
                     // Otherwise the interval is measured from the end of each run.
                     if (!constantTimeBetweenStarts)
