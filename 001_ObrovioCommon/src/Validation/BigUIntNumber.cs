@@ -214,11 +214,10 @@ namespace Obrovio.Common.Validation
             string result = string.Empty;
             for (a = max.Length - 1; a >= 0; a--)
             {
-                // ToInt32 on a char gives its code, e.g. '7' is 55, not 7, so each sum is offset
-                // by those codes.
-                b = System.Convert.ToInt32(max[a]);
-                if (min.Length - (max.Length - 1 - a) >= 0)
-                    num = System.Convert.ToInt32(min[min.Length - (max.Length - 1 - a)]);
+                // Subtracting '0' from a char gives its digit value, e.g. '7' gives 7.
+                b = max[a] - '0';
+                if (min.Length - 1 - (max.Length - 1 - a) >= 0)
+                    num = min[min.Length - 1 - (max.Length - 1 - a)] - '0';
                 else
                     num = 0;
                 int s = b + num + plus;
@@ -263,12 +262,12 @@ namespace Obrovio.Common.Validation
             string result = string.Empty;
             for (a = max.Length - 1; a >= 0; a--)
             {
-                b = System.Convert.ToInt32(max[a]);
-                if (min.Length - (max.Length - 1 - a) >= 0)
-                    num = System.Convert.ToInt32(min[min.Length - (max.Length - 1 - a)]);
+                b = max[a] - '0';
+                if (min.Length - 1 - (max.Length - 1 - a) >= 0)
+                    num = min[min.Length - 1 - (max.Length - 1 - a)] - '0';
                 else
                     num = 0;
-                int s = b + plus - num;
+                int s = b - plus - num;
                 int snum;
                 if (s < 0)
                 {
@@ -283,7 +282,7 @@ namespace Obrovio.Common.Validation
 
                 result = result.Insert(0, snum.ToString());
             }
-            if (plus > 0) result = result.Insert(0, plus.ToString());
+            if (plus > 0) return new BigUIntNumber(0);
             return new BigUIntNumber(result);
         }
 
@@ -312,14 +311,14 @@ namespace Obrovio.Common.Validation
             int i;
             for (a = min.Length - 1; a >= 0; a--)
             {
-                // Digits are read as char codes here as well, e.g. '3' becomes 51.
-                b = num = System.Convert.ToInt32(min[a]);
+                // Digits are read as values here as well, e.g. '3' becomes 3.
+                b = num = min[a] - '0';
                 plus = 0;
                 result = string.Empty;
                 for (i = max.Length - 1; i >= 0; i--)
                 {
-                    b = System.Convert.ToInt32(max[i]);
-                    snum = (num + plus)*b;
+                    b = max[i] - '0';
+                    snum = num*b + plus;
                     if (snum > 9)
                     {
                         int j = snum%10;
@@ -330,6 +329,7 @@ namespace Obrovio.Common.Validation
                         plus = 0;
                     result = result.Insert(0, snum.ToString());
                 }
+                if (plus > 0) result = result.Insert(0, plus.ToString());
                 // Shifts each partial product one place left per digit position before they are
                 // added.
                 for (i = 0; i < min.Length - 1 - a; i++)
