@@ -199,7 +199,7 @@ namespace Obrovio.Common.Validation
                 if (char.IsDigit(iban[i]))
                     continue;
 
-                // A character that is neither a digit nor a letter A to Z stays in place.
+                // A character that is neither a digit nor a letter A to Z makes the number invalid.
                 for (j = 0; j < LettersWithNumbers.Letters.Length; j++)
                 {
                     if (LettersWithNumbers.Letters[j] != iban[i])
@@ -210,6 +210,9 @@ namespace Obrovio.Common.Validation
 
                     break;
                 }
+
+                if (j == LettersWithNumbers.Letters.Length)
+                    return false;
             }
 
             ii = new BigUIntNumber(iban);
