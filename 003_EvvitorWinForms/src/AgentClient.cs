@@ -45,6 +45,7 @@ namespace Evvitor.WinForms
             catch (Exception ex)
             {
                 ex.ToString();
+                throw;
             }
         }
 
@@ -75,6 +76,7 @@ namespace Evvitor.WinForms
             catch (Exception ex)
             {
                 ex.ToString();
+                throw;
             }
         }
 
@@ -105,6 +107,7 @@ namespace Evvitor.WinForms
             catch (Exception ex)
             {
                 ex.ToString();
+                throw;
             }
         }
 

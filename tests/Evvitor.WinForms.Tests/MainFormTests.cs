@@ -45,13 +45,17 @@ namespace Evvitor.WinForms.Tests
             }
         }
 
-        /// <summary>Answers each POST with a CSV naming the route and the request body it got.</summary>
+        /// <summary>
+        /// Answers each POST with a CSV naming the route and the request body it got; a request for
+        /// 1999 gets a server error.
+        /// </summary>
         static void ServeAgent()
         {
             while (true)
             {
                 HttpListenerContext context = Agent.GetContext();
                 string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                context.Response.StatusCode = body.Contains("1999") ? 500 : 200;
                 byte[] csv = System.Text.Encoding.UTF8.GetBytes("sep=;\r\n" + context.Request.Url.AbsolutePath + ";" + body + "\r\n");
                 context.Response.ContentType = "application/octet-stream";
                 context.Response.OutputStream.Write(csv, 0, csv.Length);
@@ -262,8 +266,10 @@ namespace Evvitor.WinForms.Tests
             });
         }
 
-        [Fact]
-        public void Export_ToAMissingFolderShowsItsErrorBoxOnTheFormsThread()
+        [Theory]
+        [InlineData("missing", "2024")]
+        [InlineData("", "1999")]
+        public void Export_ThatFailsShowsItsErrorBoxOnTheFormsThread(string folder, string year)
         {
             Form box = null;
             bool? onFormsThread = null;
@@ -281,8 +287,8 @@ namespace Evvitor.WinForms.Tests
                         }
                     };
                     closer.Start();
-                    AnswerFileDialogWith(Path.Combine(Root, "missing", "zdarzenia.csv"));
-                    Send(form, "{\"Command\":\"export-to-excel-zdarzenia\",\"Data\":{\"StartDate\":\"2024-01-01T00:00:00\",\"EndDate\":\"2024-01-02T00:00:00\",\"Interval\":60}}");
+                    AnswerFileDialogWith(Path.Combine(Root, folder, "zdarzenia.csv"));
+                    Send(form, "{\"Command\":\"export-to-excel-zdarzenia\",\"Data\":{\"StartDate\":\"" + year + "-01-01T00:00:00\",\"EndDate\":\"" + year + "-01-02T00:00:00\",\"Interval\":60}}");
                     Pump(() => box != null && !box.Visible, "the error box to close");
                 }
             });
