@@ -17,7 +17,7 @@ namespace Evvitor.WinForms
         {
             get
             {
-                return (this.agentKey.GetValue("ApiServerBaseUrl") ?? string.Empty).ToString();
+                return (this.agentKey?.GetValue("ApiServerBaseUrl") ?? string.Empty).ToString();
             }
             set
             {
