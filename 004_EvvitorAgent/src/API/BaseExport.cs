@@ -48,7 +48,7 @@ public abstract class BaseExport
         {
             var outputStream = new MemoryStream();
 
-            using (streamWriter = new StreamWriter(outputStream))
+            using (streamWriter = new StreamWriter(outputStream, leaveOpen: true))
             {
                 int hoursInterval = 10;
 
@@ -74,6 +74,7 @@ public abstract class BaseExport
                 }
             }
 
+            outputStream.Position = 0;
             return outputStream;
         }
         catch (Exception ex)
