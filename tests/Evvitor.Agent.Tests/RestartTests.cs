@@ -35,7 +35,7 @@ public class RestartTests : IClassFixture<AgentFixture>
     [Fact]
     public async Task AfterItsWindowTheChannelsCalibrationHoldsTheWindowsRawMinAndMax()
     {
-        Assert.True((await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 1, CzyTrwaAutokalibracja = true })).GetProperty("Succeeded").GetBoolean());
+        Assert.True((await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 1, CzyTrwaAutokalibracja = true }, withPassword: true)).GetProperty("Succeeded").GetBoolean());
         Assert.Equal(0, agent.Stop());
 
         var start = DateTime.Now.AddHours(-2);

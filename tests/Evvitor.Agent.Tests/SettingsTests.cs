@@ -94,7 +94,7 @@ public class SettingsTests : IClassFixture<AgentFixture>
     public async Task AutocalibrationStartAndStopAndClamReplacementAreStoredAndReported()
     {
         var hours = (long)Row("SELECT CzasTrwaniaAutokalibracjiWGodzinach AS H FROM UstawieniaAgenta")["H"];
-        Result(await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 2, CzyTrwaAutokalibracja = true }));
+        Result(await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 2, CzyTrwaAutokalibracja = true }, withPassword: true));
         var running = Result(await agent.Post("api/configuration/autocalibration-get-for-channel", new { NumerKanalu = 2 }));
         Assert.True(running.GetProperty("CzyTrwaAutokalibracja").GetBoolean());
         var start = DateTime.Parse(running.GetProperty("DataRozpoczeciaAutokalibracji").GetString());
@@ -104,7 +104,7 @@ public class SettingsTests : IClassFixture<AgentFixture>
         Assert.True(tile.GetProperty("CzyTrwaAutokalibracja").GetBoolean());
         Assert.Equal(running.GetProperty("DataZakonczeniaAutokalibracji").GetString(), tile.GetProperty("DataZakonczeniaAutokalibracji").GetString());
 
-        Result(await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 2, CzyTrwaAutokalibracja = false }));
+        Result(await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 2, CzyTrwaAutokalibracja = false }, withPassword: true));
         var row = Row("SELECT CzyTrwaAutokalibracja, DataRozpoczęciaAutokalibracji FROM UstawieniaMałże WHERE NazwaKanału = 'M02'");
         Assert.Equal(new object[] { 0L, null }, row.Values);
 
@@ -244,6 +244,7 @@ public class SettingsTests : IClassFixture<AgentFixture>
 
     [Theory]
     [InlineData("api/configuration/channels-save", "{}", -45)]
+    [InlineData("api/configuration/autocalibration-save", "{\"NumerKanalu\":2,\"CzyTrwaAutokalibracja\":true}", -45)]
     [InlineData("api/zdarzenia/get-page", "", -39)]
     [InlineData("api/odczyty/get-latest-reading-for-channel", "{\"NumerKanalu\":17}", -18)]
     public async Task ErrorsGiveTheApiErrorReply(string path, string body, int apiError)

@@ -225,6 +225,9 @@ namespace Evvitor.Agent.API
 		{
 			try
 			{
+				if (!AllowSettingsChange())
+					return CreateEnumErrorResponse(HttpStatusCode.BadRequest, ApiError.Error_InvalidLocalPassword);
+
 				string nazwaKanału = $"M0{viewModel.NumerKanalu}";
 
 				var dalModel = _agent.AgentDAL.UstawieniaMałże_GetByNazwaKanału(nazwaKanału);
