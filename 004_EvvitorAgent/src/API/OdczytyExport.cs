@@ -33,7 +33,7 @@ namespace Evvitor.Agent.API
             return division / 8.0;
         }
 
-        protected override async void ReadPart_Stream(DateTime dateMin, DateTime dateMax)
+        protected override void ReadPart_Stream(DateTime dateMin, DateTime dateMax)
         {
             long? m_dateMinTicks = dateMin.ToUniversalTime().Ticks;
             long? m_dateMaxTicks = dateMax.ToUniversalTime().Ticks;
@@ -46,24 +46,24 @@ namespace Evvitor.Agent.API
             {
                 var odczyt = odczyty[i];
 
-                await streamWriter.WriteAsync($"{odczyt.DataOdczytu:dd.MM.yyyy HH:mm:ss};");
-                await streamWriter.WriteAsync(odczyt.ProcentK1.ToString() + ";");
-                await streamWriter.WriteAsync(odczyt.ProcentK2.ToString() + ";");
-                await streamWriter.WriteAsync(odczyt.ProcentK3.ToString() + ";");
-                await streamWriter.WriteAsync(odczyt.ProcentK4.ToString() + ";");
-                await streamWriter.WriteAsync(odczyt.ProcentK5.ToString() + ";");
-                await streamWriter.WriteAsync(odczyt.ProcentK6.ToString() + ";");
-                await streamWriter.WriteAsync(odczyt.ProcentK7.ToString() + ";");
-                await streamWriter.WriteAsync(odczyt.ProcentK8.ToString() + ";");
-                await streamWriter.WriteAsync(GetAverageClamOpening(odczyt).ToString("0.00") + ";");
-                await streamWriter.WriteLineAsync(odczyt.Temperatura.GetValueOrDefault().ToString("0.00") + ";");
+                streamWriter.Write($"{odczyt.DataOdczytu:dd.MM.yyyy HH:mm:ss};");
+                streamWriter.Write(odczyt.ProcentK1.ToString() + ";");
+                streamWriter.Write(odczyt.ProcentK2.ToString() + ";");
+                streamWriter.Write(odczyt.ProcentK3.ToString() + ";");
+                streamWriter.Write(odczyt.ProcentK4.ToString() + ";");
+                streamWriter.Write(odczyt.ProcentK5.ToString() + ";");
+                streamWriter.Write(odczyt.ProcentK6.ToString() + ";");
+                streamWriter.Write(odczyt.ProcentK7.ToString() + ";");
+                streamWriter.Write(odczyt.ProcentK8.ToString() + ";");
+                streamWriter.Write(GetAverageClamOpening(odczyt).ToString("0.00") + ";");
+                streamWriter.WriteLine(odczyt.Temperatura.GetValueOrDefault().ToString("0.00") + ";");
             }
         }
 
-        protected override async void WriteHeader_Stream()
+        protected override void WriteHeader_Stream()
         {
-            await streamWriter.WriteAsync(SeparatorHeader);
-            await streamWriter.WriteLineAsync(Header);
+            streamWriter.Write(SeparatorHeader);
+            streamWriter.WriteLine(Header);
         }
 
         protected override void WriteHeader_String()
