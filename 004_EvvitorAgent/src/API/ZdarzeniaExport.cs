@@ -27,16 +27,15 @@ namespace Evvitor.Agent.API
 
 		#region stream
 		/// <summary>
-		/// async void returns before the writes finish, so the caller cannot await the header being
-		/// written.
+		/// The header is written synchronously, so it is complete when the method returns.
 		/// </summary>
-		protected override async void WriteHeader_Stream()
+		protected override void WriteHeader_Stream()
 		{
-			await streamWriter.WriteAsync(SeparatorHeader);
-			await streamWriter.WriteLineAsync(Header);
+			streamWriter.Write(SeparatorHeader);
+			streamWriter.WriteLine(Header);
 		}
 
-		protected override async void ReadPart_Stream(DateTime dateMin, DateTime dateMax)
+		protected override void ReadPart_Stream(DateTime dateMin, DateTime dateMax)
 		{
 			var data = _agent.AgentDAL.Zdarzenia_GetFromPeriod(dateMin, dateMax);
 			var count = data.Length;
@@ -45,10 +44,10 @@ namespace Evvitor.Agent.API
 				var item = data[i];
 				// The date is written day first with seconds, and every column, the last included,
 				// ends with a semicolon to match Header.
-				await streamWriter.WriteAsync(string.Format("{0:dd-MM-yyyy HH:mm:ss};", item.DataZdarzenia));
-				await streamWriter.WriteAsync($"{item.TypZdarzenia.ToString().ReplacePolishCharacters()};");
-				await streamWriter.WriteAsync($"{Helper.ChangeRodzajZdarzeniaEnumToString(item.RodzajZdarzenia).ReplacePolishCharacters()};");
-				await streamWriter.WriteLineAsync($"{item.Opis.ReplacePolishCharacters()};");
+				streamWriter.Write(string.Format("{0:dd-MM-yyyy HH:mm:ss};", item.DataZdarzenia));
+				streamWriter.Write($"{item.TypZdarzenia.ToString().ReplacePolishCharacters()};");
+				streamWriter.Write($"{Helper.ChangeRodzajZdarzeniaEnumToString(item.RodzajZdarzenia).ReplacePolishCharacters()};");
+				streamWriter.WriteLine($"{item.Opis.ReplacePolishCharacters()};");
 			}
 		}
 		#endregion stream
