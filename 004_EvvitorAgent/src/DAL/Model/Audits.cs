@@ -64,14 +64,14 @@ namespace Evvitor.Agent.DAL.Model
             return new AuditEntry(
                 ApplicationContext.Current.AuditManager,
                 new EmptyAuditSource( AuditSourceName, Source.ItemIdName, Source.ItemNameDescription ),
-                User.UserName,
+                User?.UserName,
                 EventCode.Name,
                 Message,
                 AuditType,
                 ItemId,
                 ItemName,
                 EventDate,
-                Url.Url
+                Url?.Url
             );
         }
     }
