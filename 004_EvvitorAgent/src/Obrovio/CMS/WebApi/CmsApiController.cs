@@ -38,10 +38,9 @@ namespace Obrovio.CMS.WebApi
 
         protected IActionResult CreateValidationErrorResponse(HttpStatusCode statusCode, IList<ValidationFailure> errors)
         {
-            // Property names must be unique: two failures on the same property make ToDictionary
-            // throw an ArgumentException, so only one message per property can be reported this
-            // way.
-            var errorList = errors.ToDictionary(e => e.PropertyName, e => e.ErrorMessage);
+            // Failures are grouped by property name, and the messages for one property are joined
+            // into a single entry.
+            var errorList = errors.GroupBy(e => e.PropertyName).ToDictionary(g => g.Key, g => string.Join(" ", g.Select(e => e.ErrorMessage)));
             return CreateErrorResponse(statusCode, errorList, WebApiErrorCodes.validation);
         }
 
@@ -54,11 +53,11 @@ namespace Obrovio.CMS.WebApi
 
         /// <summary>
         /// This overload is chosen over the generic one for dictionaries; the errorCode argument is
-        /// not passed into the response here.
+        /// passed into the response here.
         /// </summary>
         protected IActionResult CreateErrorResponse(HttpStatusCode statusCode, Dictionary<string, string> errors, WebApiErrorCodes? errorCode = null)
         {
-            var apiResponse = new CmsApiResponse<Dictionary<string, string>>(false, errors, null);
+            var apiResponse = new CmsApiResponse<Dictionary<string, string>>(false, errors, (int?)errorCode);
             return StatusCode((int)statusCode, apiResponse);
         }
 
