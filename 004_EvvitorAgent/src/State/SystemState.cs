@@ -289,7 +289,7 @@ namespace Evvitor.Agent.State
 			}
 			
 			// Null is compared as distinct from true or false. A reading with no sensor value
-			// after a known one raises a closing event and stores false.
+			// after a known one raises a closing event and stores null.
 			if (this.poprzedniStanCzujnikOtwarciaPokrywyPrzód != odczyt.CzujnikOtwarciaPokrywyPrzód)
 			{
 				var z = new Zdarzenie()
@@ -305,7 +305,7 @@ namespace Evvitor.Agent.State
 					this.agent.ApiSendQueue.Enqueue(z);
 				}
 
-				this.poprzedniStanCzujnikOtwarciaPokrywyPrzód = odczyt.CzujnikOtwarciaPokrywyPrzód.GetValueOrDefault();
+				this.poprzedniStanCzujnikOtwarciaPokrywyPrzód = odczyt.CzujnikOtwarciaPokrywyPrzód;
 			}
 
 			if (this.poprzedniStanCzujnikOtwarciaPokrywyTył != odczyt.CzujnikOtwarciaPokrywyTył)
@@ -323,7 +323,7 @@ namespace Evvitor.Agent.State
 					this.agent.ApiSendQueue.Enqueue(z);
 				}
 
-				this.poprzedniStanCzujnikOtwarciaPokrywyTył = odczyt.CzujnikOtwarciaPokrywyTył.GetValueOrDefault();
+				this.poprzedniStanCzujnikOtwarciaPokrywyTył = odczyt.CzujnikOtwarciaPokrywyTył;
 			}
 
 		}
