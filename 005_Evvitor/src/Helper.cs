@@ -206,9 +206,8 @@ namespace Evvitor
         }
 
         /// <summary>
-        /// These labels do not all match the ones ChangeRodzajAlarmuStringToEnum accepts. For
-        /// example, "brak połączenia ze sterownikiem" and "pompa przepływomierza" map to "0" when
-        /// sent back as a filter, because that method expects "Brak połączenia" and "Pompa".
+        /// Each of these labels is accepted by ChangeRodzajAlarmuStringToEnum when sent back as a
+        /// filter.
         /// </summary>
         public static string ChangeRodzajAlarmuEnumToString(RodzajAlarmu rodzajAlarmu)
         {
@@ -228,8 +227,8 @@ namespace Evvitor
         }
 
         /// <summary>
-        /// The Alarmy label here is plural, but the filter parser accepts only "Alarm", so this
-        /// label does not round-trip through the filter.
+        /// The Alarmy label here is plural; the filter parser accepts it as well as "Alarm", so
+        /// this label round-trips through the filter.
         /// </summary>
         public static string ChangeRodzajZdarzeniaEnumToString(RodzajZdarzenia rodzajZdarzenia)
         {
@@ -285,7 +284,8 @@ namespace Evvitor
             {
                 return "4";
             }
-            else if (string.Equals(filterFieldValue, "Brak połączenia", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(filterFieldValue, "Brak połączenia", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(filterFieldValue, "Brak połączenia ze sterownikiem", StringComparison.OrdinalIgnoreCase))
             {
                 return "5";
             }
@@ -297,7 +297,8 @@ namespace Evvitor
             {
                 return "7";
             }
-            else if (string.Equals(filterFieldValue, "Pompa", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(filterFieldValue, "Pompa", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(filterFieldValue, "Pompa przepływomierza", StringComparison.OrdinalIgnoreCase))
             {
                 return "8";
             }
@@ -338,7 +339,8 @@ namespace Evvitor
             {
                 return "5";
             }
-            else if (string.Equals(filterFieldValue, "Alarm", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(filterFieldValue, "Alarm", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(filterFieldValue, "Alarmy", StringComparison.OrdinalIgnoreCase))
             {
                 return "6";
             }
