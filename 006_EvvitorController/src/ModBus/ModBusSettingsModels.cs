@@ -289,7 +289,7 @@ public class TypPomiaru
   /// </summary>
   public bool IsActive { get => bits[Index_CzyAktywny]; set => bits[Index_CzyAktywny] =value; }
   /// <summary>
-  /// Flag setters change only the bits array, not the bytes that ToUShort returns.
+  /// Flag setters change the bits array, which ToUShort packs back into the high byte.
   /// </summary>
   public bool TestP1 { get => bits[Index_TestowanyP1]; set => bits[Index_TestowanyP1] = value; }
   public bool TestP2 { get => bits[Index_TestowanyP2]; set => bits[Index_TestowanyP2] = value; }
@@ -301,10 +301,12 @@ public class TypPomiaru
 
   internal UInt16 ToUShort()
   {
+    values[1] = bits.ToByte();
     return BitConverter.ToUInt16(values, 0);
   }
   internal Int16 ToShort()
   {
+    values[1] = bits.ToByte();
     return BitConverter.ToInt16(values, 0);
   }
 
