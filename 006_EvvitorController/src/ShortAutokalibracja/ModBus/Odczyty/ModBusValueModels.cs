@@ -194,13 +194,13 @@ public class StatusKanalu
     var stan = (short)(value & MaskaStanKanału);
     this.Stan = (StanKanału)(ushort)stan;
 
-    // Shifting left 6 then right 14 takes bits 8 and 9. The right shift on a signed short extends
-    // the sign, so bit 9 set gives -2 or -1, and the byte cast turns that into 254 or 255.
-    var p1 = (short)((short)(value << 6) >> 14);
+    // Shifting left 6 then right 14 takes bits 8 and 9. The right shift works on an unsigned
+    // value, so bit 9 set gives 2 or 3.
+    var p1 = (short)((ushort)(value << 6) >> 14);
     this.P1 = (StanProgu)(byte)p1;
 
-    // Takes bits 10 and 11 in the same way, with the same sign effect.
-    var p2 = (short)((short)(value << 4) >> 14);
+    // Takes bits 10 and 11 in the same way.
+    var p2 = (short)((ushort)(value << 4) >> 14);
     this.P2 = (StanProgu)(byte)(p2);
 
     // Bit 12 marks the channel alarm.
