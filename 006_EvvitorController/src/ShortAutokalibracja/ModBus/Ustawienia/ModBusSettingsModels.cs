@@ -290,8 +290,8 @@ public class TypPomiaru
   /// </summary>
   public bool IsActive { get => bits[Index_CzyAktywny]; set => bits[Index_CzyAktywny] = value; }
   /// <summary>
-  /// Setting a flag changes only the bits array. The ToShort and ToUShort results come from the
-  /// byte array, so the flag change does not reach them.
+  /// Setting a flag changes only the bits array. ToShort and ToUShort pack the flags back into the
+  /// high byte before building their results.
   /// </summary>
   public bool TestP1 { get => bits[Index_TestowanyP1]; set => bits[Index_TestowanyP1] =value; }
   public bool TestP2 { get => bits[Index_TestowanyP2]; set => bits[Index_TestowanyP2] = value; }
@@ -303,10 +303,12 @@ public class TypPomiaru
 
   internal UInt16 ToUShort()
   {
+    values[1] = bits.ToByte();
     return BitConverter.ToUInt16(values, 0);
   }
   internal Int16 ToShort()
   {
+    values[1] = bits.ToByte();
     return BitConverter.ToInt16(values, 0);
   }
 
