@@ -75,4 +75,27 @@ public class RestartTests : IClassFixture<AgentFixture>
         agent.Controller[1] = 777;
         AgentFixture.WaitFor(() => agent.Query(agent.OdczytyDbPath, "SELECT Id FROM OdczytySterownika WHERE WartośćK1 = 777").Count > 0, TimeSpan.FromSeconds(15), "a reading");
     }
+
+    // With ReversePumpPinState the pump pin (bit 9 of the outputs) is on while low: switching the
+    // pump off drives it high.
+    [Fact]
+    public async Task WithTheReversedPumpPinSwitchingThePumpOffDrivesItsPinHigh()
+    {
+        Assert.Equal(0, agent.Stop());
+        agent.SetSetting("ReversePumpPinState", 1);
+        try
+        {
+            agent.Start();
+            Assert.True((await agent.Post("api/configuration/set-service-mode", true, withPassword: true)).GetProperty("Succeeded").GetBoolean());
+            Assert.True((await agent.Post("api/dashboard/set-pump", false)).GetProperty("Succeeded").GetBoolean());
+            Assert.Equal(1 << 9, agent.Controller[52] & (1 << 9));
+        }
+        finally
+        {
+            await agent.Post("api/configuration/set-service-mode", false, withPassword: true);
+            Assert.Equal(0, agent.Stop());
+            agent.SetSetting("ReversePumpPinState", 0);
+            agent.Start();
+        }
+    }
 }

@@ -517,9 +517,9 @@ public class Sterownik : IDisposable
 
         var bools = rejestryCyfrowe.ToggleRegister52Bytes();
 
-        // The pump bit is written without inverting it, while lamp, buzzer and valve are written
-        // inverted.
-        bools[sterownikConfig.PumpModBusPin] = newState;
+        // The pump bit is inverted only when ReversePumpPinState is set, while lamp, buzzer and
+        // valve are always written inverted.
+        bools[sterownikConfig.PumpModBusPin] = newState != this.PinsLogicConfig.ReversePumpPinState;
         ushort valueToWrite = bools.ToUInt16();
         return InternalWriteRegister(this.DeviceId, 52, valueToWrite).Result;
     }
@@ -535,7 +535,7 @@ public class Sterownik : IDisposable
         var newState = !Pompa_Get(rejestryCyfrowe);
         var bools = rejestryCyfrowe.ToggleRegister52Bytes();
 
-        bools[sterownikConfig.PumpModBusPin] = newState;
+        bools[sterownikConfig.PumpModBusPin] = newState != this.PinsLogicConfig.ReversePumpPinState;
         ushort valueToWrite = bools.ToUInt16();
         return InternalWriteRegister(this.DeviceId, 52, valueToWrite).Result;
     }
