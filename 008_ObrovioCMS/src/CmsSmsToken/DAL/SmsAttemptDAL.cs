@@ -88,7 +88,7 @@ namespace Obrovio.CMS.CmsSmsToken.DAL
         /// <returns>SmsAttempt - Single SmsAttempt.</returns>
         public SmsAttempt SmsAttempt_GetByAttemptId(Guid AttemptId, SqlTransactionContainer transaction = null) {
             return GetDataTable(
-                $@"SELECT * FROM [cms].[SMS_Attempts] ({At}{Column_SMA_AttemptId});", transaction, false,
+                $@"SELECT * FROM [cms].[SMS_Attempts] WHERE [{Column_SMA_AttemptId}] = {At}{Column_SMA_AttemptId};", transaction, false,
                 new SqlParameter($@"{At}{Column_SMA_AttemptId}", AttemptId))
             .AsEnumerable().Select(dataRow => SmsAttempt_GetFromDataRow(dataRow)).FirstOrDefault();
         }
