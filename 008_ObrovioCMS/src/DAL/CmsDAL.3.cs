@@ -43,7 +43,7 @@ namespace Obrovio.CMS.DAL
                     new SqlParameter("@LanguageId", languageId)
                     );
             }
-            return GetDataTable("select * from [cms].[TreeItems_Controls_Get](@TreeItemId, @LanguageId)", false,
+            return GetDataTable("select * from [cms].[TreeItems_Controls_Get](@TreeItemId, @LanguageId)", transaction, false,
                 new SqlParameter("@TreeItemId", treeItemId),
                 new SqlParameter("@LanguageId", languageId));
         }
