@@ -82,9 +82,9 @@ namespace Obrovio.CMS.DAL
 
 		internal SiteItem Sites_GetById(short siteId)
 		{
-			// The filter names the Sites table column, so the function's result must expose it
-			// under that name. If no row matches, null is returned.
-			var q = @"SELECT * FROM cms.Sites_GetAll() WHERE [cms].[Sites].[SIT_SiteId] = @SIT_SiteId";
+			// The filter names the site id column of the function's result. If no row matches,
+			// null is returned.
+			var q = @"SELECT * FROM cms.Sites_GetAll() WHERE [SIT_SiteId] = @SIT_SiteId";
 			var si = GetDataTable(q, false, new SqlParameter(@"@SIT_SiteId", siteId))
 					.AsEnumerable()
 					.Select(dr => GetSiteItemFromDataRow(dr))
