@@ -91,7 +91,13 @@ namespace Obrovio.CMS.Gallery
 
             // A cached entry is served without touching the database. A null value stored under
             // the key is turned into an empty list.
-            if (languageContainer.TryGetValue(treeItemId, out output) == true)
+            bool found;
+            lock (this)
+            {
+                found = languageContainer.TryGetValue(treeItemId, out output);
+            }
+
+            if (found == true)
             {
                 return output ?? new List<Gallery>();
             }
