@@ -212,7 +212,7 @@ namespace Obrovio.CMS.GlobalControls
                     // value serves every language.
                     if (this.LanguageValues.TryGetValue(0, out value))
                         return value;
-                    else if (this.LanguageValues != null)
+                    else if (this.LanguageValues != null && this.LanguageValues.Count > 0)
                         return this.LanguageValues.Values.FirstOrDefault();
                 }
 
