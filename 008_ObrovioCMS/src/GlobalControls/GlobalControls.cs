@@ -43,15 +43,15 @@ namespace Obrovio.CMS.GlobalControls
                 this.isReading = true;
                 try
                 {
-                    Update();
-
-                    // ToDictionary throws on duplicate names; the exception is logged and the old
-                    // cache is kept.
-                    Dictionary<string, GlobalControl> newDict = UniformDatabaseAccess<GlobalControlsDAL>.Instance.GetGlobalControls().ToDictionary(key => key.Name);
-                    // The whole dictionary is swapped in one step, so readers see either the old
-                    // set or the new one.
                     lock (this)
                     {
+                        Update();
+
+                        // ToDictionary throws on duplicate names; the exception is logged and the old
+                        // cache is kept.
+                        Dictionary<string, GlobalControl> newDict = UniformDatabaseAccess<GlobalControlsDAL>.Instance.GetGlobalControls().ToDictionary(key => key.Name);
+                        // The whole dictionary is swapped in one step, so readers see either the old
+                        // set or the new one.
                         this.controls = newDict;
                     }
                 }
@@ -93,9 +93,12 @@ namespace Obrovio.CMS.GlobalControls
         /// </summary>
         public void ReplaceMarkups(int languageId, StringBuilder sb, string customPrefix, string customSufix)
         {
-            // Reads the dictionary without taking the lock.
-            foreach (GlobalControl ctrl in this.controls.Values)
-                sb.Replace(customPrefix + ctrl.Name + customSufix, ctrl[languageId].ToString());
+            // Reads the dictionary under the lock.
+            lock (this)
+            {
+                foreach (GlobalControl ctrl in this.controls.Values)
+                    sb.Replace(customPrefix + ctrl.Name + customSufix, ctrl[languageId].ToString());
+            }
         }
 
         public GlobalControlValue this[string name, int languageId]
@@ -203,10 +206,9 @@ namespace Obrovio.CMS.GlobalControls
         public List<GlobalControl> GetControlsForApi()
         {
             List<GlobalControl> allControls = this.GetControls();
-            // Every cached control must have an Id here; ToDictionary would throw on an unsaved
-            // one.
-            Dictionary<int, GlobalControl> allControlsById = allControls.ToDictionary(gc => gc.Id.Value);
-            return allControls.Where(c => IsAvailableInApi(c, allControlsById)).ToList();
+            // Controls not yet saved have no Id and are left out of the listing.
+            Dictionary<int, GlobalControl> allControlsById = allControls.Where(gc => gc.Id.HasValue).ToDictionary(gc => gc.Id.Value);
+            return allControls.Where(c => c.Id.HasValue && IsAvailableInApi(c, allControlsById)).ToList();
         }
         /// <summary>
         /// An explicit availability wins. Otherwise the ACL entry for the user's roles decides,
@@ -266,8 +268,16 @@ namespace Obrovio.CMS.GlobalControls
             }
             if (this.controlsToDelete != null)
             {
-                this.Update(this.controlsToDelete);
-                this.controlsToDelete.Clear();
+                List<GlobalControl> toDelete;
+                lock (this)
+                {
+                    toDelete = this.controlsToDelete.ToList();
+                }
+                this.Update(toDelete);
+                lock (this)
+                {
+                    this.controlsToDelete.RemoveAll(gc => toDelete.Contains(gc));
+                }
             }
         }
         private void Update(IEnumerable<GlobalControl> ctrlsToUpdate, IEnumerable<GlobalControl> allCtrls)
@@ -335,14 +345,15 @@ namespace Obrovio.CMS.GlobalControls
         {
             if (gc != null)
             {
-                this.controlsToDelete.Add(gc);
                 List<GlobalControl> children;
                 lock (this)
                 {
+                    if (gc.Id.HasValue)
+                        this.controlsToDelete.Add(gc);
                     this.controls.Remove(gc.Name);
 
-                    // Reads gc.Id.Value, so the control must already have been saved.
-                    children = this.controls.Values.Where(g => g.ParentId.HasValue && g.ParentId.Value == gc.Id.Value).ToList();
+                    // An unsaved control's children point at its temporary key instead of an Id.
+                    children = this.controls.Values.Where(g => g.ParentId.HasValue && g.ParentId == (gc.Id ?? gc.tempControlId)).ToList();
                 }
                 children.ForEach(g => { Delete(g); });
             }
