@@ -224,12 +224,12 @@ namespace Obrovio.CMS.PDF
 					// copying name and description from the saved one.
 					lock (docTemplateDefinitions)
 					{
-						if (docTemplateDefinitions.Contains(tplDefinition) == false)
+						TemplateDefinition tpl = defId is { } ? docTemplateDefinitions.FirstOrDefault(t => t.DefinitionId == defId) : null;
+						if (isInsert && tpl is null)
 							docTemplateDefinitions.Add(tplDefinition);
-						else
+						else if (isInsert)
 						{
-							TemplateDefinition tpl = docTemplateDefinitions.FirstOrDefault(t => t.DefinitionId == defId);
-							tpl?.UpdateSelf(tplDefinition);
+							tpl.UpdateSelf(tplDefinition);
 						}
 					}
 
