@@ -56,7 +56,7 @@ namespace Obrovio.CMS.Pages
         {
             using (MemoryStream ms = new MemoryStream())
             {
-                using (StreamWriter sw = new StreamWriter(ms, Encoding.UTF8))
+                using (StreamWriter sw = new StreamWriter(ms, new UTF8Encoding(false)))
                 {
                     // AutoFlush writes everything to the stream before it is read back.
                     sw.AutoFlush = true;
@@ -68,10 +68,9 @@ namespace Obrovio.CMS.Pages
                     Byte[] bytes = new Byte[length];
                     ms.Read(bytes, 0, length);
 
-                    // The HTML is written as UTF-8, which may include a byte order mark, but is
-                    // read back with Encoding.Default. Non-ASCII text only round-trips where
-                    // Default is UTF-8.
-                    return Encoding.Default.GetString(bytes);
+                    // The HTML is written as UTF-8 without a byte order mark and is read back
+                    // as UTF-8, so non-ASCII text round-trips on every platform.
+                    return Encoding.UTF8.GetString(bytes);
                 }
             }
         }
