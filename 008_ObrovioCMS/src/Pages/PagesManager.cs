@@ -381,7 +381,7 @@ namespace Obrovio.CMS.Pages
             lock (this)
             {
                 TreeItem item;
-                if (dictPathItems.TryGetValue(treeItemId, out item)) return item;
+                if (dictPathItems != null && dictPathItems.TryGetValue(treeItemId, out item)) return item;
             }
             return null;
         }
@@ -757,7 +757,7 @@ namespace Obrovio.CMS.Pages
             // The path is free when nothing among the parent's children, visible or not, already
             // uses it in any language. When treeItemId is given, a match with that same item also
             // counts as free, which allows renaming to the current path.
-            var itm = Match(null, parentTreeItem, new[] { path }.ToList(), out _, out _, false, out _, httpContext, returnDefaultPage: false);
+            var itm = Match(null, parentTreeItem, new[] { path }.ToList(), out _, out _, false, out _, httpContext, returnDefaultPage: false, onlyVisible: false);
 
             if (itm != null && treeItemId.HasValue)
                 return itm.TreeItemId == treeItemId.Value;
@@ -1887,7 +1887,10 @@ msg,
 
         internal List<ItemReference> GetTemplateReferences(int templateId, int languageId, IHttpContext httpContext)
         {
-            return pathItems.Where(ti => ti.TemplateId.HasValue && ti.TemplateId.Value == templateId)
+            List<TreeItem> items;
+            lock (this)
+                items = dictPathItems.Values.ToList();
+            return items.Where(ti => ti.TemplateId.HasValue && ti.TemplateId.Value == templateId)
                 .Select(ti => new ItemReference(ti, languageId, httpContext)).ToList();
         }
 
