@@ -26,11 +26,11 @@ namespace Obrovio.CMS.Resources
                 // as given.
                 if( name.StartsWith( "~/" ) || name.StartsWith( "/" ) )
                 {
-                    return new FileStream( httpContext.MapPath( name ), FileMode.Open );
+                    return new FileStream( httpContext.MapPath( name ), FileMode.Open, FileAccess.Read, FileShare.Read );
                 }
                 else
                 {
-                    return new FileStream( name, FileMode.Open );
+                    return new FileStream( name, FileMode.Open, FileAccess.Read, FileShare.Read );
                 }
             case ResourceType.HttpResource:
                 // A failed download becomes an empty stream, not an error.
