@@ -53,7 +53,7 @@ namespace Obrovio.CMS.Security.OAuth
 
                         // A token with a ClientId that maps to an external authority gets its user
                         // by name and created or synced locally; a ClientId with no authority is
-                        // handled like a local token but also checked for deletion.
+                        // handled like a local token, and both are checked for deletion.
                         if( !string.IsNullOrWhiteSpace(accessToken.ClientId) )
                         {
                             int? authorityId = ApplicationContext.Current.MembershipProvider.GetUserAccountsAuthorityId(accessToken.ClientId);
@@ -61,8 +61,8 @@ namespace Obrovio.CMS.Security.OAuth
                             {
                                 user = ApplicationContext.Current.MembershipProvider.GetUser(accessToken.UserId.Value);                         
 
-                                // Runs only on this path; tokens with no ClientId, or from an
-                                // external authority, never get the deletion check.
+                                // Tokens from an external authority never get the deletion
+                                // check.
                                 tokenIsDeleted = IsTokenDeleted(accessToken.UserId.Value, accessToken.GetBase64Hash(), context.Cache);
                             }
                             else
@@ -86,6 +86,7 @@ namespace Obrovio.CMS.Security.OAuth
                         else
                         {
                             user = ApplicationContext.Current.MembershipProvider.GetUser(accessToken.UserId.Value);                      
+                            tokenIsDeleted = IsTokenDeleted(accessToken.UserId.Value, accessToken.GetBase64Hash(), context.Cache);
                         }
 
                         if (user != null)
