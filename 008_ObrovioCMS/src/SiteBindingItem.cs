@@ -157,9 +157,9 @@ namespace Obrovio.CMS
         {
             get
             {
-                // This drops two characters, assuming the form "*.host". For example,
-                // "*.example.com" gives "example.com", but a bare "*" would throw.
-                if (IncludeWildcard) return hostHeader.Substring(2);
+                // This drops the leading "*." or, without a dot, the lone "*". For example,
+                // "*.example.com" gives "example.com", and a bare "*" gives an empty string.
+                if (IncludeWildcard) return hostHeader.Substring(hostHeader.StartsWith("*.") ? 2 : 1);
                 else return hostHeader;
             }
         }
