@@ -318,7 +318,7 @@ namespace Obrovio.CMS.SiteMaps
                 (!siteMapId.HasValue && (bool)sm.GetACLEntry(userContext).CanCreateSubObjectes))
                 try
                 {
-                    savingsCounter++;
+                    Interlocked.Increment(ref savingsCounter);
                     
                     SiteMapNodesList itemsToDelete = null;
 
@@ -337,8 +337,8 @@ namespace Obrovio.CMS.SiteMaps
                         else
                             hasBeenInserted = result.SiteMapId > 0;
                         // A duplicate name is reported as Success with a different or negative id,
-                        // and it is audited as a failure. The in-memory list below is still
-                        // updated in that case.
+                        // and it is audited as a failure. For an edit, the in-memory list below is
+                        // still updated in that case.
                         if (hasBeenInserted)
                         {
                             sm.SiteMapId = result.SiteMapId;
@@ -387,7 +387,7 @@ namespace Obrovio.CMS.SiteMaps
                         else
                         {
                             lock (this.sitemaps)
-                                if (!this.sitemaps.Contains(sm)) this.sitemaps.Add(sm);
+                                if (hasBeenInserted && !this.sitemaps.Contains(sm)) this.sitemaps.Add(sm);
                         }
                         // Early returns skip the shared logging at the end, which is why each
                         // branch logs its own entry.
@@ -420,8 +420,8 @@ namespace Obrovio.CMS.SiteMaps
                 finally
                 {
                     // Decrements on every path, including exceptions. Increments and decrements
-                    // are not atomic, so concurrent saves can miscount.
-                    savingsCounter--;
+                    // are atomic, so concurrent saves keep an accurate count.
+                    Interlocked.Decrement(ref savingsCounter);
                 }
             else
                 ae = ApplicationContext.Current.AuditManager.Create(this, userContext.UserId,
