@@ -132,7 +132,7 @@ namespace Obrovio.CMS
             // Identify the wildcard matched site
             foreach (SiteItem s in Sites)
             {
-                binding = s.Bindings.FirstOrDefault(sbi => sbi.HostHeader.StartsWith("*") && host.ToLowerInvariant().EndsWith(sbi.HostHeader.ToLowerInvariant().Substring(2)));
+                binding = s.Bindings.FirstOrDefault(sbi => sbi.HostHeader.StartsWith("*") && host.ToLowerInvariant().EndsWith(sbi.HostHeader.ToLowerInvariant().Substring(1)));
                 if (binding != null)
                     return s;
             }
@@ -356,7 +356,7 @@ namespace Obrovio.CMS
 
             if (
                     (!isNewItem && (bool)site.GetACLEntry(userContext).CanWrite) //is existing item, and has write access
-                    || isNewItem // or is new item
+                    || (isNewItem && (bool)this.GetDefaultACLEntry(userContext).CanWrite) // or is new item, and has default write access
                 )
             {
                 try
