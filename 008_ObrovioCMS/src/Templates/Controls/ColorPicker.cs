@@ -52,7 +52,7 @@ namespace Obrovio.CMS.Templates.Controls
                 if (!String.IsNullOrEmpty(value))
                     Color = System.Drawing.ColorTranslator.FromHtml(value);
                 else
-                    Color = Color.Empty;
+                    Ident = null;
             }
         }
 
