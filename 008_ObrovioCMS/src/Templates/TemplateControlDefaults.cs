@@ -93,6 +93,22 @@ namespace Obrovio.CMS.Templates
 		#endregion
 
 		internal TemplateControlDefaults() { }
-		internal TemplateControlDefaults(ITemplateControlValue obj) : base(obj.ControlId, obj.LanguageId, obj.Value, obj.Date, obj.Ident, obj.State, obj.MetaData, obj.Text) { }
+		internal TemplateControlDefaults(ITemplateControlValue obj) : base(obj.ControlId, obj.LanguageId, obj.Value, obj.Date, obj.Ident, obj.State, obj.MetaData, obj.Text)
+		{
+			this.languageId = obj.LanguageId;
+			TemplateControlDefaults src = obj as TemplateControlDefaults;
+			if (src != null)
+			{
+				this.templateControlId = src.templateControlId;
+				this.tplCtrl = src.tplCtrl;
+				XmlStringOptions = src.XmlStringOptions;
+			}
+			else
+			{
+				int id;
+				if (int.TryParse(obj.ControlId, out id))
+					this.templateControlId = id;
+			}
+		}
 	}
 }
