@@ -283,7 +283,7 @@ namespace Obrovio.CMS.Templates {
 
                 var guid = dataSource.TemporaryGuid.Value;
                 if (!this.dictToUpdate.TryGetValue(guid, out templateData))
-                    this.dictToUpdate.Add(guid, templateData = GenerateTemplate(dataSource, templateId, languageId));
+                    this.dictToUpdate.Add(guid, templateData = GetTemplateData(guid) ?? GenerateTemplate(dataSource, templateId, languageId));
             }
 
             templateData.TemplateId = templateId;
