@@ -59,11 +59,13 @@ namespace Obrovio.CMS.Templates
 
         /// <summary>
         /// Builds a whole new dictionary and replaces the reference, so readers never see a
-        /// half-filled map. A duplicate or null TemplateId from the database throws here and leaves
-        /// isReading set.
+        /// half-filled map. A duplicate or null TemplateId from the database throws here, and
+        /// isReading is still cleared.
         /// </summary>
         private void Load()
         {
+            try
+            {
             // first we read without locking
             Dictionary<Int32, Template> templatesRead = UniformDatabaseAccess<Obrovio.CMS.DAL.CmsDAL>.Instance.GetTemplates().ToDictionary(key => key.TemplateId.Value);
 
@@ -74,8 +76,11 @@ namespace Obrovio.CMS.Templates
                 // see the swap only if it happens after they run.
                 templates = templatesRead;
             }
-
-            isReading = false;
+            }
+            finally
+            {
+                isReading = false;
+            }
         }
 
         private List<PredefinedTemplate> predefinedTemplates;
@@ -202,7 +207,10 @@ namespace Obrovio.CMS.Templates
             {
                 if (UniformDatabaseAccess<Obrovio.CMS.DAL.CmsDAL>.Instance.SaveTemplate(template))
                 {
-                    this.templates[template.TemplateId.Value] = template;
+                    lock (this)
+                    {
+                        this.templates[template.TemplateId.Value] = template;
+                    }
 
                     template.OnManagerEvent();
 
@@ -214,7 +222,10 @@ namespace Obrovio.CMS.Templates
                 if (UniformDatabaseAccess<Obrovio.CMS.DAL.CmsDAL>.Instance.SaveTemplate(template))
                 {
                     if (template.TemplateId.HasValue)
-                        this.templates.Add(template.TemplateId.Value, template);
+                        lock (this)
+                        {
+                            this.templates.Add(template.TemplateId.Value, template);
+                        }
 
                     template.OnManagerEvent();
 
