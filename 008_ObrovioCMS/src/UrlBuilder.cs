@@ -159,6 +159,22 @@ namespace Obrovio.CMS
         {
             this.isProtocolRelative = isProtocolRelative;
             parameters = new List<QueryStringItem>();
+            if (!uri.IsAbsoluteUri)
+            {
+                // A relative reference has no scheme, host or port, so only path and query are kept.
+                hostName = string.Empty;
+                string rel = uri.OriginalString;
+                int hashIndex = rel.IndexOf('#');
+                if (hashIndex >= 0)
+                    rel = rel.Substring(0, hashIndex);
+                int queryIndex = rel.IndexOf(UrlQueryStringSeparator);
+                url = queryIndex < 0 ? rel : rel.Substring(0, queryIndex);
+                originalQueryString = queryIndex < 0 ? string.Empty : rel.Substring(queryIndex + 1);
+                if (originalQueryString.Length > 0)
+                    FillFromString(originalQueryString, true);
+                hasChanges = false;
+                return;
+            }
             // The scheme test ignores case, so "HTTPS" also turns SSL on; every other scheme
             // counts as plain HTTP.
             useSsl = String.Compare(uri.Scheme, "https", true) == 0;
@@ -699,7 +715,7 @@ namespace Obrovio.CMS
         public int CompareTo(Uri other)
         {
             if (other != null)
-                return String.Compare(this.ToString(true, true, true, true, true), other.ToString());
+                return String.Compare(this.ToString(false, true, true, true, true), new UrlBuilder(other).ToString(false, true, true, true, true));
 
             return 1;
         }
