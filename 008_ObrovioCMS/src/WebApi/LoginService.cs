@@ -454,8 +454,16 @@ namespace Obrovio.CMS.WebApi
             UsersExternalAuthenticationClients client = clients.FirstOrDefault(c => c.ClientId == clientId
                                                                                                                                     && allowedUrls.Any(u =>
                                                                                                                                                         u.UsersExternalAuthenticationClientId == c.UsersExternalAuthenticationClientId
-                                                                                                                                                        && redirectUri.StartsWith(u.Url)));
+                                                                                                                                                        && IsAllowedRedirectUrl(redirectUri, u.Url)));
             return client;
+        }
+
+        private static bool IsAllowedRedirectUrl(string redirectUri, string allowedUrl)
+        {
+            if (!redirectUri.StartsWith(allowedUrl)) return false;
+            if (redirectUri.Length == allowedUrl.Length || allowedUrl.EndsWith("/")) return true;
+            char next = redirectUri[allowedUrl.Length];
+            return next == '/' || next == '?' || next == '#';
         }
 
         private bool SaveApiAuthCode(string code, UsersExternalAuthenticationClients client)
