@@ -38,10 +38,10 @@ namespace Obrovio.CMS.WebApi
 
 			if(user != null)
 			{
-				// A null old password still counts as a change request, but an empty new password
-				// alone does not. A failed change stops the profile update before anything else is
+				// A non-empty old password or a non-blank new password counts as a change request.
+				// A failed change stops the profile update before anything else is
 				// saved.
-				if (model.old_password != null || !string.IsNullOrWhiteSpace(model.new_password))
+				if (!string.IsNullOrEmpty(model.old_password) || !string.IsNullOrWhiteSpace(model.new_password))
 				{
 					var changePasswordResult = UsersAccountsAuthentication.Instance.ChangePassword(user.UserName, model.old_password, model.new_password);
 
