@@ -99,7 +99,7 @@ namespace Obrovio.CMS.Workflows
             // undefined WorkflowResult value.
             this.Result = dr.IsNull("WFH_Result") ? null : (WorkflowResult?)Convert.ToByte(dr["WFH_Result"]);
             // Each language row must have LNG_LanguageId, and an empty table gives an empty list.
-            this.LanguageIds = languagesDataTable.AsEnumerable().Where(row => new Guid(Convert.ToString(dr["WFH_WorkflowHistoryId"])) == this.WorkflowHistoryId).Select(row => Convert.ToInt32(row["LNG_LanguageId"])).ToList();
+            this.LanguageIds = languagesDataTable.AsEnumerable().Where(row => new Guid(Convert.ToString(row["WFH_WorkflowHistoryId"])) == this.WorkflowHistoryId).Select(row => Convert.ToInt32(row["LNG_LanguageId"])).ToList();
         }
 
         #endregion Constructors
