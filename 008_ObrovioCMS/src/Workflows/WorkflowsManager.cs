@@ -212,7 +212,7 @@ namespace Obrovio.CMS.Workflows
                     return new Status(false, auditEntry);
                 }
 
-                SetWorkflowHistoryResult(workflowHistory.WorkflowHistoryId, result);
+                SetWorkflowHistoryResult(workflowHistory.WorkflowHistoryId, result, transaction);
 
                 // The history is read back for the same reason, to confirm that the run's result
                 // was actually stored.
@@ -298,11 +298,11 @@ namespace Obrovio.CMS.Workflows
                 // so gaps in Order are tolerated. For example, after order 2 with remaining orders
                 // 4 and 7, step 4 is chosen.
                 var nextStep = workflow.Steps.Where(s => s.Order > completedStep.Order).OrderBy(s => s.Order).FirstOrDefault();
-                // No later step means this was the last one. The run is closed with this element's
-                // result.
-                if (nextStep == null)
+                // No later step means this was the last one, and any result other than success ends
+                // the run early. The run is closed with this element's result.
+                if (nextStep == null || result != WorkflowResult.Success)
                 {
-                    SetWorkflowHistoryResult(workflowHistory.WorkflowHistoryId, result);
+                    SetWorkflowHistoryResult(workflowHistory.WorkflowHistoryId, result, transaction);
 
                     workflowHistory = GetWorkflowHistory(workflowHistory.WorkflowHistoryId, transaction);
                     if (workflowHistory == null)
