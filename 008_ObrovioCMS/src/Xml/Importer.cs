@@ -148,6 +148,7 @@ namespace Obrovio.CMS.Xml
                 if (xmlReader.Prefix == "cms")
                     attributes.Add(xmlReader.LocalName, xmlReader.Value);
             }
+            xmlReader.MoveToElement();
             return attributes;
         }
 
