@@ -17,23 +17,23 @@ namespace Evvitor.Agent.API
 		}
 
 		#region stream
-		protected override async void WriteHeader_Stream()
+		protected override void WriteHeader_Stream()
 		{
-			await streamWriter.WriteAsync(SeparatorHeader);
-			await streamWriter.WriteLineAsync(Header);
+			streamWriter.Write(SeparatorHeader);
+			streamWriter.WriteLine(Header);
 		}
 
-		protected override async void ReadPart_Stream(DateTime dateMin, DateTime dateMax)
+		protected override void ReadPart_Stream(DateTime dateMin, DateTime dateMax)
 		{
 			var data = _agent.AgentDAL.Alarm_GetFromPeriod(dateMin, dateMax);
 			var count = data.Length;
 			for (int i = 0; i < count; i++)
 			{
 				var item = data[i];
-				await streamWriter.WriteAsync(string.Format("{0:dd-MM-yyyy HH:mm:ss};", item.DataRozpoczęcia));
-				await streamWriter.WriteAsync(string.Format("{0:dd-MM-yyyy HH:mm:ss};", item.DataZakończenia));
-				await streamWriter.WriteAsync($"{Helper.ChangeRodzajAlarmuEnumToString(item.RodzajAlarmu).ReplacePolishCharacters()};");
-				await streamWriter.WriteLineAsync($"{item.StopienAlarmu};");
+				streamWriter.Write(string.Format("{0:dd-MM-yyyy HH:mm:ss};", item.DataRozpoczęcia));
+				streamWriter.Write(string.Format("{0:dd-MM-yyyy HH:mm:ss};", item.DataZakończenia));
+				streamWriter.Write($"{Helper.ChangeRodzajAlarmuEnumToString(item.RodzajAlarmu).ReplacePolishCharacters()};");
+				streamWriter.WriteLine($"{item.StopienAlarmu};");
 			}
 		}
 		#endregion stream
