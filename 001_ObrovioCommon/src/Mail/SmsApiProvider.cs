@@ -51,8 +51,8 @@ namespace Obrovio.Common.Mail
         /// <returns></returns>
         public Status ProcessMessageInQueue(MessageQueueContainer mc)
         {            
-            // Once a recipient fails validation, result stays false and no later recipient is sent
-            // either.
+            // A recipient that fails validation is not sent; result stays false for the returned
+            // status.
             bool result = true;
             foreach (string number in mc.Message.Recipients)
             {
@@ -73,21 +73,22 @@ namespace Obrovio.Common.Mail
                 }
 
                 var smsMessage = mc.Message as SmsMessage;
+                bool valid = true;
                 // The length check does not depend on the recipient, so a too long body fails on
                 // the first recipient.
                 if (Obrovio.Common.Communication.Messaging.SmsMessage.IsMaxLengthExceeded(smsMessage.MailBody))
                 {
                     EMailsManager.AddHistory(mc.Message, MessageStatus.Sending, C_MaxLengthExceeded, false);
-                    result = false;
+                    result = valid = false;
                 }
 
                 if (Obrovio.Common.Communication.Messaging.SmsMessage.IsRecipientNumberIncorrect(recipient))
                 {
                     EMailsManager.AddHistory(mc.Message, MessageStatus.Sending, C_RecipientNumberIncorrect, false);
-                    result = false;
+                    result = valid = false;
                 }
 
-                if (result)
+                if (valid)
                     SendSms(mc.Message, recipient, smsMessage);
             }
             return new Status(result);
