@@ -428,9 +428,12 @@ namespace Obrovio.Common.ScheduledTasks
         /// <returns>Reference to new instance that contains exactly the same data as this instance.</returns>
         public ScheduledTask Clone()
         {
-            // The clone is built through the loading constructor, so IsNew and IsModified are
-            // false and it receives a new temporary key, whatever the state of this item.
-            return new ScheduledTask(this.ScheduledTaskId, this.Name, this.Description, this.DateCreated, this.DateModified, this.TaskFactoryType, this.Parameters, this.IsEnabled, this.StartTrigger, this.ScheduleId, this.TriggerName, this.Applications, this.Servers, this.SCTRowVersion);
+            // The clone is built through the loading constructor and receives a new temporary key;
+            // IsNew and IsModified are copied from this item.
+            var clone = new ScheduledTask(this.ScheduledTaskId, this.Name, this.Description, this.DateCreated, this.DateModified, this.TaskFactoryType, this.Parameters, this.IsEnabled, this.StartTrigger, this.ScheduleId, this.TriggerName, this.Applications, this.Servers, this.SCTRowVersion);
+            clone.__isNew = this.__isNew;
+            clone.__isModified = this.__isModified;
+            return clone;
         }
         
         // required by ICloneable interface
