@@ -139,7 +139,7 @@ namespace Obrovio.Common.Security
             // Only the first name found for the id is used, and an id not in the cache returns
             // false without a database call.
             if (roleNames.Count() > 0)
-                return UniformDatabaseAccess<RoleDALBase>.Instance.DeleteRole(ApplicationID, roleNames.FirstOrDefault(), throwOnPopulatedRole);
+                return DeleteRole(roleNames.FirstOrDefault(), throwOnPopulatedRole);
             else
                 return false;
         }
