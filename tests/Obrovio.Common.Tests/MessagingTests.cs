@@ -8,6 +8,14 @@ namespace Obrovio.Common.Tests;
 public class MessagingTests
 {
     [Fact]
+    public void SmsWithSpacesAndDigitsIsCountedInStandardParts()
+    {
+        var sms = new SmsMessage { To = "48600100200", Message = string.Concat(Enumerable.Repeat("Code 12345 ", 20)) };
+
+        Assert.Equal(2, sms.GetPartsCount());
+    }
+
+    [Fact]
     public void MessagesSentThroughMQSenderAreReceivedThroughMQReceiverInOrder()
     {
         string root = Path.Combine(Path.GetTempPath(), "mq-test-" + Guid.NewGuid().ToString("N"));

@@ -20,6 +20,21 @@ public class PagingTests
         Assert.Equal(third, parameters.filter.logic);
     }
 
+    [Fact]
+    public void FiltersSurviveNewtonsoftRoundTrip()
+    {
+        var parameters = new PageRequestParameters();
+        parameters.AddAndFilterExpression("name", FilterOperator.eq, "a \"b\"");
+        parameters.AddOrFilterExpression("id", FilterOperator.eq, 5);
+
+        var json = Newtonsoft.Json.JsonConvert.SerializeObject(parameters.filter);
+        var filter = Newtonsoft.Json.JsonConvert.DeserializeObject<FilterContainer>(json);
+
+        var read = new PageRequestParameters { filter = filter }.GetAllFilters().ToList();
+        Assert.Equal(new[] { "name", "id" }, read.Select(f => f.field));
+        Assert.Equal("a \"b\"", read[0].value);
+    }
+
     static void Add(PageRequestParameters parameters, string field, FilterLogic logic)
     {
         if (logic == FilterLogic.and)

@@ -35,4 +35,22 @@ public class ScheduleTests
 
         Assert.Equal(expected, schedule.Check(DateTime.Parse(date)));
     }
+
+    [Fact]
+    public void PeriodicScheduleIsDueOnceWithinItsTolerance()
+    {
+        TestContext.Ensure();
+        var schedule = new ScheduleFactory().GetSchedule(new Schedule
+        {
+            ScheduleType = ScheduleTypeEnum.hourly,
+            StartDate = new DateTime(2024, 1, 1, 8, 0, 0),
+            ExpiryDate = new DateTime(2024, 12, 31),
+            IsEnabled = true,
+            RepeatPeriod = 2,
+            TimeToDeactivate = 12
+        });
+
+        Assert.True(schedule.Check(new DateTime(2024, 1, 1, 12, 0, 2)));
+        Assert.False(schedule.Check(new DateTime(2024, 1, 1, 12, 0, 3)));
+    }
 }
