@@ -14,8 +14,8 @@ namespace Obrovio.CMS.Templates.Controls
 
 
         /// <summary>
-        /// Stored as a packed ARGB integer in Ident. An unset Ident gives Color.Empty, but saving
-        /// Color.Empty stores 0, which reads back as transparent black and not as empty.
+        /// Stored as a packed ARGB integer in Ident. An unset Ident gives Color.Empty, and saving
+        /// Color.Empty clears Ident.
         /// </summary>
         public Color Color
         {
@@ -28,7 +28,7 @@ namespace Obrovio.CMS.Templates.Controls
             }
             set
             {
-                Ident = value.ToArgb();
+                Ident = value.IsEmpty ? (int?)null : value.ToArgb();
             }
         }
 
