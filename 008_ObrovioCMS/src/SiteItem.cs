@@ -651,7 +651,7 @@ namespace Obrovio.CMS
 
 			// try smart wildcard - where sb.HostHeader = *.mydomain.com and the host = (anything).mydomain.com
 			if (sbi == null)
-				sbi = this.Bindings.FirstOrDefault(sb => sb.HostHeader.StartsWith("*") && sb.HostHeader.Length > 2 && host.ToLowerInvariant().EndsWith(sb.HostHeader.ToLowerInvariant().Substring(2)));
+				sbi = this.Bindings.FirstOrDefault(sb => sb.HostHeader.StartsWith("*") && sb.HostHeader.Length > 2 && host.ToLowerInvariant().EndsWith(sb.HostHeader.ToLowerInvariant().Substring(1)));
 
 			// try basic wildcard - where sb.HostHeader = *
 			if (sbi == null)
