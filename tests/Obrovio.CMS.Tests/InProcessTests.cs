@@ -1,5 +1,10 @@
+using System.Data;
 using System.Text;
+using System.Xml;
 using Obrovio.CMS.Pages;
+using Obrovio.CMS.Templates;
+using Obrovio.CMS.Workflows;
+using Obrovio.CMS.Xml;
 using Xunit;
 
 namespace Obrovio.CMS.Tests;
@@ -20,6 +25,51 @@ public class InProcessTests
         url["x"] = "2";
         url["z"] = "&";
         Assert.Equal("https://example.com:8443/a/b?x=2&y=a+b&z=%26", url.ToString());
+    }
+
+    [Fact]
+    public void UrlBuilderKeepsPathAndQueryOfRelativeUrl()
+    {
+        var url = new UrlBuilder("a/b?x=1");
+
+        Assert.Equal(string.Empty, url.HostName);
+        Assert.Equal("a/b", url.Url);
+        Assert.Equal("1", url["x"]);
+    }
+
+    [Fact]
+    public void WorkflowHistoryTakesOnlyItsOwnLanguages()
+    {
+        Guid own = Guid.NewGuid();
+        var histories = new DataTable();
+        foreach (string c in new[] { "WFH_WorkflowHistoryId", "WKF_WorkflowId", "TIT_TreeItemId", "TIH_TreeItemHistoryId", "USR_UserId", "WFH_Notes", "WFH_DateCreated", "WFH_DateResult", "WFH_Result" })
+            histories.Columns.Add(c);
+        histories.Rows.Add(own.ToString(), 1, 2, 3, 4, "", DateTime.Now.ToString("o"), null, null);
+        var languages = new DataTable();
+        languages.Columns.Add("WFH_WorkflowHistoryId");
+        languages.Columns.Add("LNG_LanguageId");
+        languages.Rows.Add(own.ToString(), 1);
+        languages.Rows.Add(Guid.NewGuid().ToString(), 2);
+
+        Assert.Equal(new[] { 1 }, new WorkflowHistory(histories.Rows[0], languages).LanguageIds);
+    }
+
+    [Fact]
+    public void ImporterReadsNextElementAfterAttributesAndKeepsSectionsInOrder()
+    {
+        const string xml = "<cms:TemplateControl xmlns:cms=\"x\" cms:Id=\"5\"><cms:Order>3</cms:Order>"
+            + "<cms:TemplateControlDefaults><cms:Defaults cms:LanguageId=\"1\"><cms:Value>v</cms:Value></cms:Defaults></cms:TemplateControlDefaults>"
+            + "<cms:ClassName>cls</cms:ClassName></cms:TemplateControl>";
+        XmlReader Open() { var r = XmlReader.Create(new StringReader(xml)); r.MoveToContent(); return r; }
+        var importer = new Importer(Open());
+        Assert.Equal("TemplateControl", importer.Read().Value);
+        Assert.Equal("5", importer.GetAttributes()["Id"]);
+        Assert.Equal("Order", importer.Read().Value);
+
+        var control = new TemplateControl((Template)null);
+        ((ICmsXmlSerializable)control).ReadXml(new Importer(Open()));
+        Assert.Equal("v", control.Defaults[1].Value);
+        Assert.Equal("cls", control.ClassName);
     }
 
     [Theory]
