@@ -125,7 +125,12 @@ namespace Obrovio.Common.Security
         }
         public virtual bool DeleteRole(string roleName, bool throwOnPopulatedRole)
         {
-            return UniformDatabaseAccess<RoleDALBase>.Instance.DeleteRole(ApplicationID, roleName, throwOnPopulatedRole);
+            bool deleted = UniformDatabaseAccess<RoleDALBase>.Instance.DeleteRole(ApplicationID, roleName, throwOnPopulatedRole);
+
+            if (deleted)
+                CachedExpireRole(roleName);
+
+            return deleted;
         }
         public virtual bool DeleteRole(int roleId, bool throwOnPopulatedRole)
         {
@@ -134,7 +139,7 @@ namespace Obrovio.Common.Security
             // Only the first name found for the id is used, and an id not in the cache returns
             // false without a database call.
             if (roleNames.Count() > 0)
-                return UniformDatabaseAccess<RoleDALBase>.Instance.DeleteRole(ApplicationID, roleNames.FirstOrDefault(), throwOnPopulatedRole);
+                return DeleteRole(roleNames.FirstOrDefault(), throwOnPopulatedRole);
             else
                 return false;
         }
