@@ -7,7 +7,7 @@ using System.Data.SqlTypes;
 using Obrovio.Common.DAL;
 using Obrovio.Common.DAL.Paging;
 using Obrovio.Common.Schedules.Model;
-using SqlMsParameter = Microsoft.Data.SqlClient.SqlParameter;
+using Microsoft.Data.SqlClient;
 
 namespace Obrovio.Common.Schedules.DAL
 {
@@ -104,7 +104,7 @@ namespace Obrovio.Common.Schedules.DAL
             // Returns null when no row matches the id.
             return GetTable<ScheduleColumns>($"SELECT * FROM [cms].[Schedules_GetByScheduleId] (@ScheduleId);", transaction,
                 parameters: new[] {
-                    new SqlMsParameter("@ScheduleId", ScheduleId)
+                    new SqlParameter("@ScheduleId", ScheduleId)
                     })
                 .Select(dataRow => Schedule_GetFromDataRow(dataRow))
                 .FirstOrDefault();
@@ -115,12 +115,12 @@ namespace Obrovio.Common.Schedules.DAL
             int totalCount = 0;
             // Sort and filter columns are checked against AllowedColumns_Schedule, so a column
             // missing from that list cannot be used for ordering or filtering here.
-            PageRequestParameters_Process(parameters, ref AllowedColumns_Schedule, typeof(Schedule), out SqlMsParameter orderByParameter, out SqlMsParameter whereParameter);
+            PageRequestParameters_Process(parameters, ref AllowedColumns_Schedule, typeof(Schedule), out SqlParameter orderByParameter, out SqlParameter whereParameter);
 
             var schedules = GetTable<ScheduleColumns>($"[cms].[Schedules_Get_WithPaging]", transaction, isProcedure: true,
                     parameters: new[] {
-                        new SqlMsParameter(PageIndex, parameters.pageNumber),
-                        new SqlMsParameter(PageSize, parameters.pageSize),
+                        new SqlParameter(PageIndex, parameters.pageNumber),
+                        new SqlParameter(PageSize, parameters.pageSize),
                         orderByParameter,
                         whereParameter,
                     })
@@ -157,7 +157,7 @@ namespace Obrovio.Common.Schedules.DAL
             var affectedRows = ExecuteCommand(
                 $"DELETE FROM [cms].[Schedules] WHERE [cms].[Schedules].[ScheduleId] = @ScheduleId;", transaction,
                 (Microsoft.Data.SqlClient.SqlCommand cmd) => cmd.ExecuteNonQuery(),
-                new SqlMsParameter("@ScheduleId", ScheduleId)
+                new SqlParameter("@ScheduleId", ScheduleId)
                 );
 
             // True when at least one row was deleted. An id that no longer exists gives false
@@ -168,7 +168,7 @@ namespace Obrovio.Common.Schedules.DAL
         public DalResult Schedule_Save(Schedule objSchedule, SqlTransactionContainer transaction = null)
         {
             // InputOutput - Need to set if RowVersion and ScheduleId was changed (not on .Add)
-            SqlMsParameter parameter__ScheduleId = new SqlMsParameter
+            SqlParameter parameter__ScheduleId = new SqlParameter
             {
                 ParameterName = "@ScheduleId",
                 Direction = ParameterDirection.InputOutput,
@@ -177,7 +177,7 @@ namespace Obrovio.Common.Schedules.DAL
             };
 
             // InputOutput - Need to set RowVersion after save.
-            SqlMsParameter parameter__RowVersion = new SqlMsParameter
+            SqlParameter parameter__RowVersion = new SqlParameter
             {
                 ParameterName = "@RowVersion",
                 Direction = ParameterDirection.InputOutput,
@@ -187,7 +187,7 @@ namespace Obrovio.Common.Schedules.DAL
 
             // Output-only XML that the procedure fills with its result details; DalResult_Extract
             // reads it.
-            SqlMsParameter parameter__CmsResult = new SqlMsParameter
+            SqlParameter parameter__CmsResult = new SqlParameter
             {
                 ParameterName = CmsResult,
                 Direction = ParameterDirection.Output,
@@ -196,22 +196,22 @@ namespace Obrovio.Common.Schedules.DAL
 
             DatabaseAccess.SpReturn __result = ExecuteStoredProcedure(spSchedules_Save, transaction,
                 parameter__ScheduleId,
-                new SqlMsParameter("@ScheduleType", objSchedule.ScheduleType),
-                new SqlMsParameter("@StartDate", objSchedule.StartDate),
-                new SqlMsParameter("@ExpiryDate", (object)objSchedule.ExpiryDate ?? DBNull.Value),
-                new SqlMsParameter("@IsEnabled", objSchedule.IsEnabled),
-                new SqlMsParameter("@RepeatPeriod", (object)objSchedule.RepeatPeriod ?? DBNull.Value),
-                new SqlMsParameter("@RepeatOnMonday", (object)objSchedule.RepeatOnMonday ?? DBNull.Value),
-                new SqlMsParameter("@RepeatOnTuesday", (object)objSchedule.RepeatOnTuesday ?? DBNull.Value),
-                new SqlMsParameter("@RepeatOnWednesday", (object)objSchedule.RepeatOnWednesday ?? DBNull.Value),
-                new SqlMsParameter("@RepeatOnThursday", (object)objSchedule.RepeatOnThursday ?? DBNull.Value),
-                new SqlMsParameter("@RepeatOnFriday", (object)objSchedule.RepeatOnFriday ?? DBNull.Value),
-                new SqlMsParameter("@RepeatOnSaturday", (object)objSchedule.RepeatOnSaturday ?? DBNull.Value),
-                new SqlMsParameter("@RepeatOnSunday", (object)objSchedule.RepeatOnSunday ?? DBNull.Value),
-                new SqlMsParameter("@RepeatDay", (object)objSchedule.RepeatDay ?? DBNull.Value),
-                new SqlMsParameter("@TimeToDeactivate", (object)objSchedule.TimeToDeactivate ?? DBNull.Value),
-                new SqlMsParameter("@DateCreated", objSchedule.DateCreated),
-                new SqlMsParameter("@DateModified", objSchedule.DateModified),
+                new SqlParameter("@ScheduleType", objSchedule.ScheduleType),
+                new SqlParameter("@StartDate", objSchedule.StartDate),
+                new SqlParameter("@ExpiryDate", (object)objSchedule.ExpiryDate ?? DBNull.Value),
+                new SqlParameter("@IsEnabled", objSchedule.IsEnabled),
+                new SqlParameter("@RepeatPeriod", (object)objSchedule.RepeatPeriod ?? DBNull.Value),
+                new SqlParameter("@RepeatOnMonday", (object)objSchedule.RepeatOnMonday ?? DBNull.Value),
+                new SqlParameter("@RepeatOnTuesday", (object)objSchedule.RepeatOnTuesday ?? DBNull.Value),
+                new SqlParameter("@RepeatOnWednesday", (object)objSchedule.RepeatOnWednesday ?? DBNull.Value),
+                new SqlParameter("@RepeatOnThursday", (object)objSchedule.RepeatOnThursday ?? DBNull.Value),
+                new SqlParameter("@RepeatOnFriday", (object)objSchedule.RepeatOnFriday ?? DBNull.Value),
+                new SqlParameter("@RepeatOnSaturday", (object)objSchedule.RepeatOnSaturday ?? DBNull.Value),
+                new SqlParameter("@RepeatOnSunday", (object)objSchedule.RepeatOnSunday ?? DBNull.Value),
+                new SqlParameter("@RepeatDay", (object)objSchedule.RepeatDay ?? DBNull.Value),
+                new SqlParameter("@TimeToDeactivate", (object)objSchedule.TimeToDeactivate ?? DBNull.Value),
+                new SqlParameter("@DateCreated", objSchedule.DateCreated),
+                new SqlParameter("@DateModified", objSchedule.DateModified),
                 parameter__RowVersion,
                 parameter__CmsResult
             );
@@ -278,7 +278,7 @@ namespace Obrovio.Common.Schedules.DAL
         {
             var xml_Ids = Xml_GetIds(scheduleIds);
 
-            var param__xml_Ids = new SqlMsParameter
+            var param__xml_Ids = new SqlParameter
             {
                 ParameterName = "@SchedulesIds",
                 Direction = ParameterDirection.Input,
