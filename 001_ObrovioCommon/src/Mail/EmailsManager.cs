@@ -899,7 +899,7 @@ namespace Obrovio.Common.Mail
                         {
                             AddressId = Guid.Parse(e.Attribute(RCP_RecipientId).Value),
                             Address = e.Attribute(RCP_Address).Value,
-                            Name = e.Attribute(RCP_Name) != null ? e.Attribute(RCP_Name).Value : (string)null
+                            Name = e.Attribute(RCP_Name) != null ? e.Attribute(RCP_Name).Value : null
                         }).ToList();
                 }
                 return new List<MessageAddress>();
@@ -924,15 +924,15 @@ namespace Obrovio.Common.Mail
                 // MAT_AttachmentId and MSG_MessageId must not be null, or the Guid casts throw. A
                 // null content becomes an empty stream.
                 var attachmentId = (Guid)dr[MAT_AttachmentId];
-                var bodyReplacementTag = !dr.IsNull(MAT_BodyReplacementTag) ? Convert.ToString(dr[MAT_BodyReplacementTag]) : (string)null;
+                var bodyReplacementTag = !dr.IsNull(MAT_BodyReplacementTag) ? Convert.ToString(dr[MAT_BodyReplacementTag]) : null;
                 byte[] buffer = new byte[0];
                 if (!dr.IsNull(MAT_Content)) buffer = (byte[])dr[MAT_Content];
                 var contentStream = new System.IO.MemoryStream();
                 contentStream.Write(buffer, 0, buffer.Length);
-                var fileName = !dr.IsNull(MAT_FileName) ? Convert.ToString(dr[MAT_FileName]) : (string)null;
+                var fileName = !dr.IsNull(MAT_FileName) ? Convert.ToString(dr[MAT_FileName]) : null;
                 var isInternalContent = Convert.ToBoolean(dr[MAT_IsInternalContent]);
-                var name = !dr.IsNull(MAT_Name) ? Convert.ToString(dr[MAT_Name]) : (string)null;
-                var type = !dr.IsNull(MAT_Type) ? Convert.ToString(dr[MAT_Type]) : (string)null;
+                var name = !dr.IsNull(MAT_Name) ? Convert.ToString(dr[MAT_Name]) : null;
+                var type = !dr.IsNull(MAT_Type) ? Convert.ToString(dr[MAT_Type]) : null;
                 var messageId = (Guid)dr[MSG_MessageId];
 
                 return new MailAttachment(contentStream, name, type) { AttachmentId = attachmentId, BodyReplacementTag = bodyReplacementTag, FileName = fileName, IsInternalContent = isInternalContent, MessageId = messageId };

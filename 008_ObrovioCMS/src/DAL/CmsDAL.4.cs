@@ -74,12 +74,12 @@ namespace Obrovio.CMS.DAL
         {
             int objectId = Convert.ToInt32(dr["ObjectId"]);
             int? extraId = dr.IsNull("ExtraObjectId") ? (int?)null : Convert.ToInt32(dr["ExtraObjectId"]);
-            string name = dr.IsNull("Name") ? (string)null : dr["Name"].ToString();
+            string name = dr.IsNull("Name") ? null : dr["Name"].ToString();
 
             byte objectType = Convert.ToByte(dr["ObjectType"]);
-            string location = dr.IsNull("Location") ? (string)null : dr["Location"].ToString();
+            string location = dr.IsNull("Location") ? null : dr["Location"].ToString();
             DateTime? dateDeleted = dr.IsNull("DateDeleted") ? (DateTime?)null : Convert.ToDateTime(dr["DateDeleted"]);
-            string deletedLogin = dr.IsNull("DeletedLogin") ? (string)null : dr["DeletedLogin"].ToString();
+            string deletedLogin = dr.IsNull("DeletedLogin") ? null : dr["DeletedLogin"].ToString();
             bool? isFolder = dr.IsNull("IsFolder") ? (bool?)null : Convert.ToBoolean(dr["IsFolder"]);
 
             // ObjectType is read as a byte and cast to CmsObjectType, so the stored value must fit

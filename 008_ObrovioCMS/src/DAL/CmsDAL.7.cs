@@ -10,9 +10,7 @@ namespace Obrovio.CMS.DAL {
     /// Returns the raw scalar, so a caller sees DBNull when no row matches rather than null.
     /// </summary>
     internal object WebCalls_GetFirstUncompletedId() {
-      object result = ExecuteCommand<object>("select [cms].[WebCalls_GetFirstUncompletedId]()", cmd => cmd.ExecuteScalar());
-
-      return result;
+      return ExecuteCommand<object>("select [cms].[WebCalls_GetFirstUncompletedId]()", cmd => cmd.ExecuteScalar());
     } // End Method:  WebCalls_GetFirstUncompletedId
 
     /// <summary>

@@ -64,9 +64,7 @@ namespace Obrovio.CMS.WebApi
                 FillChildren(kvp.Value, globalControls, languageId);
             }
 
-            IDictionary x = result;
-
-            return x;
+            return result;
         }
 
         private static GlobalControlWithChildrenModel GetGlobalControlModel(int languageId, GlobalControl gc)
