@@ -62,8 +62,8 @@ namespace Evvitor
 
             // The result is clamped to the short range instead of letting Convert.ToInt16 throw an
             // overflow.
-            if (result > 32767) { return short.MaxValue; }
-            if (result < -32768) { return short.MinValue; }
+            if (result > short.MaxValue) { return short.MaxValue; }
+            if (result < short.MinValue) { return short.MinValue; }
 
             return Convert.ToInt16(result);
         }
