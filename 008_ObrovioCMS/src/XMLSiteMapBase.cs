@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using Obrovio.CMS.Pages;
-namespace Obrovio. CMS.SiteMaps.Org
+namespace Obrovio.CMS.SiteMaps.Org
 {
 	public class XMLSiteMapBase
 	{
