@@ -1,10 +1,11 @@
 using System.Text.Json;
+using Stubs.Controller;
 using Xunit;
 
 namespace Evvitor.Agent.Tests;
 
 /// <summary>
-/// The agent service's jobs (issue 4), through the service process against the controller stand-in;
+/// The agent service's jobs, through the service process against the controller stand-in;
 /// every test leaves the service and the stand-in running.
 /// </summary>
 public class AgentServiceTests : IClassFixture<AgentFixture>
@@ -51,9 +52,9 @@ public class AgentServiceTests : IClassFixture<AgentFixture>
     {
         for (var k = 1; k <= 8; k++)
         {
-            agent.Controller[256 + 8 * k + 4] = (ushort)(800 + k);
-            agent.Controller[256 + 8 * k + 5] = (ushort)(150 + k);
-            agent.Controller[256 + 8 * k + 6] = unchecked((ushort)(short)-k);
+            agent.Controller[ControllerStandIn.SettingsStart + 8 * k + 4] = (ushort)(800 + k);
+            agent.Controller[ControllerStandIn.SettingsStart + 8 * k + 5] = (ushort)(150 + k);
+            agent.Controller[ControllerStandIn.SettingsStart + 8 * k + 6] = unchecked((ushort)(short)-k);
         }
 
         Assert.Equal(0, agent.Stop());

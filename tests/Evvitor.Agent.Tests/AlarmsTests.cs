@@ -1,11 +1,12 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using Stubs.Controller;
 using Xunit;
 
 namespace Evvitor.Agent.Tests;
 
 /// <summary>
-/// The agent's alarms and their events (issue 5), through the service process against the
+/// The agent's alarms and their events, through the service process against the
 /// controller stand-in: settings through the local API, inputs on the stand-in's registers, what
 /// the controller is told in its outputs register (52: lamp bit 10, buzzer bit 11, on at 0).
 /// </summary>
@@ -178,10 +179,10 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
             WaitForEvent(since, 12, "Zamknięcie pokrywy (tył).");
             WaitForAlarm(7, null, on: false);
 
-            agent.Controller[52] |= 1 << 9;
+            agent.Controller[ControllerStandIn.OutputsRegister] |= 1 << 9;
             WaitForEvent(since, 20, "Wyłączenie pompy.");
             WaitForAlarm(8, null, on: true);
-            agent.Controller[52] &= unchecked((ushort)~(1 << 9));
+            agent.Controller[ControllerStandIn.OutputsRegister] &= unchecked((ushort)~(1 << 9));
             WaitForEvent(since, 19, "Włączenie pompy.");
             WaitForAlarm(8, null, on: false);
         }
@@ -345,7 +346,7 @@ public abstract class AlarmTestsBase
     /// <summary>Saves the other alarms' settings as read, with the given changes.</summary>
     protected Task OtherSettings(Action<JsonObject> change) => agent.Edit("api/alarms-configuration/other-settings-get", "api/alarms-configuration/other-settings-save", change);
 
-    protected bool Bit(int bit) => (agent.Controller[52] >> bit & 1) == 1;
+    protected bool Bit(int bit) => (agent.Controller[ControllerStandIn.OutputsRegister] >> bit & 1) == 1;
 
     protected long LastEventId() => agent.Count(agent.AgentDbPath, "SELECT IFNULL(MAX(Id), 0) AS N FROM Zdarzenia");
 

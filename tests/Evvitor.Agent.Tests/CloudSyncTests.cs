@@ -6,7 +6,7 @@ using Xunit;
 namespace Evvitor.Agent.Tests;
 
 /// <summary>
-/// The agent's sync with its cloud (issue 6): the agent service against the controller stand-in and
+/// The agent's sync with its cloud: the agent service against the controller stand-in and
 /// the cloud stand-in, one of each per test.
 /// </summary>
 public class CloudSyncTests

@@ -1,10 +1,11 @@
 using Microsoft.Data.Sqlite;
+using Stubs.Controller;
 using Xunit;
 
 namespace Evvitor.Agent.Tests;
 
 /// <summary>
-/// Jobs seen at the service's start (issue 5), each with a stop and a start of its own.
+/// Jobs seen at the service's start, each with a stop and a start of its own.
 /// </summary>
 public class RestartTests : IClassFixture<AgentFixture>
 {
@@ -47,7 +48,7 @@ public class RestartTests : IClassFixture<AgentFixture>
         }
 
         agent.Start();
-        AgentFixture.WaitFor(() => agent.Controller[256 + 8 + 4] == 700 && agent.Controller[256 + 8 + 5] == 300, TimeSpan.FromSeconds(10), "ZMAX and ZMIN of channel 1");
+        AgentFixture.WaitFor(() => agent.Controller[ControllerStandIn.SettingsStart + 8 + 4] == 700 && agent.Controller[ControllerStandIn.SettingsStart + 8 + 5] == 300, TimeSpan.FromSeconds(10), "ZMAX and ZMIN of channel 1");
 
         const string sql = "SELECT CzyTrwaAutokalibracja, WartośćDlaZeraProcent, WartośćDlaStuProcent, DataZakończeniaOstatniejAutokalibracji FROM UstawieniaMałże WHERE NazwaKanału = 'M01'";
         AgentFixture.WaitFor(() => (long)agent.Query(agent.AgentDbPath, sql).Single()["CzyTrwaAutokalibracja"] == 0, TimeSpan.FromSeconds(5), "the stored calibration");
@@ -88,7 +89,7 @@ public class RestartTests : IClassFixture<AgentFixture>
             agent.Start();
             Assert.True((await agent.Post("api/configuration/set-service-mode", true, withPassword: true)).GetProperty("Succeeded").GetBoolean());
             Assert.True((await agent.Post("api/dashboard/set-pump", false)).GetProperty("Succeeded").GetBoolean());
-            Assert.Equal(1 << 9, agent.Controller[52] & (1 << 9));
+            Assert.Equal(1 << 9, agent.Controller[ControllerStandIn.OutputsRegister] & (1 << 9));
         }
         finally
         {

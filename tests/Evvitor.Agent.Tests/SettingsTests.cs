@@ -1,11 +1,12 @@
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using Stubs.Controller;
 using Xunit;
 
 namespace Evvitor.Agent.Tests;
 
 /// <summary>
-/// The agent's settings and outputs through its local API (issue 5), against the controller
+/// The agent's settings and outputs through its local API, against the controller
 /// stand-in; every test leaves the service out of service mode with the seeded password.
 /// </summary>
 public class SettingsTests : IClassFixture<AgentFixture>
@@ -19,7 +20,7 @@ public class SettingsTests : IClassFixture<AgentFixture>
         this.agent = agent;
     }
 
-    private int Outputs => agent.Controller[52];
+    private int Outputs => agent.Controller[ControllerStandIn.OutputsRegister];
 
     private static JsonElement Result(JsonElement answer)
     {
@@ -34,7 +35,7 @@ public class SettingsTests : IClassFixture<AgentFixture>
     [Fact]
     public async Task ServiceModeTurnsLampAndBuzzerOffAndIsReported()
     {
-        agent.Controller[52] = (ushort)(Outputs & ~(Lamp | Buzzer));
+        agent.Controller[ControllerStandIn.OutputsRegister] = (ushort)(Outputs & ~(Lamp | Buzzer));
         Assert.True(Result(await agent.Post("api/configuration/set-service-mode", true, withPassword: true)).GetBoolean());
         try
         {
@@ -86,8 +87,8 @@ public class SettingsTests : IClassFixture<AgentFixture>
         var saved = Result(await agent.Post("api/configuration/channels-get"));
         Assert.True(saved.GetProperty("M03").GetBoolean());
         Assert.Equal((11, 12), (saved.GetProperty("TermometrNumerKanalu").GetInt32(), saved.GetProperty("PrzeplywomierzNumerKanalu").GetInt32()));
-        Assert.Equal(1, agent.Controller[256 + 8 * 11 + 7] & 0xFF);
-        Assert.Equal(3, agent.Controller[256 + 8 * 12 + 7] & 0xFF);
+        Assert.Equal(1, agent.Controller[ControllerStandIn.SettingsStart + 8 * 11 + 7] & 0xFF);
+        Assert.Equal(3, agent.Controller[ControllerStandIn.SettingsStart + 8 * 12 + 7] & 0xFF);
     }
 
     [Fact]
