@@ -421,7 +421,7 @@ namespace Obrovio.CMS.DAL
 				).FirstOrDefault();
 		}
 
-#if false // repeat of RenamePathResult in CmsDAL.7.cs, whose names the caller uses: out of the build
+#if false // repeat of RenamePathResult in CmsDAL.WebCallsFirstUncompleted.cs, whose names the caller uses: out of the build
 		/// <summary>
 		/// The numbers match the return codes of cms.TreeItems_Language_RenamePath and must not be
 		/// renumbered.
@@ -484,7 +484,7 @@ namespace Obrovio.CMS.DAL
 				returnValue
 			);
 
-			// The return code is cast straight to RenamePathResult (CmsDAL.7.cs), so the procedure's
+			// The return code is cast straight to RenamePathResult (CmsDAL.WebCallsFirstUncompleted.cs), so the procedure's
 			// RETURN values must be those of that enum.
 			var resultCode = (RenamePathResult)(int)returnValue.Value;
 
