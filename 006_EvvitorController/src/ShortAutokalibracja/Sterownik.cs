@@ -519,7 +519,7 @@ public class Sterownik : IDisposable
 
         // The pump bit is inverted only when ReversePumpPinState is set, while lamp, buzzer and
         // valve are always written inverted.
-        bools[sterownikConfig.PumpModBusPin] = newState != this.PinsLogicConfig.ReversePumpPinState;
+        bools[sterownikConfig.PumpModBusPin] = OdczytyHelper.GetPinState(newState, this.PinsLogicConfig.ReversePumpPinState);
         ushort valueToWrite = bools.ToUInt16();
         return InternalWriteRegister(this.DeviceId, 52, valueToWrite).Result;
     }
@@ -535,7 +535,7 @@ public class Sterownik : IDisposable
         var newState = !Pompa_Get(rejestryCyfrowe);
         var bools = rejestryCyfrowe.ToggleRegister52Bytes();
 
-        bools[sterownikConfig.PumpModBusPin] = newState != this.PinsLogicConfig.ReversePumpPinState;
+        bools[sterownikConfig.PumpModBusPin] = OdczytyHelper.GetPinState(newState, this.PinsLogicConfig.ReversePumpPinState);
         ushort valueToWrite = bools.ToUInt16();
         return InternalWriteRegister(this.DeviceId, 52, valueToWrite).Result;
     }
