@@ -1,6 +1,10 @@
 using System.Data;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using Obrovio.Common.Security;
 using Obrovio.Common.Security.UserRowVersions;
+using Obrovio.Common.Security.UsersAccountsAuthorities;
 
 namespace Obrovio.Common.Tests;
 
@@ -40,6 +44,61 @@ public class SecurityTests
         // A matching version 1 hash goes on to store the version 2 hash: the database call fails
         // here, as no connection string is configured.
         Assert.Throws<InvalidOperationException>(() => versions.CheckPasswordUpdateVersion("Haslo123!", ref user));
+    }
+
+    [Fact]
+    public void ClientCredentialsAreAskedForAgainAfterAFailedAttemptAndKeptOnceHeld()
+    {
+        int logins = 0;
+        using var endpoint = new Endpoint(path => ++logins == 1 ? (401, "{\"error\":\"invalid_grant\"}") : (200, "{\"access_token\":\"t\",\"expires_in\":3600}"));
+        var authentication = new ClientCredentialsAuthentication("klient", "sekret", endpoint.Url);
+
+        Assert.False(authentication.TryValidateUsingClientCredentials(out _));
+        Assert.True(authentication.TryValidateUsingClientCredentials(out var token));
+        Assert.Equal("t", token);
+        Assert.True(authentication.TryValidateUsingClientCredentials(out _));
+        Assert.Equal(2, logins);
+    }
+
+    [Fact]
+    public void AUserTheAuthorityDoesNotKnowIsNotCreated()
+    {
+        using var endpoint = new Endpoint(path => path.EndsWith("single-step-default-scope") ? (200, "{\"access_token\":\"t\",\"expires_in\":3600}") : (404, ""));
+        var authority = new ExternalCmsAuthority(new UsersAccountAuthorities { Name = "zewnętrzny", Endpoint = endpoint.Url, ClientId = "klient", ClientSecret = "sekret" });
+
+        Assert.Null(Singleton<UserAccountsCopier>.Instance.CreateUser("nieznany", "Haslo123!", authority));
+    }
+
+    /// <summary>An HTTP endpoint on a loopback port, answering each request by its path.</summary>
+    sealed class Endpoint : IDisposable
+    {
+        readonly HttpListener listener = new();
+
+        public Endpoint(Func<string, (int Status, string Body)> answer)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
+            free.Stop();
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var context = await listener.GetContextAsync();
+                    var (status, body) = answer(context.Request.Url.AbsolutePath);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body));
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public string Url { get; }
+
+        public void Dispose() => listener.Close();
     }
 
     static MembershipUser User(int rowVersion, string hash, string salt)

@@ -110,29 +110,39 @@ namespace Obrovio.Common.DAL
 
         /// <summary>
         /// With AutoCommit, an unfinished transaction is committed on dispose; otherwise it is
-        /// rolled back. Rollback does nothing if already committed.
+        /// rolled back. Rollback does nothing if already committed. When the commit or rollback
+        /// throws, the transaction and the connection are still disposed.
         /// </summary>
         public void Dispose()
         {
-            if (Transaction != null)
+            try
             {
-                if (AutoCommit && !IsRolledBack && !IsCommited)
+                if (Transaction != null)
                 {
-                    this.Commit();
+                    if (AutoCommit && !IsRolledBack && !IsCommited)
+                    {
+                        this.Commit();
+                    }
+                    else
+                    {
+                        this.Rollback();
+                    }
                 }
-                else
-                {
-                    this.Rollback();
-                }
-                Transaction.Dispose();
-                Transaction = null;
             }
-            // The connection is disposed even when it came from the caller's constructor argument,
-            // so this container owns it.
-            if (Connection != null)
+            finally
             {
-                Connection.Dispose();
-                Connection = null;
+                if (Transaction != null)
+                {
+                    Transaction.Dispose();
+                    Transaction = null;
+                }
+                // The connection is disposed even when it came from the caller's constructor
+                // argument, so this container owns it.
+                if (Connection != null)
+                {
+                    Connection.Dispose();
+                    Connection = null;
+                }
             }
         }
     }

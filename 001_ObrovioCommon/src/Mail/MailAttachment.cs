@@ -188,16 +188,16 @@ namespace Obrovio.Common.Mail
 
         public void Dispose()
         {
-            // Deletion errors are ignored so that disposal continues and the stream still gets
-            // closed.
-            if(DeleteFileOnSend && !string.IsNullOrEmpty(FileName))
-            {
-                try { if(Singleton<EMailsManager>.Instance.AttachmentProvider.PathExists(FileName)) File.Delete(FileName); }
-                catch { }
-            }
+            // The stream is closed first, so the file is no longer in use when it is deleted.
+            // Errors are ignored so that disposal continues.
             if(Stream != null)
             {
                 try { Stream.Dispose(); Stream = null; }
+                catch { }
+            }
+            if(DeleteFileOnSend && !string.IsNullOrEmpty(FileName))
+            {
+                try { if(Singleton<EMailsManager>.Instance.AttachmentProvider.PathExists(FileName)) File.Delete(FileName); }
                 catch { }
             }
         }

@@ -73,9 +73,9 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
                 }
             }
 
-            // With a zero interval, a failed attempt leaves the flag set. Until a token exists,
-            // later calls then return false without contacting the endpoint.
-            if (minimumRetryInterval != TimeSpan.Zero)
+            // With a zero interval, only a call without a token (after a failed or thrown attempt)
+            // tries again; a held token is kept until it is about to expire.
+            if (minimumRetryInterval != TimeSpan.Zero || clientCredentialsToken == null)
             {
                 lock (locker)
                 {

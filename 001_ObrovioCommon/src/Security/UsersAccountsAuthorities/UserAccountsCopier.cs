@@ -42,6 +42,12 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
 
         private MembershipUser CreateUser(string username, string password, AuthorityBase authorityImplementation, ExternalUserInfo externalUserInfo)
         {
+            // A null info means the authority doesn't know the user or is unavailable: no user is
+            // created, as in GetUser.
+            if (externalUserInfo == null)
+            {
+                return null;
+            }
             // The local password question is a fixed "Q" and the answer is a random 32-character
             // value, so question-based reset cannot be used on copied accounts.
             var result = ApplicationContext.Current.MembershipProvider.CreateUser(
@@ -162,10 +168,15 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
 
         /// <summary>
         /// Only roles covered by enabled mappings are touched. Roles without a mapping are never
-        /// added or removed. A null roleNames throws.
+        /// added or removed. A null roleNames, which the authority may give, leaves the roles as
+        /// they are.
         /// </summary>
         private void CopyUserRolesFromExternalAuthority(MembershipUser user, string username, string[] roleNames, UsersAccountAuthorities_RolesMappings[] rolesMappings)
         {
+            if (roleNames == null)
+            {
+                return;
+            }
             var rolesToRemove = new List<string>();
             var rolesToAdd = new List<string>();
             foreach (var rolesMapping in rolesMappings)
@@ -217,6 +228,12 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
 
         private void CopyUserAttributesFromExternalAuthority(MembershipUser user, Dictionary<string, string> attributes, UsersAccountAuthorities_UserAttributesMappings[] attributesMappings)
         {
+            // A null attributes dictionary, which the authority may give, leaves the attributes as
+            // they are.
+            if (attributes == null)
+            {
+                return;
+            }
             foreach (var attributesMapping in attributesMappings)
             {
                 if (!attributesMapping.IsEnabled)
@@ -224,7 +241,7 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
                     continue;
                 }
                 // A mapped attribute that is absent from the external data sets the local
-                // attribute to null. A null attributes dictionary throws.
+                // attribute to null.
                 attributes.TryGetValue(attributesMapping.Name, out var strValue);
                 var userAttribute = ApplicationContext.Current.MembershipProvider.UserAttributes.Get(attributesMapping.UserAttributeId);
                 if (userAttribute != null)
