@@ -528,8 +528,9 @@ namespace Evvitor.Agent
 
                         // Both bounds are converted to UTC ticks before the query. The readings
                         // store is searched by UTC tick values, and local times would shift the
-                        // window by the UTC offset.
-                        var odczytDlaMałżyWPeriodzie =
+                        // window by the UTC offset. Without a start date no window is read, and the
+                        // branch for no readings below handles the channel.
+                        var odczytDlaMałżyWPeriodzie = ustawieniaMałży.DataRozpoczęciaKalibracji == null ? [] :
                                 this.OdczytyDAL.Odczyty_GetFromPeriod(ustawieniaMałży.DataRozpoczęciaKalibracji.Value.ToUniversalTime().Ticks,
                                                                       ustawieniaMałży.DataZakończeniaKalibracji.Value.ToUniversalTime().Ticks);
 

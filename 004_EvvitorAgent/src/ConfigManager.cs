@@ -498,9 +498,8 @@ namespace Evvitor.Agent
                 }
                 else
                 {
-                    // ustawieniaAlarmówInnychDb is dereferenced without a null check here. A
-                    // missing DB row ends in the catch and returns -1.
-                    if(UstawieniaAlarmów.UstawieniaAlarmówInnych == null || Helper.CompareDatesOnTimeSpan(UstawieniaAlarmów.UstawieniaAlarmówInnych.DateModified, ustawieniaAlarmówInnychDb.DataModyfikacji) < 0)
+                    // A missing DB row leaves the settings in memory as they are.
+                    if(ustawieniaAlarmówInnychDb != null && (UstawieniaAlarmów.UstawieniaAlarmówInnych == null || Helper.CompareDatesOnTimeSpan(UstawieniaAlarmów.UstawieniaAlarmówInnych.DateModified, ustawieniaAlarmówInnychDb.DataModyfikacji) < 0))
                     {
                         Update_UstawieniaAlarmówInnych(ustawieniaAlarmówInnychDb.ToEvvitorModel());
                     }

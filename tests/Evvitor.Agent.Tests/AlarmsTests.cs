@@ -245,6 +245,10 @@ public class AlarmsTests : AlarmTestsBase, IClassFixture<AgentFixture>
         Assert.StartsWith("sep=;\r\nData; Typ; Zdarzenie; Opis;", csv);
         Assert.Contains(";Informacja;wlaczenie kanalu;Wlaczenie kanalu: M07;", csv);
         Assert.Contains(";Informacja;wylaczenie kanalu;Wylaczenie kanalu: M07;", csv);
+
+        // With no dates the whole log is exported.
+        using var open = await agent.Http.PostAsJsonAsync("api/zdarzenia/get-export", new { });
+        Assert.Contains(";Informacja;wylaczenie kanalu;Wylaczenie kanalu: M07;", await open.Content.ReadAsStringAsync());
     }
 
     private static object Closing(byte stopien, int liczbaMalzy, bool lampa, bool dzwiek, bool on = true) => new

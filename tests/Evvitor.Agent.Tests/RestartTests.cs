@@ -32,25 +32,27 @@ public class RestartTests : IClassFixture<AgentFixture>
 
     // Autocalibration's window is whole hours and is checked at start and every 5 minutes: a
     // calibration started through the API has its window moved into the past, and readings of
-    // that window stored, while the service is stopped; the start that follows ends it.
+    // that window stored, while the service is stopped; the start that follows ends it. A channel
+    // before it, calibrating past its end with no start date, is left waiting and stops no other.
     [Fact]
     public async Task AfterItsWindowTheChannelsCalibrationHoldsTheWindowsRawMinAndMax()
     {
-        Assert.True((await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 1, CzyTrwaAutokalibracja = true }, withPassword: true)).GetProperty("Succeeded").GetBoolean());
+        Assert.True((await agent.Post("api/configuration/autocalibration-save", new { NumerKanalu = 2, CzyTrwaAutokalibracja = true }, withPassword: true)).GetProperty("Succeeded").GetBoolean());
         Assert.Equal(0, agent.Stop());
 
         var start = DateTime.Now.AddHours(-2);
-        Execute(agent.AgentDbPath, "UPDATE UstawieniaMałże SET DataRozpoczęciaAutokalibracji = $p0, DataZakończeniaAutokalibracji = $p1 WHERE NazwaKanału = 'M01'", start, start.AddHours(1));
+        Execute(agent.AgentDbPath, "UPDATE UstawieniaMałże SET CzyTrwaAutokalibracja = 1, DataRozpoczęciaAutokalibracji = NULL, DataZakończeniaAutokalibracji = $p0 WHERE NazwaKanału = 'M01'", start);
+        Execute(agent.AgentDbPath, "UPDATE UstawieniaMałże SET DataRozpoczęciaAutokalibracji = $p0, DataZakończeniaAutokalibracji = $p1 WHERE NazwaKanału = 'M02'", start, start.AddHours(1));
         // The first and last readings fall outside the window.
         foreach (var (minutes, raw) in new[] { (-5, 950), (10, 450), (20, 300), (30, 700), (50, 500), (65, 50) })
         {
-            Execute(agent.OdczytyDbPath, "INSERT INTO OdczytySterownika (Data, WartośćK1, ProcentK1, IsSentToServer) VALUES ($p0, $p1, 50, 0)", start.AddMinutes(minutes).ToUniversalTime().Ticks, raw);
+            Execute(agent.OdczytyDbPath, "INSERT INTO OdczytySterownika (Data, WartośćK2, ProcentK2, IsSentToServer) VALUES ($p0, $p1, 50, 0)", start.AddMinutes(minutes).ToUniversalTime().Ticks, raw);
         }
 
         agent.Start();
-        AgentFixture.WaitFor(() => agent.Controller[ControllerStandIn.SettingsStart + 8 + 4] == 700 && agent.Controller[ControllerStandIn.SettingsStart + 8 + 5] == 300, TimeSpan.FromSeconds(10), "ZMAX and ZMIN of channel 1");
+        AgentFixture.WaitFor(() => agent.Controller[ControllerStandIn.SettingsStart + 16 + 4] == 700 && agent.Controller[ControllerStandIn.SettingsStart + 16 + 5] == 300, TimeSpan.FromSeconds(10), "ZMAX and ZMIN of channel 2");
 
-        const string sql = "SELECT CzyTrwaAutokalibracja, WartośćDlaZeraProcent, WartośćDlaStuProcent, DataZakończeniaOstatniejAutokalibracji FROM UstawieniaMałże WHERE NazwaKanału = 'M01'";
+        const string sql = "SELECT CzyTrwaAutokalibracja, WartośćDlaZeraProcent, WartośćDlaStuProcent, DataZakończeniaOstatniejAutokalibracji FROM UstawieniaMałże WHERE NazwaKanału = 'M02'";
         AgentFixture.WaitFor(() => (long)agent.Query(agent.AgentDbPath, sql).Single()["CzyTrwaAutokalibracja"] == 0, TimeSpan.FromSeconds(5), "the stored calibration");
         var row = agent.Query(agent.AgentDbPath, sql).Single();
         Assert.Equal(new[] { 300L, 700L }, new[] { (long)row["WartośćDlaZeraProcent"], (long)row["WartośćDlaStuProcent"] }.Order());

@@ -50,7 +50,9 @@ public abstract class BaseExport
 
             using (streamWriter = new StreamWriter(outputStream, leaveOpen: true))
             {
-                int hoursInterval = 10;
+                // An open range (a missing date) is read in one part rather than in ten-hour
+                // slices over the millennia up to the widest date.
+                TimeSpan interval = DateFrom == DateTime.MinValue || DateTo == DateTime.MaxValue ? DateTo - DateFrom : TimeSpan.FromHours(10);
 
                 WriteHeader_Stream();
 
@@ -59,10 +61,10 @@ public abstract class BaseExport
                 // If DateFrom is not before DateTo, only the header is written.
                 while (dtCurrentFrom < DateTo)
                 {
-                    // Slices are at most ten hours and end at DateTo. For example, 00:00 to 25:00
-                    // gives 0–10, 10–20 and 20–25. Adjacent slices share a boundary, so the
-                    // readers decide whether an end is inclusive.
-                    DateTime dtCurrentTo = (dtCurrentFrom.AddHours(hoursInterval) < DateTo) ? dtCurrentFrom.AddHours(hoursInterval) : DateTo;
+                    // Slices of a bounded range are at most ten hours and end at DateTo. For
+                    // example, 00:00 to 25:00 gives 0–10, 10–20 and 20–25. Adjacent slices share
+                    // a boundary, so the readers decide whether an end is inclusive.
+                    DateTime dtCurrentTo = (dtCurrentFrom.Add(interval) < DateTo) ? dtCurrentFrom.Add(interval) : DateTo;
 
                     ReadPart_Stream(dtCurrentFrom, dtCurrentTo);
 
@@ -70,7 +72,7 @@ public abstract class BaseExport
                     // range.
                     await streamWriter.FlushAsync();
 
-                    dtCurrentFrom = dtCurrentFrom.AddHours(hoursInterval);
+                    dtCurrentFrom = dtCurrentFrom.Add(interval);
                 }
             }
 
@@ -103,7 +105,7 @@ public abstract class BaseExport
             // The field gets the same writer, so ReadPart_Stream writes to outputStream.
             using var safeStreamWriter = streamWriter = new StreamWriter(outputStream);
 
-            int hoursInterval = 10;
+            TimeSpan interval = DateFrom == DateTime.MinValue || DateTo == DateTime.MaxValue ? DateTo - DateFrom : TimeSpan.FromHours(10);
 
             WriteHeader_Stream();
 
@@ -111,15 +113,15 @@ public abstract class BaseExport
 
             while (dtCurrentFrom < DateTo)
             {
-                DateTime dtCurrentTo = dtCurrentFrom.AddHours(hoursInterval) < DateTo
-                    ? dtCurrentFrom.AddHours(hoursInterval)
+                DateTime dtCurrentTo = dtCurrentFrom.Add(interval) < DateTo
+                    ? dtCurrentFrom.Add(interval)
                     : DateTo;
 
                 ReadPart_Stream(dtCurrentFrom, dtCurrentTo);
 
                 await streamWriter.FlushAsync();
 
-                dtCurrentFrom = dtCurrentFrom.AddHours(hoursInterval);
+                dtCurrentFrom = dtCurrentFrom.Add(interval);
             }
         }
         catch (Exception ex)
@@ -139,7 +141,7 @@ public abstract class BaseExport
         {
             stringBuilder = new StringBuilder();
 
-            int hoursInterval = 10;
+            TimeSpan interval = DateFrom == DateTime.MinValue || DateTo == DateTime.MaxValue ? DateTo - DateFrom : TimeSpan.FromHours(10);
 
             WriteHeader_String();
 
@@ -147,11 +149,11 @@ public abstract class BaseExport
 
             while (dtCurrentFrom < DateTo)
             {
-                DateTime dtCurrentTo = (dtCurrentFrom.AddHours(hoursInterval) < DateTo) ? dtCurrentFrom.AddHours(hoursInterval) : DateTo;
+                DateTime dtCurrentTo = (dtCurrentFrom.Add(interval) < DateTo) ? dtCurrentFrom.Add(interval) : DateTo;
 
                 ReadPart_String(dtCurrentFrom, dtCurrentTo);
 
-                dtCurrentFrom = dtCurrentFrom.AddHours(hoursInterval);
+                dtCurrentFrom = dtCurrentFrom.Add(interval);
             }
 
             return stringBuilder.ToString();

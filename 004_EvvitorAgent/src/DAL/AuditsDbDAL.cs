@@ -38,9 +38,10 @@ namespace Evvitor.Agent.DAL
                 // Page numbers start at 1, and zero or negative values are treated as the first
                 // page. Example: pageIndex 3 with pageSize 20 skips 40 rows.
                 if (pageIndex < 1) pageIndex = 1;
-                // sortColumn, sort and where are not used, and no OrderBy is applied, so page
-                // contents follow whatever order SQLite returns.
-                var results= context.Audits.Skip((pageIndex-1)*pageSize).Take(pageSize).ToArray().Select(a => { return a.ToAuditEntry(); }).ToArray();
+                // sortColumn, sort and where are not used; pages follow the event date, newest
+                // first, so they neither overlap nor skip rows. The related rows ToAuditEntry reads
+                // are loaded with each entry.
+                var results= context.Audits.Include(a => a.Source).Include(a => a.EventCode).Include(a => a.User).Include(a => a.Url).OrderByDescending(a => a.EventDate).ThenBy(a => a.EntryID).Skip((pageIndex-1)*pageSize).Take(pageSize).ToArray().Select(a => { return a.ToAuditEntry(); }).ToArray();
                 return results;
             }
 
@@ -50,7 +51,7 @@ namespace Evvitor.Agent.DAL
         {
             using (var context = new AuditsDbContext(FileName))
             {
-                var LogToReturn = context.Audits.FirstOrDefault(a => a.EntryID == AuditEntryId);
+                var LogToReturn = context.Audits.Include(a => a.Source).Include(a => a.EventCode).Include(a => a.User).Include(a => a.Url).FirstOrDefault(a => a.EntryID == AuditEntryId);
                 // Returns null when no entry has this id.
                 return LogToReturn?.ToAuditEntry();
 
