@@ -2,6 +2,7 @@ using System.Data;
 using System.Text;
 using System.Xml;
 using Obrovio.CMS.Pages;
+using Obrovio.CMS.Security;
 using Obrovio.CMS.Templates;
 using Obrovio.CMS.Workflows;
 using Obrovio.CMS.Xml;
@@ -70,6 +71,27 @@ public class InProcessTests
         ((ICmsXmlSerializable)control).ReadXml(new Importer(Open()));
         Assert.Equal("v", control.Defaults[1].Value);
         Assert.Equal("cls", control.ClassName);
+    }
+
+    [Fact]
+    public void ASectionTheExporterWritesIsFoundByTheImporter()
+    {
+        // As TemplatesManager.ExportToXml writes a template and ReadFromXml looks for it.
+        var exporter = new Exporter();
+        exporter.StartDocument();
+        exporter.StartObjectSection(CmsObjectType.Template);
+        exporter.WriteStartElement("TemplateItem");
+        exporter.WriteAttribute("Id", 7);
+        exporter.EndObjectSection();
+        var importer = new Importer(new MemoryStream(Encoding.Unicode.GetBytes(exporter.EndDocument())));
+
+        Assert.Equal(new KeyValuePair<bool, CmsObjectType>(true, CmsObjectType.Template), importer.ReadDocumentElement());
+        // As Template.ReadXml walks the section.
+        var section = importer.GetSubTreeImporter();
+        var node = section.Read();
+        while (node.Key && node.Value != "TemplateItem")
+            node = section.Read();
+        Assert.Equal("7", section.GetAttributes()["Id"]);
     }
 
     [Theory]

@@ -286,10 +286,8 @@ namespace Obrovio.CMS.Settings
                     // lets allow localhost
                     var ips = new IPRangeList();
                     // Ranges are inclusive From/To pairs. A single address is written with From
-                    // equal to To. All four are stored together as one string produced by
+                    // equal to To. Both are stored together as one string produced by
                     // IPRangeList.ToString().
-                    ips.Add(new IPRangeItem { RangeFrom = "192.168.8.1", RangeTo = "192.168.8.255" });
-                    ips.Add(new IPRangeItem { RangeFrom = "203.0.113.98", RangeTo = "203.0.113.98" });
                     ips.Add(new IPRangeItem { RangeFrom = "::1", RangeTo = "::1" });
                     ips.Add(new IPRangeItem { RangeFrom = "127.0.0.1", RangeTo = "127.0.0.1" });
                     // This is seeded only when the key is missing. An installation that already

@@ -165,8 +165,7 @@ namespace Obrovio.CMS.SiteMaps
 		}
 
 		/// <summary>
-		/// Rebuilds the tree on every call; the selection pass runs only when TreeItemId differs
-		/// from the last selected id.
+		/// Rebuilds the tree and runs the selection pass on every call.
 		/// </summary>
 		public HierarchicalList<SingleLanguageItemRow> GetSiteMapItemsSingleLanguage()
 		{
@@ -183,13 +182,10 @@ namespace Obrovio.CMS.SiteMaps
 					});
 				}
 
-				// With an unchanged TreeItemId the freshly built rows are never marked, so
-				// repeated calls with the same id return nothing selected.
-				if (TreeItemId != _currentTreeItemId)
-				{
-					this.SelectCurrentTreeItem(sirow);
-					_currentTreeItemId = this.TreeItemId;
-				}
+				// The rows are built afresh, so they are marked on every call, also with an
+				// unchanged TreeItemId.
+				this.SelectCurrentTreeItem(sirow);
+				_currentTreeItemId = this.TreeItemId;
 			}
 
 			return sirow;

@@ -32,9 +32,10 @@ namespace Obrovio.CMS.Templates
                 descriptions = new Dictionary<int, LangDescription>();
                 foreach (Language lang in Singleton<AdminLanguages>.Instance.Languages)
                 {
-                    // The description comes from a resource named after the template, falling back
-                    // to the template name when the resource is missing or empty.
-                    string desc = Properties.Resources.ResourceManager.GetString("TPL_Predefined_" + name);
+                    // The description comes from a resource named after the template, in the
+                    // language's culture, falling back to the template name when the resource is
+                    // missing or empty.
+                    string desc = Properties.Resources.ResourceManager.GetString("TPL_Predefined_" + name, lang.CultureInfo);
                     if (string.IsNullOrEmpty(desc))
                         desc = name;
                     descriptions.Add(lang.LanguageId, new LangDescription(lang.LanguageId, desc, string.Empty));

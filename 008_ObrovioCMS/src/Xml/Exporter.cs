@@ -11,7 +11,7 @@ namespace Obrovio.CMS.Xml
     {
         private const string XmlPrefix = "cms";
 
-        private const string XmlNamespace = "http://schemas.cms.example/CMS";
+        private const string XmlNamespace = Xml.Namespace;
 
         private StringBuilder stringOutput;
 
