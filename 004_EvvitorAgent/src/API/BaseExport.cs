@@ -35,6 +35,12 @@ public abstract class BaseExport
     public DateTime DateFrom { get; set; }
     public DateTime DateTo { get; set; }
 
+    /// <summary>
+    /// The length of the parts the range is read in: ten hours, or the whole range when it is open
+    /// (a missing date), rather than ten-hour slices over the millennia up to the widest date.
+    /// </summary>
+    private TimeSpan Interval => DateFrom == DateTime.MinValue || DateTo == DateTime.MaxValue ? DateTo - DateFrom : TimeSpan.FromHours(10);
+
     protected BaseExport(IAgent _agent, DateTime? dateFrom, DateTime? dateTo)
     {
         this._agent = _agent;
@@ -50,9 +56,7 @@ public abstract class BaseExport
 
             using (streamWriter = new StreamWriter(outputStream, leaveOpen: true))
             {
-                // An open range (a missing date) is read in one part rather than in ten-hour
-                // slices over the millennia up to the widest date.
-                TimeSpan interval = DateFrom == DateTime.MinValue || DateTo == DateTime.MaxValue ? DateTo - DateFrom : TimeSpan.FromHours(10);
+                TimeSpan interval = Interval;
 
                 WriteHeader_Stream();
 
@@ -105,7 +109,7 @@ public abstract class BaseExport
             // The field gets the same writer, so ReadPart_Stream writes to outputStream.
             using var safeStreamWriter = streamWriter = new StreamWriter(outputStream);
 
-            TimeSpan interval = DateFrom == DateTime.MinValue || DateTo == DateTime.MaxValue ? DateTo - DateFrom : TimeSpan.FromHours(10);
+            TimeSpan interval = Interval;
 
             WriteHeader_Stream();
 
@@ -141,7 +145,7 @@ public abstract class BaseExport
         {
             stringBuilder = new StringBuilder();
 
-            TimeSpan interval = DateFrom == DateTime.MinValue || DateTo == DateTime.MaxValue ? DateTo - DateFrom : TimeSpan.FromHours(10);
+            TimeSpan interval = Interval;
 
             WriteHeader_String();
 

@@ -26,6 +26,14 @@ namespace Evvitor.Agent.DAL
         }
 
         public string FileName { get; private set; }
+
+        /// <summary>
+        /// The audits with the related rows that ToAuditEntry reads.
+        /// </summary>
+        private static IQueryable<Audit> WithRelatedRows(IQueryable<Audit> audits)
+        {
+            return audits.Include(a => a.Source).Include(a => a.EventCode).Include(a => a.User).Include(a => a.Url);
+        }
         public IEnumerable<AuditEntry> GetAllEvents(int pageIndex, int pageSize)
         {
             return this.GetAllEvents(pageIndex, pageSize, string.Empty, null, string.Empty);
@@ -39,9 +47,8 @@ namespace Evvitor.Agent.DAL
                 // page. Example: pageIndex 3 with pageSize 20 skips 40 rows.
                 if (pageIndex < 1) pageIndex = 1;
                 // sortColumn, sort and where are not used; pages follow the event date, newest
-                // first, so they neither overlap nor skip rows. The related rows ToAuditEntry reads
-                // are loaded with each entry.
-                var results= context.Audits.Include(a => a.Source).Include(a => a.EventCode).Include(a => a.User).Include(a => a.Url).OrderByDescending(a => a.EventDate).ThenBy(a => a.EntryID).Skip((pageIndex-1)*pageSize).Take(pageSize).ToArray().Select(a => { return a.ToAuditEntry(); }).ToArray();
+                // first, so they neither overlap nor skip rows.
+                var results= WithRelatedRows(context.Audits).OrderByDescending(a => a.EventDate).ThenBy(a => a.EntryID).Skip((pageIndex-1)*pageSize).Take(pageSize).ToArray().Select(a => { return a.ToAuditEntry(); }).ToArray();
                 return results;
             }
 
@@ -51,7 +58,7 @@ namespace Evvitor.Agent.DAL
         {
             using (var context = new AuditsDbContext(FileName))
             {
-                var LogToReturn = context.Audits.Include(a => a.Source).Include(a => a.EventCode).Include(a => a.User).Include(a => a.Url).FirstOrDefault(a => a.EntryID == AuditEntryId);
+                var LogToReturn = WithRelatedRows(context.Audits).FirstOrDefault(a => a.EntryID == AuditEntryId);
                 // Returns null when no entry has this id.
                 return LogToReturn?.ToAuditEntry();
 

@@ -14,8 +14,6 @@ namespace Obrovio.CMS.SiteMaps
 	{
 		private SiteMap siteMap;
 
-		private int? _currentTreeItemId;
-
 		private HierarchicalList<SingleLanguageItemRow> sirow;
 
 		private HierarchicalList<ItemRow> items;
@@ -185,7 +183,6 @@ namespace Obrovio.CMS.SiteMaps
 				// The rows are built afresh, so they are marked on every call, also with an
 				// unchanged TreeItemId.
 				this.SelectCurrentTreeItem(sirow);
-				_currentTreeItemId = this.TreeItemId;
 			}
 
 			return sirow;
