@@ -180,9 +180,8 @@ namespace Obrovio.Common
                                 retVal.Add(sb);
                                 sb = arr2[k];
 
-                                // Stops once more than maxLines lines exist, so the list can hold
-                                // maxLines + 1 entries.
-                                if (retVal.Count > maxLines) break;
+                                // Stops once maxLines lines exist.
+                                if (retVal.Count >= maxLines) break;
                             }
                             else
                             {
@@ -196,10 +195,10 @@ namespace Obrovio.Common
                             retVal.Add(sb);
                             sb = string.Empty;
 
-                            if (retVal.Count > maxLines) break;
+                            if (retVal.Count >= maxLines) break;
                         }
 
-                        if (!(retVal.Count > maxLines))
+                        if (!(retVal.Count >= maxLines))
                             sb = arr2[arr2.Length - 1];
                     }
                     else
@@ -221,12 +220,12 @@ namespace Obrovio.Common
                         }
                     }
 
-                    if (retVal.Count > maxLines) break;
+                    if (retVal.Count >= maxLines) break;
                 }
 
                 // Try to add the rest
                 if (!string.IsNullOrEmpty(sb))
-                    if (!(retVal.Count > maxLines))
+                    if (!(retVal.Count >= maxLines))
                         retVal.Add(sb);
             }
 

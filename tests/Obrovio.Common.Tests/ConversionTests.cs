@@ -25,4 +25,10 @@ public class ConversionTests
 
         Assert.Equal(("abc", "bearer", (int?)3600, (string)null), (back.access_token, back.token_type, back.expires_in, back.refresh_token));
     }
+
+    [Fact]
+    public void WrappedTextKeepsToItsMaximumNumberOfLines()
+    {
+        Assert.Equal(new[] { "one two", "three" }, TextUtility.LineListWords(8, "one two three four five", false, [], 2));
+    }
 }

@@ -2,6 +2,7 @@ using System.Data;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Obrovio.Common.Enums;
 using Obrovio.Common.Security;
 using Obrovio.Common.Security.UserRowVersions;
 using Obrovio.Common.Security.UsersAccountsAuthorities;
@@ -50,7 +51,7 @@ public class SecurityTests
     public void ClientCredentialsAreAskedForAgainAfterAFailedAttemptAndKeptOnceHeld()
     {
         int logins = 0;
-        using var endpoint = new Endpoint(path => ++logins == 1 ? (401, "{\"error\":\"invalid_grant\"}") : (200, "{\"access_token\":\"t\",\"expires_in\":3600}"));
+        using var endpoint = new Endpoint(path => ++logins == 1 ? (502, "<html>Bad Gateway</html>") : (200, "{\"access_token\":\"t\",\"expires_in\":3600}"));
         var authentication = new ClientCredentialsAuthentication("klient", "sekret", endpoint.Url);
 
         Assert.False(authentication.TryValidateUsingClientCredentials(out _));
@@ -67,6 +68,20 @@ public class SecurityTests
         var authority = new ExternalCmsAuthority(new UsersAccountAuthorities { Name = "zewnętrzny", Endpoint = endpoint.Url, ClientId = "klient", ClientSecret = "sekret" });
 
         Assert.Null(Singleton<UserAccountsCopier>.Instance.CreateUser("nieznany", "Haslo123!", authority));
+    }
+
+    // A refused sign-in fails with the error the service names; an unknown name, or a body that
+    // is not JSON, fails as server_error.
+    [Fact]
+    public void ARefusedSignInFailsWithTheErrorTheServiceNamesOrAsAServerError()
+    {
+        var answers = new Queue<(int, string)>(new[] { (400, "{\"error\":\"invalid_password\"}"), (400, "{\"error\":\"nieznany\"}"), (502, "<html>Bad Gateway</html>") });
+        using var endpoint = new Endpoint(path => answers.Dequeue());
+        var authority = new ExternalCmsAuthority(new UsersAccountAuthorities { Name = "zewnętrzny", Endpoint = endpoint.Url, ClientId = "klient", ClientSecret = "sekret" });
+
+        Assert.Equal(AuthenticationResult.invalid_password, authority.ValidateUser("jan", "zle", out _));
+        Assert.Equal(AuthenticationResult.server_error, authority.ValidateUser("jan", "zle", out _));
+        Assert.Equal(AuthenticationResult.server_error, authority.ValidateUser("jan", "zle", out _));
     }
 
     /// <summary>An HTTP endpoint on a loopback port, answering each request by its path.</summary>

@@ -311,14 +311,19 @@ namespace Obrovio.Common.Security
 
         #region Users_GetUsersByEmail
 
-        internal DataTable GetUsersByEmail(int applicationId, string emailToMatch, int pageIndex, int pageSize)
+        internal DataTable GetUsersByEmail(int applicationId, string emailToMatch, int pageIndex, int pageSize, out int count)
         {
-            return GetDataTable("[dbo].[Users_GetUsersByEmail]", true, 
+            // The RETURN value holds the number of all matching rows, as in GetAllUsers.
+            var outputParam = new SqlParameter { Direction = ParameterDirection.ReturnValue };
+            var dataTable = GetDataTable("[dbo].[Users_GetUsersByEmail]", true, 
                 new SqlParameter("@ApplicationId", applicationId),
                 new SqlParameter("@EmailToMatch", emailToMatch),
                 new SqlParameter(PageIndex, pageIndex),
-                new SqlParameter(PageSize, pageSize)
+                new SqlParameter(PageSize, pageSize),
+                outputParam
                 );
+            count = Convert.ToInt32(outputParam.Value);
+            return dataTable;
         }
 
         #endregion
@@ -337,14 +342,19 @@ namespace Obrovio.Common.Security
 
         #region Users_GetUsersByUserName
 
-        internal DataTable GetUsersByUserName(int applicationId, string userNameToMatch, int pageIndex, int pageSize)
+        internal DataTable GetUsersByUserName(int applicationId, string userNameToMatch, int pageIndex, int pageSize, out int count)
         {
-            return GetDataTable("[dbo].[Users_GetUsersByUserName]", true, 
+            // The RETURN value holds the number of all matching rows, as in GetAllUsers.
+            var outputParam = new SqlParameter { Direction = ParameterDirection.ReturnValue };
+            var dataTable = GetDataTable("[dbo].[Users_GetUsersByUserName]", true, 
                 new SqlParameter("@ApplicationId", applicationId),
                 new SqlParameter("@UserNameToMatch", userNameToMatch),
                 new SqlParameter(PageIndex, pageIndex),
-                new SqlParameter(PageSize, pageSize)
+                new SqlParameter(PageSize, pageSize),
+                outputParam
                 );
+            count = Convert.ToInt32(outputParam.Value);
+            return dataTable;
         }
 
         #endregion

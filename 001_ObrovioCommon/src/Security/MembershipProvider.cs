@@ -897,10 +897,9 @@ namespace Obrovio.Common.Security
         /// <returns>An array of found records</returns>
         public virtual MembershipUser[] FindUsersByEmail(string emailToMatch, int pageIndex, int pageSize, out int totalRecords)
         {
-            MembershipUser[] users = UniformDatabaseAccess<MembershipDALBase>.Instance.GetUsersByEmail(ApplicationID, emailToMatch, pageIndex, pageSize)
+            MembershipUser[] users = UniformDatabaseAccess<MembershipDALBase>.Instance.GetUsersByEmail(ApplicationID, emailToMatch, pageIndex, pageSize, out totalRecords)
                                     .AsEnumerable().Select(dr => new MembershipUser(ApplicationID, AuditSourceName, dr)).ToArray();
-            
-            totalRecords = users.Length;
+
             return users;
         }
 
@@ -909,10 +908,9 @@ namespace Obrovio.Common.Security
         /// </summary>
         public virtual MembershipUser[] FindUsersByName(string usernameToMatch, int pageIndex, int pageSize, out int totalRecords)
         {
-            MembershipUser[] users = UniformDatabaseAccess<MembershipDALBase>.Instance.GetUsersByUserName(ApplicationID, usernameToMatch, pageIndex, pageSize)
+            MembershipUser[] users = UniformDatabaseAccess<MembershipDALBase>.Instance.GetUsersByUserName(ApplicationID, usernameToMatch, pageIndex, pageSize, out totalRecords)
                                     .AsEnumerable().Select(dr => new MembershipUser(ApplicationID, AuditSourceName, dr)).ToArray();
 
-            totalRecords = users.Length;
             return users;
         }
 

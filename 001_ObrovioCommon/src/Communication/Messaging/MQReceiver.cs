@@ -136,8 +136,11 @@ namespace Obrovio.Common.Communication.Messaging
             {
                 DelayedRecreateCursor();
             }
-            catch (Exception)
-            {}
+            catch (Exception ex)
+            {
+                // The message has already left the queue, so its loss is reported.
+                ApplicationContext.Current.AuditManager.LogException(ex, this);
+            }
             finally
             {
                 // Re-arming is wrapped so a failure here resets the cursor instead of escaping the

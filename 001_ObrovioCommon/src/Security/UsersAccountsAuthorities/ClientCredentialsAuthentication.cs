@@ -150,25 +150,38 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
 
             var content = response.Content.ReadAsStringAsync().Result;
 
-            // The body is parsed before the status is checked, so an error response whose body is
-            // not JSON throws here.
-            var responseToken = JsonSerializer.Deserialize<ClientToken>(content);
-
             if (!response.IsSuccessStatusCode)
             {
-                // The error field must match an AuthenticationResult member name exactly,
-                // including case. Otherwise Enum.Parse throws ArgumentException, and a null error
-                // throws ArgumentNullException.
-                return (AuthenticationResult)Enum.Parse(typeof(AuthenticationResult), responseToken.error);
+                return ReadFailure(content);
             }
             else
             {
+                var responseToken = JsonSerializer.Deserialize<ClientToken>(content);
                 // For example, expires_in 3600 gives loginTime plus one hour. A missing expires_in
                 // counts as 0, so the token is already expired.
                 responseToken.TokenExpirationTime = loginTime.AddSeconds((double)responseToken.expires_in.GetValueOrDefault());
                 clientToken = responseToken;
                 return AuthenticationResult.ok;
             }
+        }
+
+        /// <summary>
+        /// The result an error response names in its error field, which must match an
+        /// AuthenticationResult member name exactly, including case. Any other name, no error, or
+        /// a body that is not JSON gives server_error.
+        /// </summary>
+        internal static AuthenticationResult ReadFailure(string content)
+        {
+            string error;
+            try
+            {
+                error = JsonSerializer.Deserialize<ClientToken>(content)?.error;
+            }
+            catch (JsonException)
+            {
+                error = null;
+            }
+            return error != null && Enum.IsDefined(typeof(AuthenticationResult), error) ? (AuthenticationResult)Enum.Parse(typeof(AuthenticationResult), error) : AuthenticationResult.server_error;
         }
     }
 

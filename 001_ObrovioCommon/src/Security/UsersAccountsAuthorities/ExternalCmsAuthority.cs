@@ -68,16 +68,12 @@ namespace Obrovio.Common.Security.UsersAccountsAuthorities
             read.Wait();
             var s = read.Result;
 
-            // The body is parsed before the status is checked, because on failure the error name
-            // is read from the same payload.
-            var token = JsonSerializer.Deserialize<ClientToken>(s);
             if (!response.IsSuccessStatusCode)
             {
-                // The service's error string must match an AuthenticationResult member name
-                // exactly. Any other value makes Enum.Parse throw, and a null error throws as
-                // well.
-                return (AuthenticationResult)Enum.Parse(typeof(AuthenticationResult), token.error);
+                // The error name is read from the payload, as client credentials read it.
+                return ClientCredentialsAuthentication.ReadFailure(s);
             }
+            var token = JsonSerializer.Deserialize<ClientToken>(s);
 
             // A missing expires_in gives a token that is already expired, so GetToken will skip it
             // and fall back to client credentials.
