@@ -556,11 +556,6 @@ namespace Evvitor.Agent
                             ustawieniaMałży.WartośćDlaZeraProcent = (maxValue != null ? (int?)maxValue : null);
                             ustawieniaMałży.WartośćDlaStuProcent = (minValue != null ? (int?)minValue : null);
 
-                            // The flag is cleared before the controller write. If that write or
-                            // the database save fails, the channel is not picked up again by later
-                            // checks.
-                            ustawieniaMałży.CzyTrwaAutokalibracja = false;
-
                             Logger.Write(LogEventLevel.Information, $"Rozpoczynam zapisywanie ustawień dla {ustawieniaMałży.NazwaKanału}. Wartość dla 0%={maxValue ?? 0}, Wartość dla 100%={minValue ?? 0}.");
 
                             // A missing min or max is written to the controller as 0. Casting
@@ -572,6 +567,9 @@ namespace Evvitor.Agent
                             // This order must match Autocalibration_SetMinMaxValues.
                             if (Sterownik.Autocalibration_SetMinMaxValues(ustawieniaMałży.NazwaKanału, plus100, minus0) == true)
                             {
+                                // The flag is cleared only once the controller has accepted the
+                                // values. A rejected write leaves the channel to the next check.
+                                ustawieniaMałży.CzyTrwaAutokalibracja = false;
                                 ustawieniaMałży.DataModyfikacji = DateTime.Now;
                                 ustawieniaMałży.DataZakończeniaOstatniejAutokalibracji = ustawieniaMałży.DataModyfikacji;
 

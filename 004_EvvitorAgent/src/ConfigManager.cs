@@ -513,9 +513,14 @@ namespace Evvitor.Agent
                             if (ustawieniaAlarmówObumarcia != null && Helper.CompareDatesOnTimeSpan(UstawieniaAlarmów.UstawieniaAlarmówObumarcia[i].DataModyfikacji, ustawieniaAlarmówObumarcia.DataModyfikacji) < 0)
                             {
                                 // The snapshot array is sized to the current array, so index i
-                                // lines up with the current entry.
-                                if (PoprzednieUstawieniaAlarmów.UstawieniaAlarmówObumarcia == null)
-                                    PoprzednieUstawieniaAlarmów.UstawieniaAlarmówObumarcia = new UstawieniaAlarmówObumarcia[UstawieniaAlarmów.UstawieniaAlarmówObumarcia.Length];
+                                // lines up with the current entry. A snapshot taken before a level
+                                // was added is lengthened, keeping its entries.
+                                if (PoprzednieUstawieniaAlarmów.UstawieniaAlarmówObumarcia == null || PoprzednieUstawieniaAlarmów.UstawieniaAlarmówObumarcia.Length <= i)
+                                {
+                                    var poprzednie = PoprzednieUstawieniaAlarmów.UstawieniaAlarmówObumarcia;
+                                    Array.Resize(ref poprzednie, UstawieniaAlarmów.UstawieniaAlarmówObumarcia.Length);
+                                    PoprzednieUstawieniaAlarmów.UstawieniaAlarmówObumarcia = poprzednie;
+                                }
                                 lock (UstawieniaAlarmów)
                                 {
                                     lock (PoprzednieUstawieniaAlarmów)
@@ -538,8 +543,12 @@ namespace Evvitor.Agent
                             var ustawieniaAlarmówZamknięcia = ustawieniaAlarmówZamknięciaDb.FirstOrDefault(u => u.Stopien == UstawieniaAlarmów.UstawieniaAlarmówZamknięcia[i].Stopień);
                             if (ustawieniaAlarmówZamknięcia != null && Helper.CompareDatesOnTimeSpan(UstawieniaAlarmów.UstawieniaAlarmówZamknięcia[i].DataModyfikacji, ustawieniaAlarmówZamknięcia.DataModyfikacji) < 0)
                             {
-                                if (PoprzednieUstawieniaAlarmów.UstawieniaAlarmówZamknięcia == null)
-                                    PoprzednieUstawieniaAlarmów.UstawieniaAlarmówZamknięcia = new UstawieniaAlarmówZamknięcia[UstawieniaAlarmów.UstawieniaAlarmówZamknięcia.Length];
+                                if (PoprzednieUstawieniaAlarmów.UstawieniaAlarmówZamknięcia == null || PoprzednieUstawieniaAlarmów.UstawieniaAlarmówZamknięcia.Length <= i)
+                                {
+                                    var poprzednie = PoprzednieUstawieniaAlarmów.UstawieniaAlarmówZamknięcia;
+                                    Array.Resize(ref poprzednie, UstawieniaAlarmów.UstawieniaAlarmówZamknięcia.Length);
+                                    PoprzednieUstawieniaAlarmów.UstawieniaAlarmówZamknięcia = poprzednie;
+                                }
                                 lock (UstawieniaAlarmów)
                                 {
                                     lock (PoprzednieUstawieniaAlarmów)

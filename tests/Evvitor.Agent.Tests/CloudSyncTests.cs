@@ -60,6 +60,22 @@ public class CloudSyncTests
         Assert.Equal("Agent 2", name.GetProperty("ResultObject").GetString());
     }
 
+    // A level the database lacks at the start is taken from the cloud; a later change of that
+    // level in the database is still taken, and reaches the cloud.
+    [Fact]
+    public void ALevelTakenFromTheCloudThatTheDatabaseThenChangesReachesTheCloud()
+    {
+        using var agent = new CloudAgent();
+        const string level4 = "SELECT COUNT(*) AS N FROM UstawieniaAlarmówZamknięcia WHERE Stopien = 4";
+        Assert.Equal(0, agent.Stop());
+        RestartTests.Execute(agent.AgentDbPath, "DELETE FROM UstawieniaAlarmówZamknięcia WHERE Stopien = 4");
+        agent.Start();
+        AgentFixture.WaitFor(() => agent.Count(agent.AgentDbPath, level4) == 1, Timeout, "level 4 from the cloud");
+
+        RestartTests.Execute(agent.AgentDbPath, "UPDATE UstawieniaAlarmówZamknięcia SET LiczbaMałż = 9, DataModyfikacji = $p0 WHERE Stopien = 4", DateTime.Now.AddSeconds(2));
+        AgentFixture.WaitFor(() => (int)agent.Cloud.State()["UstawieniaAlarmów"]["UstawieniaAlarmówZamknięcia"][3]["LiczbaMałż"] == 9, Timeout, "the changed level in the cloud");
+    }
+
     [Fact]
     public async Task ReadingsEventsAndAlarmsReachTheCloudMarkedSentAndChangedSettingsAreSent()
     {

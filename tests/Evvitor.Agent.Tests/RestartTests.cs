@@ -16,7 +16,7 @@ public class RestartTests : IClassFixture<AgentFixture>
         this.agent = agent;
     }
 
-    private static void Execute(string database, string sql, params object[] values)
+    internal static void Execute(string database, string sql, params object[] values)
     {
         using var connection = new SqliteConnection($"Data Source={database};Pooling=False");
         connection.Open();
