@@ -71,6 +71,14 @@ public class InProcessTests
         ((ICmsXmlSerializable)control).ReadXml(new Importer(Open()));
         Assert.Equal("v", control.Defaults[1].Value);
         Assert.Equal("cls", control.ClassName);
+
+        // An imported default is written again on export, and its clone keeps the control's id.
+        var exporter = new Exporter();
+        exporter.StartDocument();
+        exporter.StartObjectSection(CmsObjectType.Template);
+        ((ICmsXmlSerializable)control.Defaults[1]).WriteXml(exporter);
+        Assert.Contains("[v]]>", exporter.EndDocument());
+        Assert.Equal(5, Assert.IsType<TemplateControlDefaults>(control.Defaults[1].Clone()).TemplateControlId);
     }
 
     [Fact]

@@ -110,5 +110,10 @@ namespace Obrovio.CMS.Templates
 					this.templateControlId = id;
 			}
 		}
+
+		public override object Clone()
+		{
+			return new TemplateControlDefaults(this);
+		}
 	}
 }

@@ -285,14 +285,15 @@ namespace Obrovio.CMS.Templates
 		}
 
 		/// <summary>
-		/// Assigns the fields directly, bypassing the setters, so an import leaves isModified and
-		/// IsEmpty unchanged.
+		/// Assigns the fields directly, bypassing the setters, so an import leaves isModified
+		/// unchanged. An element read marks the value non-empty, so WriteXml writes it again.
 		/// </summary>
 		void ICmsXmlSerializable.ReadXml(Importer xmlImporter)
 		{
 			var eleData = xmlImporter.Read();
 			while (eleData.Key)
 			{
+				IsEmpty = false;
 				if (eleData.Value == XmlDate)
 				{
 					if (long.TryParse(xmlImporter.ReadElementContentAsString(), out long result))
