@@ -123,7 +123,10 @@ public class AgentServiceTests : IClassFixture<AgentFixture>
         agent.Controller[1] = 420;
         agent.Controller[18] = 42;
         const string sql = "SELECT COUNT(*) AS N FROM OdczytySterownika WHERE WartośćK1 = 420 AND ProcentK1 = 42";
-        AgentFixture.WaitFor(() => agent.Count(agent.OdczytyDbPath, sql) >= 3, TimeSpan.FromSeconds(15), "readings of the new values");
+        // The chart leaves out the last reading's second, and a second can also hold the reading
+        // before the change: five readings leave whole seconds of the new values, even when the
+        // readings come unevenly.
+        AgentFixture.WaitFor(() => agent.Count(agent.OdczytyDbPath, sql) >= 5, TimeSpan.FromSeconds(15), "readings of the new values");
 
         Assert.StartsWith("Pong ", await agent.PostText("api/test/ping", "abc"));
         Assert.Equal("Stanowisko 1", (await agent.Post("api/dashboard/get-agent-name")).GetProperty("ResultObject").GetString());
